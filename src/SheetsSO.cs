@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "Sheets", menuName = "CreateSheets")]
+public class SheetsSO : ScriptableObject
+{
+    public Sheets sheets;
+}
