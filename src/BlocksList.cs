@@ -1,5 +1,6 @@
 using Jaltalia;
 using Jaltalia.Model;
+using Toc = Jaltalia.Toc;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -256,7 +256,7 @@ public class DisplayDetail : MonoBehaviour
         detailTermName.GetComponent<VerticalScrollText>().SetText(currentTermTitle);
 
         //（ドリル座学）ドリルプラネットボタンの表示設定
-        Question firstQuestion = currentTerm.questions.Count > 0 ? currentTerm.questions[0] : null;
+        Questions firstQuestion = currentTerm.questions.Count > 0 ? currentTerm.questions[0] : null;
         string drillPlanetLink = firstQuestion != null
             ? firstQuestion.external_link
             : "";

@@ -1,4 +1,5 @@
 using System.IO;
+using Jaltalia;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

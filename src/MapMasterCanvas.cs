@@ -650,7 +650,7 @@ public class MapMasterCanvas : MonoBehaviour
             }
             // id
             var questionBundleId = data["question_bundle_id"].GetString();
-            Dictionary<string, object> jsonRoot = data.obj;
+            Dictionary<string, object> jsonRoot = (Dictionary<string, object>)data.obj;
             var jsonString = MiniJSON.Json.Serialize(jsonRoot);
             // Only the serialized JSON is kept. LoadCompleteTime parses it again each time it is
             // looked up.

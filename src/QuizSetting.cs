@@ -5,12 +5,10 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using Jaltalia.Http;
 using BestHTTP;
 using UnityEngine.Networking;
 using System.Net.Http;
 using ImaginationOverflow.UniversalDeepLinking;
-using CBT.NoSkillQuestion;
 
 /// <summary>
 /// Sets up the quiz screen. It loads the saved workbook data, fills the shared Manager with

@@ -228,7 +228,7 @@ public class ResultDetailScrollPanel : MonoBehaviour
                 ratio = 0F;
             }
             GameObject MedalObj = resultHeader.transform.Find("ImagePanel/Image").gameObject;
-            manager.LoadMedalImages(MedalObj, ratio);
+            manager.LoadMedalImages(MedalObj, ratio, ProgressBarUtil.CreatePercentageFloatValue(sumQuota, sumQuota));
 
             Text CorrectAnswerText = resultHeader.transform.Find("CorrectAnswerText").GetComponent<Text>();
             // The shown rate and bar value round half away from zero, so 77.5 shows as 78, while

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using Jaltalia;
-using Jaltalia.Json;
 
 public class SearchWorkbook : MonoBehaviour
 {

@@ -536,7 +536,7 @@ public class SkillImageScaleHandler : MonoBehaviour, UnityEngine.EventSystems.IP
         int currentIndex = manager.CurrentQuestionIndex - 1;
 
         // Managerからデフォルトのすべての問題画像IDを取得
-        List<string> imageIds = manager.DefaultImageIds;
+        Dictionary<int, string> imageIds = manager.DefaultImageIds;
         string skillImageId = imageIds[currentIndex];
         skillImage.Init();
 
@@ -565,7 +565,7 @@ public class SkillImageScaleHandler : MonoBehaviour, UnityEngine.EventSystems.IP
         int currentIndex = manager.CurrentQuestionIndex - 1;
 
         // Managerからデフォルトのすべての問題画像IDを取得
-        List<string> imageIds = manager.DefaultImageIds;
+        Dictionary<int, string> imageIds = manager.DefaultImageIds;
         string skillImageId = imageIds[currentIndex];
 
         // 画像の幅高さから画像コンポーネントのスケールを変更する

@@ -58,10 +58,10 @@ public class TermButton : MonoBehaviour, IBookmarkToggleMessageTarget, ITermButt
     /// </summary>
     private const int TERM_NAME_NEW_LINE_POS = 25;
 
-    public Workbook Workbook { get; set; }
-    public Block Block { get; set; }
-    public Chapter Chapter { get; set; }
-    public Section Section { get; set; }
+    public Jaltalia.Model.Workbook Workbook { get; set; }
+    public Jaltalia.Model.Block Block { get; set; }
+    public Jaltalia.Model.Chapter Chapter { get; set; }
+    public Jaltalia.Model.Section Section { get; set; }
     public Term Term { get; set; }
 
     WorkbooksManager manager;

@@ -30,7 +30,7 @@ public class CommonDialog : MonoBehaviour {
         /// With no second callback and no second label, only button0 is shown and it runs cb1.
         /// Otherwise button1 and button2 are shown, and button2 runs cb2.
         /// </summary>
-        public void initialize(string message, string button1text, DialogCallback cb1, string button2text = null, DialogCallback cb2 = null, bool enableClose=true, TextAnchor messageAlignment = TextAnchor.MiddleCenter) {
+        public void initialize(string message, string button1text, DialogCallback cb1 = null, string button2text = null, DialogCallback cb2 = null, bool enableClose=true, TextAnchor messageAlignment = TextAnchor.MiddleCenter) {
 
             this.textMessage.alignment = messageAlignment;
             this.textMessage.text = message;

@@ -3,7 +3,6 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using Jaltalia;
-using Jaltalia.Message;
 using MiniJSON;
 using UnityEngine.SceneManagement;
 using System.Text.RegularExpressions;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jaltalia.Anulian;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class Details
+{
+    public string related_page;
+}

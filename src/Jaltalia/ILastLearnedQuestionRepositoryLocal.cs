@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Jaltalia
+{
+    public interface ILastLearnedQuestionRepositoryLocal
+    {
+        void Clear();
+        List<LastLearnedQuestion> Load();
+        void SaveAll(List<LastLearnedQuestion> list);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Jaltalia
+{
+    public interface IQuestionBundleRepositoryLocal
+    {
+        QuestionBundleData Find(string questionBundleId);
+    }
+}

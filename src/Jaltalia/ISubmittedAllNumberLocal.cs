@@ -1,0 +1,9 @@
+namespace Jaltalia
+{
+    public interface ISubmittedAllNumberLocal
+    {
+        void ClearSubmittedAllNumber();
+        int LoadSubmittedAllNumber();
+        void SaveSubmittedAllNumber(int submittedAllNumber);
+    }
+}

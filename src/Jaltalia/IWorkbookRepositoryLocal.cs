@@ -1,0 +1,7 @@
+namespace Jaltalia
+{
+    public interface IWorkbookRepositoryLocal
+    {
+        string GetWorkbookName(string workbookId);
+    }
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class Links
+{
+    public string title;
+    public string link;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class Points
+{
+    public float x;
+    public float y;
+}

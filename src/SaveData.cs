@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// One answer session of a question bundle, as SaveSetting writes it to
+/// Study/{question_bundle_id}/{file_name}.json. ResultData reads the same document, so both keep
+/// the same keys.
+/// </summary>
+[System.Serializable]
+public class SaveData
+{
+    public string workbook_id;
+    public string block_id;
+    public string chapter_id;
+    public string section_id;
+    public string term_id;
+    public string workbook_name;
+    public string block_name;
+    public string chapter_name;
+    public string section_name;
+    public string term_name;
+    public string question_bundle_id;
+    public string file_name;
+    public string created_at;
+    public string answer_time;
+    public bool judge_status;
+    public bool is_homework;
+    public bool is_original_question_bundle;
+    public int last_question_number;
+    public List<SaveQuestions> data;
+    public QuestionWritingImages[] question_writing_image;
+}

@@ -1,0 +1,47 @@
+// Stands in for Universal Deep Linking (ImaginationOverflow): hands the link the app was started with to its subscribers.
+using System;
+
+namespace ImaginationOverflow.UniversalDeepLinking
+{
+    public delegate void LinkActivationHandler(LinkActivation s);
+
+    public class LinkActivation
+    {
+        public string RawQueryString { get; }
+
+        public LinkActivation(string url)
+        {
+            int q = url.IndexOf('?');
+            RawQueryString = q < 0 ? "" : url.Substring(q + 1);
+        }
+    }
+
+    public class DeepLinkManager
+    {
+        public static DeepLinkManager Instance { get; } = new DeepLinkManager();
+
+        LinkActivationHandler handlers;
+        LinkActivation pending;
+
+        // A link that arrived before anyone listened is raised to the first subscriber, once.
+        public event LinkActivationHandler LinkActivated
+        {
+            add
+            {
+                handlers += value;
+                var p = pending;
+                pending = null;
+                if (p != null) value(p);
+            }
+            remove { handlers -= value; }
+        }
+
+        // Host-facing: the app was started (or is called) with this link.
+        public static void StartWith(string url)
+        {
+            var link = new LinkActivation(url);
+            if (Instance.handlers != null) Instance.handlers(link);
+            else Instance.pending = link;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stands in for Unity UI's mesh effects (BaseMeshEffect, Shadow, Outline): settings kept, nothing drawn.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class BaseMeshEffect : UIBehaviour { }
+
+    public class Shadow : BaseMeshEffect
+    {
+        private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
+        private Vector2 m_EffectDistance = new Vector2(1f, -1f);
+        public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
+        public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
+    }
+
+    public class Outline : Shadow { }
+}

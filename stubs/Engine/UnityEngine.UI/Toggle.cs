@@ -1,0 +1,27 @@
+// Stands in for Unity UI's Toggle: isOn fires onValueChanged when it changes; a pointer click flips it.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        private bool m_IsOn;
+        [NonSerialized] private ToggleEvent m_OnValueChanged = new ToggleEvent();
+        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set { if (m_IsOn == value) return; m_IsOn = value; m_OnValueChanged.Invoke(value); }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && interactable) isOn = !isOn;
+        }
+    }
+}

@@ -1,0 +1,138 @@
+// Stands in for Unity's engine core: Resources (files under Resources.Root, prefabs from a plain listing).
+//
+// Prefab listing: <Root>/prefabs.json, one JSON object (absent file = no listed prefabs):
+//   { "<prefab path>": { "<child path, \"\" = the root>": { "components": ["TypeName", ...], "tag": "Tag", "inactive": true } } }
+// e.g. { "Prefabs/List/Result": { "": { "components": ["ResultButton"] }, "Panel/Retry": { "components": ["RetryButton"], "inactive": true } } }
+// Type names are a Component type's full name or simple name (project types first). Child paths are made in file order;
+// missing steps are blank. "tag" and "inactive" are optional. An unlisted path gives a blank template named after its
+// last part; both are inactive templates (never awakened) that get the blank rule, as do their Instantiate copies.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        static JsonElement? listing;
+
+        public static string Root { get { return root; } set { root = value; ClearCache(); } }
+
+        internal static void ClearCache() { cache.Clear(); listing = null; }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+        public static Object Load(string path, Type type)
+        {
+            if (type == typeof(TextAsset)) return Text(path);
+            if (typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type))
+            {
+                var go = Prefab(path);
+                return type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
+            }
+            if (type == typeof(Object)) return Listed(path).HasValue ? Prefab(path) : (Object)Text(path) ?? Prefab(path);
+            string key = type.FullName + ":" + path;
+            if (!cache.TryGetValue(key, out var o))
+            {
+                var name = Path.GetFileName(path);
+                if (typeof(ScriptableObject).IsAssignableFrom(type))
+                {
+                    o = ScriptableObject.CreateInstance(type);
+                    var file = Path.Combine(root, path + ".json");
+                    if (File.Exists(file)) JsonUtility.FromJsonOverwrite(File.ReadAllText(file), o);
+                    o.name = name;
+                }
+                else if (type == typeof(Sprite) || typeof(Texture).IsAssignableFrom(type))
+                {
+                    var file = new[] { ".png", ".jpg", ".jpeg" }.Select(e => Path.Combine(root, path + e)).FirstOrDefault(File.Exists);
+                    Texture2D tex = null;
+                    if (file != null) { tex = new Texture2D(2, 2) { name = name }; tex.LoadImage(File.ReadAllBytes(file)); }
+                    o = type == typeof(Sprite)
+                        ? (tex != null ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)) : BlankAsset(type, name))
+                        : tex ?? BlankAsset(type, name);
+                }
+                else o = BlankAsset(type, name);
+                cache[key] = o;
+            }
+            return o;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
+
+        // A placeholder of an asset type (Sprite, Texture2D, Material, AudioClip...), never null.
+        internal static Object BlankAsset(Type type, string name)
+        {
+            Object o;
+            if (type == typeof(Sprite)) o = Sprite.Blank(name);
+            else if (typeof(Texture).IsAssignableFrom(type) && type.IsAssignableFrom(typeof(Texture2D))) o = Texture2D.Blank(name);
+            else if (type == typeof(Material)) o = new Material((Shader)null);
+            else o = (Object)Activator.CreateInstance(type, true);
+            o.name = name;
+            return o;
+        }
+
+        static TextAsset Text(string path)
+        {
+            foreach (var ext in new[] { ".json", ".txt", ".bytes" })
+            {
+                var file = Path.Combine(root, path + ext);
+                if (File.Exists(file)) return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+            }
+            return null;
+        }
+
+        static JsonElement? Listed(string path)
+        {
+            if (listing == null)
+            {
+                var file = Path.Combine(root, "prefabs.json");
+                listing = File.Exists(file)
+                    ? JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }).RootElement
+                    : JsonDocument.Parse("{}").RootElement;
+            }
+            return listing.Value.TryGetProperty(path, out var e) ? e : (JsonElement?)null;
+        }
+
+        static GameObject Prefab(string path)
+        {
+            string key = "prefab:" + path;
+            if (cache.TryGetValue(key, out var cached)) return (GameObject)cached;
+            var go = new GameObject(Path.GetFileName(path), true, true);
+            var spec = Listed(path);
+            if (spec.HasValue)
+                foreach (var child in spec.Value.EnumerateObject())
+                {
+                    var node = child.Name == "" ? go : go.transform.Find(child.Name).gameObject;
+                    if (child.Value.TryGetProperty("components", out var comps))
+                        foreach (var c in comps.EnumerateArray())
+                        {
+                            var t = FindType(c.GetString());
+                            if (t != null) node.AddComponent(t);
+                            else Console.Error.WriteLine("prefabs.json: no component type " + c.GetString() + " (" + path + ")");
+                        }
+                    if (child.Value.TryGetProperty("tag", out var tag)) node.tag = tag.GetString();
+                    if (child.Value.TryGetProperty("inactive", out var off) && off.GetBoolean()) node.SetActive(false);
+                }
+            cache[key] = go;
+            return go;
+        }
+
+        static Type FindType(string name)
+        {
+            var asms = AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a == typeof(Object).Assembly).ToArray();
+            foreach (var a in asms) { var t = a.GetType(name); if (t != null) return t; }
+            foreach (var a in asms)
+            {
+                Type[] types;
+                try { types = a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+                var t = types.FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
+                if (t != null) return t;
+            }
+            return null;
+        }
+    }
+}
