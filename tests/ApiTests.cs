@@ -15,6 +15,7 @@ public class ApiTests : IDisposable
     readonly HttpListener listener = new HttpListener();
     readonly List<string> seen = new List<string>(); // "METHOD url | Authorization | body"
     readonly string baseUrl;
+    readonly string savedBase = Setting.API_URL_BASE;
 
     public ApiTests()
     {
@@ -27,7 +28,12 @@ public class ApiTests : IDisposable
         Api.SwitchToApiServer();
     }
 
-    public void Dispose() => listener.Close();
+    public void Dispose()
+    {
+        listener.Close();
+        Setting.API_URL_BASE = savedBase;
+        Api.SwitchToApiServer();
+    }
 
     static int FreePort()
     {
@@ -77,11 +83,13 @@ public class ApiTests : IDisposable
         Assert.Contains("GET /workbooks/wb1?x=1 | Bearer tok123 | ", seen);
 
         // An application error (another code in a 200 reply) reaches OnSuccess with the body.
-        got = null;
-        new Api().Call(ApiCode.USER_LOGIN, "POST", "{\"login_id\":\"a\"}", (node, text) => { got = node; gotText = text; }, null);
-        new Api().CallGet(ApiCode.USER, "GET", new string[] { }, (node, text) => { got = node; gotText = text; }, null);
-        Pump(() => got != null && got["code"].GetInt() == 104001);
-        Assert.Contains("{\"code\":104001", gotText);
+        JsonNode login = null, user = null; string userText = null;
+        new Api().Call(ApiCode.USER_LOGIN, "POST", "{\"login_id\":\"a\"}", (node, text) => login = node, null);
+        new Api().CallGet(ApiCode.USER, "GET", new string[] { }, (node, text) => { user = node; userText = text; }, null);
+        Pump(() => login != null && user != null);
+        Assert.Equal(1, login["code"].GetInt());
+        Assert.Equal(104001, user["code"].GetInt());
+        Assert.StartsWith("{\"code\":104001", userText);
         Assert.Contains("POST /user/login |  | {\"login_id\":\"a\"}", seen);
     }
 

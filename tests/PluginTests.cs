@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using System.Threading;
+using Cysharp.Threading.Tasks;
 using ImaginationOverflow.UniversalDeepLinking;
 using UnityEngine;
 using Xunit;
@@ -103,6 +104,51 @@ public class PluginTests
         DeepLinkManager.Instance.LinkActivated += h;
         DeepLinkManager.Instance.LinkActivated -= h;
         Assert.Equal(new[] { "workbook_id=3&term_id=9" }, got);
+    }
+
+    [Fact]
+    public void FadeManagerLoadsTheSceneAfterTheInterval()
+    {
+        EngineRuntime.Reset();
+        var built = new List<string>();
+        var prev = EngineRuntime.SceneBuilder;
+        EngineRuntime.SceneBuilder = built.Add;
+        try
+        {
+            FadeManager.Instance.LoadScene("WelcomeScene", 0.25f);
+            EngineRuntime.RunFor(0.2f);
+            Assert.Empty(built);
+            EngineRuntime.RunFor(0.1f);
+            Assert.Equal(new[] { "WelcomeScene" }, built);
+            Assert.True(FadeManager.Instance != null);
+        }
+        finally { EngineRuntime.SceneBuilder = prev; }
+    }
+
+    class Probe : MonoBehaviour { }
+
+    static async UniTaskVoid Hop(List<string> log, int main)
+    {
+        await UniTask.SwitchToThreadPool();
+        log.Add(Thread.CurrentThread.IsThreadPoolThread ? "pool" : "?");
+        await UniTask.SwitchToMainThread();
+        log.Add(Thread.CurrentThread.ManagedThreadId == main ? "main" : "?");
+    }
+
+    [Fact]
+    public void UniTaskVoidSwitchesThreadsAndDestroyCancelsItsToken()
+    {
+        EngineRuntime.Reset();
+        var go = new GameObject("probe");
+        var token = go.AddComponent<Probe>().GetCancellationTokenOnDestroy();
+        var log = new List<string>();
+        Hop(log, Thread.CurrentThread.ManagedThreadId).Forget();
+        for (int i = 0; i < 200 && log.Count < 2; i++) { EngineRuntime.Step(); Thread.Sleep(5); }
+        Assert.Equal(new[] { "pool", "main" }, log);
+        Assert.False(token.IsCancellationRequested);
+        UnityEngine.Object.Destroy(go);
+        EngineRuntime.Step();
+        Assert.True(token.IsCancellationRequested);
     }
 
     [Fact]

@@ -74,7 +74,7 @@ namespace Cysharp.Threading.Tasks
     // Cancels its token when its GameObject is destroyed.
     internal class AsyncDestroyTrigger : MonoBehaviour
     {
-        internal readonly CancellationTokenSource Source = new CancellationTokenSource();
+        [NonSerialized] internal readonly CancellationTokenSource Source = new CancellationTokenSource();
         void OnDestroy() { Source.Cancel(); }
     }
 }

@@ -50,6 +50,8 @@ namespace UnityEngine
 
         public static void Track(Task t) { lock (tracked) tracked.Add(t); }
 
+        // One frame: posted actions, Start, FixedUpdate (0.02 s steps) and 2D physics, Update, coroutines, Invoke timers,
+        // LateUpdate, WaitForEndOfFrame coroutines, destroys, scene loads, Input.EndFrame.
         public static void Step(float dt = 1f / 30f)
         {
             Install();
@@ -57,6 +59,7 @@ namespace UnityEngine
             for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
             for (int pass = 0; pass < 10 && RunStarts(); pass++) { }
             for (fixedTime += dt; fixedTime >= FixedStep; fixedTime -= FixedStep) Message("FixedUpdate");
+            Physics2D.Step();
             Message("Update");
             RunCoroutines();
             RunInvokes();
@@ -77,21 +80,24 @@ namespace UnityEngine
             while (Time.time < end) { WaitTracked(1f / 30f); Step(); }
         }
 
-        // Steps frames until nothing tracked, posted or requested is pending (and a few quiet frames have passed).
+        // Steps frames until nothing tracked, posted or requested is pending (then 3 quiet frames and 20 ms more, so that
+        // the continuations of a task that just finished get posted and run).
         public static void Settle(float maxRealSeconds = 30)
         {
             var sw = Stopwatch.StartNew();
-            for (int quiet = 0; quiet < 3 && sw.Elapsed.TotalSeconds < maxRealSeconds;)
+            double busy = 0;
+            for (int quiet = 0; (quiet < 3 || sw.Elapsed.TotalSeconds - busy < 0.02) && sw.Elapsed.TotalSeconds < maxRealSeconds;)
             {
                 WaitTracked(1f / 30f);
                 Step();
-                quiet = Pending() ? 0 : quiet + 1;
+                if (Pending()) { quiet = 0; busy = sw.Elapsed.TotalSeconds; }
+                else { quiet++; Thread.Sleep(1); }
             }
         }
 
         static bool Pending()
         {
-            lock (tracked) { tracked.RemoveAll(t => t.IsCompleted); if (tracked.Count > 0) return true; }
+            lock (tracked) if (tracked.RemoveAll(t => t.IsCompleted) > 0 || tracked.Count > 0) return true;
             return !posted.IsEmpty || sceneRequests.Count > 0 || toDestroy.Count > 0;
         }
 
@@ -143,8 +149,8 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
-                foreach (var c in go.components.ToArray())
-                    if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
+                for (int i = 0; i < go.components.Count; i++)
+                    if (!go.components[i].destroyed && type.IsInstanceOfType(go.components[i])) yield return go.components[i];
             }
         }
 
@@ -200,7 +206,7 @@ namespace UnityEngine
         // Brings OnEnable/OnDisable in line with enabled && activeInHierarchy.
         internal static void Refresh(MonoBehaviour mb)
         {
-            if (mb == null || building || mb.go.template) return;
+            if (mb == null || mb.go == null || building || mb.go.template) return;
             bool active = !mb.destroyed && mb.go.activeInHierarchy;
             if (active && !mb.awoken) { Wake(new List<MonoBehaviour> { mb }); return; }
             bool want = active && mb.enabled;

@@ -69,7 +69,8 @@ namespace UnityEngine
             Object o;
             if (type == typeof(Sprite)) o = Sprite.Blank(name);
             else if (typeof(Texture).IsAssignableFrom(type) && type.IsAssignableFrom(typeof(Texture2D))) o = Texture2D.Blank(name);
-            else if (type == typeof(Material)) o = new Material((Shader)null);
+            else if (type == typeof(Material)) o = Material.Blank(name);
+            else if (type == typeof(AudioClip)) o = AudioClip.Blank(name);
             else o = (Object)Activator.CreateInstance(type, true);
             o.name = name;
             return o;

@@ -25,6 +25,7 @@ namespace UnityEngine
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            if (p == parentT) return;
             for (var t = p; t != null; t = t.parentT) if (t == this) return;
             var world = position;
             bool was = go.activeInHierarchy;

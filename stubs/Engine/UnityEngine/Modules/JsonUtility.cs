@@ -182,6 +182,8 @@ namespace UnityEngine
                     && TryRead(v, f.FieldType, f.GetValue(obj), depth + 1, out var r)) f.SetValue(obj, r);
                 else if (nested && !f.FieldType.IsValueType && f.GetValue(obj) == null)
                     f.SetValue(obj, Empty(f.FieldType, depth + 1)); // Unity's serializer has no null for nested classes
+                else if (ListElement(f.FieldType) != null && f.GetValue(obj) == null)
+                    f.SetValue(obj, f.FieldType.IsArray ? Array.CreateInstance(ListElement(f.FieldType), 0) : Activator.CreateInstance(f.FieldType)); // nor for lists
             }
         }
 
