@@ -253,6 +253,10 @@ public class QuizSetting : MonoBehaviour
         // Reads sizes and names from the info files already on the device for every id collected
         // in the loop.
         GetImageInfo();
+        if (this.paramAudioIds.Count > 0)
+        {
+            GetAudioInfo();
+        }
     }
     
     // 回答成績画面から外部リンクとプリントリンクの設定
@@ -995,6 +999,10 @@ public class QuizSetting : MonoBehaviour
             if (studySceneData) {
                 studySceneJsonDataText = JsonUtility.ToJson(studySceneData.GetComponent<StudySceneData>());
             }
+            // Web の作問画面からのプレビュー
+            else if (PreviewLoadSceneData.Instance && PreviewLoadSceneData.Instance.GetComponent<PreviewLoadSceneData>().questions.Count > 0) {
+                studySceneJsonDataText = JsonUtility.ToJson(PreviewLoadSceneData.Instance.GetComponent<PreviewLoadSceneData>());
+            }
         }
         
         return studySceneJsonDataText;
@@ -1510,6 +1518,11 @@ public class QuizSetting : MonoBehaviour
     // 音声の情報を取得する
     private void GetAudioInfo()
     {
+        // 画面の表示は音声情報の取得後（FinishLoadingMedia）
+        manager.RequestStartFlag = true;
+        var accessToken = new Jaltalia.AccessToken();
+        accessToken.load();
+        new Jaltalia.Api(false).CallGet(Jaltalia.ApiCode.MEDIA, "GET", new string[] { "?ids=" + string.Join("&ids=", this.paramAudioIds) }, OnMediaAudioSuccess, OnMediaError, accessToken, null);
     }
     // DLした音声データの情報を取る
     private void OnMediaAudioSuccess(JsonNode node, string resText = null)
@@ -1528,6 +1541,8 @@ public class QuizSetting : MonoBehaviour
     private void FinishLoadingMedia()
     {
         manager.RequestStartFlag = false;
+        // As a move between questions does: the answer panel is rebuilt (OnEnable) for the fields AutoLoad clears.
+        CloseDisplay();
         QuestionPanelInitialize();
         FindObjectOfType<SaveSetting>().AutoLoad();
         InitializeDisplay();

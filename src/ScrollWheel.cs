@@ -34,7 +34,7 @@ public class ScrollWheel : MonoBehaviour
         {
             return;
         }
-        float delta = 0f;//TMP
+        float delta = Input.mouseScrollDelta.y;
         // Scrolling is measured against the part of the content that does not fit the view.
         RectTransform view = scrollRect.viewport != null ? scrollRect.viewport : (RectTransform)transform;
         float range = scrollRect.content.rect.height - view.rect.height;

@@ -30,6 +30,11 @@ namespace Jaltalia
             _repositoryLocal.SaveAll(list);
         }
 
+        public List<Homework> Load()
+        {
+            return _repositoryLocal.Load();
+        }
+
         /// <summary>
         /// Returns null when the bundle is not homework.
         /// </summary>

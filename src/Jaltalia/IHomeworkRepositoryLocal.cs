@@ -9,6 +9,7 @@ namespace Jaltalia
     {
         void Clear();
         Homework Find(string questionBundleId);
+        List<Homework> Load();
         void Save(Homework homework);
         void SaveAll(List<Homework> list);
     }

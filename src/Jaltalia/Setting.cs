@@ -23,6 +23,8 @@ namespace Jaltalia
         public static string AUTH_APPLE_INAPP_URL { get { return API_URL_BASE + "auth/apple"; } }
         public static string URL_PASSWORD_FORGOT { get { return API_URL_BASE + "password/forgot"; } }
         public static string VERSION_UP_URL { get { return API_URL_BASE + "version_up"; } }
+        // エラーログの送信先
+        public static string LOG_URL { get { return API_URL_BASE + "log"; } }
 
         public static string MAINTENANCE_MESSAGE;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,6 +17,69 @@ namespace Jaltalia
         /// </summary>
         public GameObject notificationsTabBudge;
         public Text notificationsTabBudgeNum;
+
+        /// <summary>
+        /// Rows of the homework list (children "Title", "Deadline", "Submitted") and of the last
+        /// learned terms (child "Title"), and the count of submitted homework.
+        /// </summary>
+        public GameObject homeworkPrefab;
+        public Transform homeworkContent;
+        public Text submittedAllNumberText;
+        public GameObject lastLearnedPrefab;
+        public Transform lastLearnedContent;
+
+        void Start()
+        {
+            ReloadNotificationsTabBudge();
+
+            HomeworkRepository homeworkRepository = new HomeworkRepository();
+            submittedAllNumberText.text = homeworkRepository.LoadSubmittedAllNumber().ToString();
+            foreach (Homework homework in homeworkRepository.Load().OrderBy(x => x.deadline))
+            {
+                GameObject row = Instantiate(homeworkPrefab, homeworkContent);
+                row.name = homework.homework_id;
+                row.transform.Find("Title").GetComponent<Text>().text = homework.title;
+                row.transform.Find("Deadline").GetComponent<Text>().text = DateTimeOffset.Parse(homework.deadline).ToOffset(Setting.TimeSpanOffset).ToString("yyyy/MM/dd HH:mm");
+                row.transform.Find("Submitted").gameObject.SetActive(homework.submitted);
+                row.GetComponent<Button>().onClick.AddListener(() => OpenTerm(homework.workbook_id, homework.block_id, homework.chapter_id, homework.section_id, homework.term_id, 1));
+            }
+
+            foreach (LastLearnedQuestion question in new LastLearnedQuestionRepository().Load())
+            {
+                GameObject row = Instantiate(lastLearnedPrefab, lastLearnedContent);
+                row.name = question.question_bundle_id;
+                row.transform.Find("Title").GetComponent<Text>().text = question.title;
+                row.GetComponent<Button>().onClick.AddListener(() => OpenTerm(question.workbook_id, question.block_id, question.chapter_id, question.section_id, question.term_id, 0));
+            }
+        }
+
+        /// <summary>
+        /// Opens the term's detail in the list tab, as a term row does. prev_homework is 1 for a
+        /// homework item, so SaveSetting marks the answers as homework.
+        /// </summary>
+        private void OpenTerm(string workbookId, string blockId, string chapterId, string sectionId, string termId, int prevHomework)
+        {
+            WorkbooksManager manager = FindObjectOfType<WorkbooksManager>();
+            // The workbook id first: its setter resets the lower ids.
+            manager.CurrentWorkBookId = workbookId;
+            manager.CurrentBlockId = blockId;
+            manager.CurrentChapterId = chapterId;
+            manager.CurrentSectionId = sectionId;
+            manager.CurrentTermId = termId;
+            manager.OpenListButtonOnClick();
+            PlayerPrefs.SetInt("prev_homework", prevHomework);
+            manager.OpenDetailDisplay();
+        }
+
+        /// <summary>
+        /// The reload (更新) button: Login reads the flag, skips the splash and syncs everything
+        /// again before coming back here.
+        /// </summary>
+        public void PressReloadButton()
+        {
+            Login.pressReloadButton = true;
+            FadeManager.Instance.LoadScene("LoginScene2", 0.25f);
+        }
 
         /// <summary>
         /// Counts the stored announcements that are shown in the list (released and not closed,
@@ -45,6 +109,11 @@ namespace Jaltalia
         {
             notificationsTabBudge = null;
             notificationsTabBudgeNum = null;
+            homeworkPrefab = null;
+            homeworkContent = null;
+            submittedAllNumberText = null;
+            lastLearnedPrefab = null;
+            lastLearnedContent = null;
         }
     }
 }

@@ -123,7 +123,8 @@ namespace Jaltalia.Log
 
             await UniTask.SwitchToMainThread();
             if (studySceneData == null) studySceneData = FindObjectOfType<StudySceneData>();
-            var sceneInfo = new SceneInfo(
+            // 学習データのないシーン（ログイン画面など）ではシーン名のみ
+            var sceneInfo = studySceneData == null ? new SceneInfo(SceneManager.GetActiveScene().name) : new SceneInfo(
                 SceneManager.GetActiveScene().name,
                 studySceneData.workbook_id,
                 studySceneData.workbook_name,
@@ -155,7 +156,7 @@ namespace Jaltalia.Log
                 }))
                 {
                     var content = new StringContent(logData.ToJson(), Encoding.UTF8, "application/json");
-                    await client.PostAsync("https://api.logs.example/log", content);
+                    await client.PostAsync(Setting.LOG_URL, content);
                     return;
                 }
             }
@@ -173,7 +174,7 @@ namespace Jaltalia.Log
                 var parent = new FileInfo(filePath).Directory;
                 if (!parent.Exists)
                     parent.Create();
-                writer = new StreamWriter(filePath, true, Encoding.UTF8);
+                writer = new StreamWriter(filePath, true, Encoding.UTF8) { AutoFlush = true };
                 while (true)
                 {
                     if (cancellationToken.IsCancellationRequested) break;

@@ -13,13 +13,13 @@ namespace Cysharp.Threading.Tasks
         public static SwitchToThreadPoolAwaitable SwitchToThreadPool() => default;
     }
 
-    // Resumes on the engine's frame loop (next frame).
+    // Resumes on the engine's frame loop (next frame), at once when already on it.
     public readonly struct SwitchToMainThreadAwaitable
     {
         public Awaiter GetAwaiter() => default;
         public readonly struct Awaiter : INotifyCompletion
         {
-            public bool IsCompleted => false;
+            public bool IsCompleted => Thread.CurrentThread == EngineRuntime.mainThread;
             public void GetResult() { }
             public void OnCompleted(Action continuation) => EngineRuntime.Post(continuation);
         }

@@ -28,7 +28,7 @@ namespace UnityEngine
         static readonly List<Task> tracked = new List<Task>();
         static readonly Dictionary<Tuple<Type, string>, MethodInfo> methods = new Dictionary<Tuple<Type, string>, MethodInfo>();
         static readonly FrameContext context = new FrameContext();
-        static Thread mainThread;
+        internal static Thread mainThread;
         static float fixedTime;
         const float FixedStep = 0.02f;
 
@@ -245,8 +245,15 @@ namespace UnityEngine
         static void Guard(Action a)
         {
             try { a(); }
-            catch (TargetInvocationException e) { Console.Error.WriteLine(e.InnerException); }
-            catch (Exception e) { Console.Error.WriteLine(e); }
+            catch (TargetInvocationException e) { LogException(e.InnerException); }
+            catch (Exception e) { LogException(e); }
+        }
+
+        // An exception out of a message, a posted action or a coroutine is logged as Unity does (the app's logger hears it).
+        static void LogException(Exception e)
+        {
+            Console.Error.WriteLine(e);
+            Application.RaiseLog(e.GetType().Name + ": " + e.Message, e.StackTrace ?? "", LogType.Exception);
         }
 
         // A parameterless instance method by name, public or not, declared on the type or a base.
@@ -260,7 +267,8 @@ namespace UnityEngine
         }
 
         // Serialized fields of engine types still null on a project component of an object from an asset get blanks
-        // named after the field (components on a new from-asset root of the current scene).
+        // named after the field (components on a new from-asset root of the current scene); null lists, arrays and
+        // [Serializable] classes get empty ones.
         static void FillBlanks(MonoBehaviour mb)
         {
             var engine = typeof(Object).Assembly;
@@ -269,11 +277,35 @@ namespace UnityEngine
                 {
                     var ft = f.FieldType;
                     if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    if (f.GetValue(mb) == null && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && (ft.IsArray || !ft.IsAbstract
+                        && (typeof(System.Collections.IList).IsAssignableFrom(ft) || ft.IsClass && ft.IsSerializable && ft.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(ft))))
+                    {   // Unity's serializer has no null lists, arrays or [Serializable] class fields on a loaded object
+                        f.SetValue(mb, NewData(ft, 0));
+                        continue;
+                    }
                     if (!typeof(Object).IsAssignableFrom(ft) || ft.Assembly != engine || ft.IsAbstract || f.GetValue(mb) != null) continue;
                     if (ft == typeof(Object) || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) continue;
                     try { f.SetValue(mb, Blank(ft, f.Name)); }
                     catch (Exception e) { Console.Error.WriteLine("No blank " + ft.Name + " for " + t.Name + "." + f.Name + ": " + e.Message); }
                 }
+        }
+
+        // An empty list, array or [Serializable] class instance whose own null lists and [Serializable] fields are empty
+        // ones too (Unity's serializer nests to depth 10).
+        static object NewData(Type ft, int depth)
+        {
+            if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+            var o = Activator.CreateInstance(ft, true);
+            if (depth < 10 && !typeof(System.Collections.IList).IsAssignableFrom(ft))
+                foreach (var f in ft.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    var t = f.FieldType;
+                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(o) != null) continue;
+                    if (t.IsArray || !t.IsAbstract && (typeof(System.Collections.IList).IsAssignableFrom(t)
+                        || t.IsClass && t.IsSerializable && t != typeof(string) && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t)))
+                        f.SetValue(o, NewData(t, depth + 1));
+                }
+            return o;
         }
 
         static Object Blank(Type type, string name)
@@ -382,7 +414,7 @@ namespace UnityEngine
             {
                 if (!c.routine.MoveNext()) { c.done = true; return; }
             }
-            catch (Exception e) { Console.Error.WriteLine(e); c.done = true; return; }
+            catch (Exception e) { LogException(e); c.done = true; return; }
             var y = c.routine.Current;
             c.wait = y;
             if (y is WaitForSeconds w) c.until = Time.time + w.seconds;
@@ -404,7 +436,7 @@ namespace UnityEngine
                     default: return true;
                 }
             }
-            catch (Exception e) { Console.Error.WriteLine(e); c.done = true; return false; }
+            catch (Exception e) { LogException(e); c.done = true; return false; }
         }
 
         // Each coroutine steps at most once a frame; one that waited on a coroutine finished this frame resumes this frame.

@@ -1,6 +1,7 @@
 // Stands in for Unity's engine core: Resources (files under Resources.Root, prefabs from a plain listing).
 //
-// Prefab listing: <Root>/prefabs.json, one JSON object (absent file = no listed prefabs):
+// Prefab listing: <Root>/prefabs*.json (one per part of the app), each one JSON object (no file = no listed prefabs;
+// a prefab listed in several files gets the children and components of all):
 //   { "<prefab path>": { "<child path, \"\" = the root>": { "components": ["TypeName", ...], "tag": "Tag", "inactive": true } } }
 // e.g. { "Prefabs/List/Result": { "": { "components": ["ResultButton"] }, "Panel/Retry": { "components": ["RetryButton"], "inactive": true } } }
 // Type names are a Component type's full name or simple name (project types first). Child paths are made in file order;
@@ -18,7 +19,7 @@ namespace UnityEngine
     {
         static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-        static JsonElement? listing;
+        static List<JsonElement> listing;
 
         public static string Root { get { return root; } set { root = value; ClearCache(); } }
 
@@ -34,7 +35,7 @@ namespace UnityEngine
                 var go = Prefab(path);
                 return type == typeof(GameObject) ? go : (Object)go.GetComponent(type);
             }
-            if (type == typeof(Object)) return Listed(path).HasValue ? Prefab(path) : (Object)Text(path) ?? Prefab(path);
+            if (type == typeof(Object)) return Listed(path).Count > 0 ? Prefab(path) : (Object)Text(path) ?? Prefab(path);
             string key = type.FullName + ":" + path;
             if (!cache.TryGetValue(key, out var o))
             {
@@ -86,16 +87,14 @@ namespace UnityEngine
             return null;
         }
 
-        static JsonElement? Listed(string path)
+        // Every listing's entry for a prefab path: several files may each add children and components to one prefab.
+        static List<JsonElement> Listed(string path)
         {
             if (listing == null)
-            {
-                var file = Path.Combine(root, "prefabs.json");
-                listing = File.Exists(file)
-                    ? JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }).RootElement
-                    : JsonDocument.Parse("{}").RootElement;
-            }
-            return listing.Value.TryGetProperty(path, out var e) ? e : (JsonElement?)null;
+                listing = (Directory.Exists(root) ? Directory.GetFiles(root, "prefabs*.json") : new string[0]).OrderBy(f => f)
+                    .Select(f => JsonDocument.Parse(File.ReadAllText(f), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }).RootElement)
+                    .ToList();
+            return listing.Where(l => l.TryGetProperty(path, out _)).Select(l => l.GetProperty(path)).ToList();
         }
 
         static GameObject Prefab(string path)
@@ -103,9 +102,8 @@ namespace UnityEngine
             string key = "prefab:" + path;
             if (cache.TryGetValue(key, out var cached)) return (GameObject)cached;
             var go = new GameObject(Path.GetFileName(path), true, true);
-            var spec = Listed(path);
-            if (spec.HasValue)
-                foreach (var child in spec.Value.EnumerateObject())
+            foreach (var spec in Listed(path))
+                foreach (var child in spec.EnumerateObject())
                 {
                     var node = child.Name == "" ? go : go.transform.Find(child.Name).gameObject;
                     if (child.Value.TryGetProperty("components", out var comps))

@@ -21,6 +21,7 @@ namespace UnityEngine
         };
 
         public static Vector3 mousePosition { get; private set; }
+        public static Vector2 mouseScrollDelta { get; set; } // the wheel this frame; the host sets it
         public static string compositionString { get; set; } = "";
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => 0;
@@ -43,6 +44,7 @@ namespace UnityEngine
             foreach (var k in down) up.Add(k);
             down.Clear(); held.Clear();
             mouseDown = mouseUp = false;
+            mouseScrollDelta = Vector2.zero;
         }
 
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);

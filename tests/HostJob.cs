@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using UnityEngine.SceneManagement;
+
+// A job on the host's path: the server replacement in-process on a free port with a fresh state, the host's scenes and
+// commands over the engine stand-in, the app's own data folder. One instance a test.
+public abstract class HostJob : IDisposable
+{
+    protected readonly string dir = Path.Combine(Path.GetTempPath(), "host-job-" + Guid.NewGuid().ToString("N"));
+    protected Server.App server;
+
+    protected string App => Path.Combine(dir, "app");
+
+    // The server on a free port; config replaces its cf.json.
+    protected void Serve(string config = null)
+    {
+        string data = Server.App.DefaultDataDir;
+        if (config != null)
+        {
+            string copy = Path.Combine(dir, "data");
+            foreach (var f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+            {
+                string to = Path.Combine(copy, Path.GetRelativePath(data, f));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to, true);
+            }
+            File.WriteAllText(Path.Combine(copy, "config.json"), config);
+            data = copy;
+        }
+        server = Server.App.Start(0, data, Path.Combine(dir, "state"));
+    }
+
+    protected void Boot(string link = null) { Host.Program.Boot(server.Url, App, link); }
+
+    protected static string Run(params string[] lines)
+    {
+        var output = new StringWriter();
+        foreach (var line in lines) Host.Commands.Run(line, output);
+        return output.ToString();
+    }
+
+    protected static string LogIn(string id, string password)
+    {
+        return Run("type canvasLogin/inputFieldId " + id, "type canvasLogin/inputFieldPassword " + password,
+            "click canvasLogin/buttonLogin", "show");
+    }
+
+    protected static string Scene() { return SceneManager.GetActiveScene().name; }
+
+    public virtual void Dispose()
+    {
+        server?.Dispose();
+        try { Directory.Delete(dir, true); } catch (IOException) { }
+    }
+}
