@@ -133,8 +133,8 @@ namespace Host
             }
             var last = points[points.Length - 1];
             Input.SetMouse(last, false);
-            Send<IEndDragHandler>(go, Event(last, go), (h, d) => h.OnEndDrag(d), false);
             if (to != null) Send<IDropHandler>(to, Event(last, go), (h, d) => h.OnDrop(d));
+            Send<IEndDragHandler>(go, Event(last, go), (h, d) => h.OnEndDrag(d), false);
         }
 
         static void Pointer(GameObject go, string upDown, Vector2 p)

@@ -14,6 +14,8 @@ namespace Host
         static void WelcomeScene_Home()
         {
             var tabs = GameObject.Find("Base Canvas/Tab Labels");
+            // No tab selected in the scene, so that Tab.Start sets up the one it opens (J15).
+            tabs.GetComponent<Tab>().selectedTab = -1;
             Button(tabs, "Index Tab", tabs.GetComponent<Tab>().PressList);
             Child(GameObject.Find("Base Canvas"), "InfomationPanel/Information Bar/TextCanvasTitle");
             // The consent popup's close button starts off; its toggle turns it on (J16).

@@ -1,5 +1,5 @@
-// WelcomeScene's settings part: the settings buttons and the screens they open (name and password editors, the static
-// pages, the tutorial list), with the Inspector's wiring of their buttons.
+// WelcomeScene's settings part: the settings tab and the screens its buttons open (name and password editors, static
+// pages, tutorial list, group and licence management), the map master's prefabs, and the Inspector's wiring of them.
 using System;
 using Jaltalia;
 using UnityEngine;
@@ -15,18 +15,8 @@ namespace Host
             var canvas = settings.canvasSetting;
             var tabs = GameObject.Find("Base Canvas/Tab Labels");
             Button(tabs, "Preferences Tab", tabs.GetComponent<Tab>().PressSetting);
-            Button(canvas, "Button1", settings.Button1);
-            Button(canvas, "Button2", settings.Button2);
-            Button(canvas, "Button3", settings.Button3);
-            Button(canvas, "Button4", settings.Button4);
-            Button(canvas, "Button5", settings.Button5);
-            Button(canvas, "Button6", settings.Button6);
-            Button(canvas, "Button7", settings.Button7);
-            Button(canvas, "Button8", settings.Button8);
-            Button(canvas, "Button9", settings.Button9);
-            Button(canvas, "Button11", settings.Button11);
-            Button(canvas, "Button12", settings.Button12);
-            Button(canvas, "Button_password", settings.Button_password);
+            foreach (var name in new[] { "Button1", "Button2", "Button3", "Button4", "Button5", "Button6", "Button7", "Button8", "Button9", "Button11", "Button12", "Button_password" })
+                Button(canvas, name, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), settings, name));
             Child(canvas, "Modal").SetActive(false);
             Child(canvas, "AccountDeleteModal").SetActive(false);
 
@@ -94,6 +84,8 @@ namespace Host
             // Tutorial list (J31): Button2 opens the panel that TutorialList.Close hides.
             var panel = settings.canvasTutorialList.transform.Find("TutorialListPanel").gameObject;
             settings.canvasTutorialList = panel;
+            var help = Child(GameObject.Find("Base Canvas"), "InfomationPanel/Information Bar/Button", typeof(HelpButton));
+            help.GetComponent<Button>().onClick.AddListener(help.GetComponent<HelpButton>().On);
             var list = panel.GetComponent<TutorialList>();
             list.gridLeft = Child(panel, "Scroll View/Viewport/Content/GridLeft");
             list.gridRight = Child(panel, "Scroll View/Viewport/Content/GridRight");

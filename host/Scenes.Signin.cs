@@ -59,6 +59,12 @@ namespace Host
             w.reloadButton = Child<Button>(bar, "reloadButton");
         }
 
+        // The portal sign-in's test screen (a dev scene the code doesn't name): its inputs and button are blanks named after its fields.
+        static void DrametiaTestScene_Signin()
+        {
+            Root("DrametiaTestCanvas").AddComponent<DrametiaTestCanvas>();
+        }
+
         // A canvas root named as comp's field canvas (set in it, active or not) with the named fields of comp as its children.
         static GameObject Fill(Component comp, string canvas, bool active, params string[] fields)
         {

@@ -14,11 +14,16 @@ namespace Host
             // Controller.Awake finds the wait circle by name (GameObject.Find sees active objects only); Start shows it
             // and WaitCircle hides it when the question's images have loaded.
             SceneManager.GetActiveScene().GetRootGameObjects().First(go => go.name == "CanvasWaitCircle").SetActive(true);
+            // TapController.AfterTapProcess takes no tap while the dialog's "Panel_Common" shows (the host names the
+            // dialog's panel "panel"; this one stays hidden).
+            Child(GameObject.Find("Canvas_CommonDialog"), "Panel_Common").SetActive(false);
 
             Wire("HeaderCanvas", "Header", "QuestionMoveButton", "leftButton", "Header/PrevQuestionButton");
             Wire("HeaderCanvas", "Header", "QuestionMoveButton", "rightButton", "Header/NextQuestionButton");
             Wire("NoSkillAnswerCanvas", "CommonAnswerPanel", "NoSkillQuestionAnswerPanel", "commonAnswerPanel", "CommonAnswerPanel");
             Wire("NoSkillAnswerCanvas", "CommonAnswerPanel", "NoSkillQuestionAnswerPanel", "answerMenuPanel", "AnswerMenuPanel");
+            Wire("DNDCanvas", "DragDropScreen/Footer/DragDropFooter/PrevDragImageButton", "DragDropFooterButton", "scrollRect",
+                "DragDropScreen/Footer/DragDropFooter/ScrollPanel");
         }
 
         // A prefab's serialized field as the Inspector sets it: the component at path gets the object (or its component of

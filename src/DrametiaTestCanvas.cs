@@ -36,6 +36,8 @@ public class DrametiaTestCanvas : MonoBehaviour
         // Only the expiry is URL-decoded: "%3A" becomes ":" and "+" becomes a space. PlayerPrefs
         // keeps the raw text.
         Jaltalia.Login.drametiaExpiredAt = WebUtility.UrlDecode(ExpiredAtInput.text);
+        // Hands them on as the portal page's cookie check does, so LoginScene2 signs in with them.
+        Jaltalia.Login.CookieCheckCallbackFunc(Jaltalia.Login.drametiaToken, Jaltalia.Login.drametiaUuid, Jaltalia.Login.drametiaExpiredAt);
         // Loading by name needs this scene in the build settings.
         SceneManager.LoadScene("LoginScene2");
     }

@@ -471,7 +471,7 @@ public class SaveSetting : MonoBehaviour
     {
         manager.SelfGradeStatusEachQuestion[currentQuestionIndex + 1][smallQIdx][i] = u.self_grade_status;
         // 一番外側のKVPのdictの全てのvalueのbool全てがtrueなら自己採点済みとする
-        if (manager.SelfGradeStatusEachQuestion[currentQuestionIndex + 1].All(dict => dict.Value.All(value => value == true)))
+        if (!manager.SelfGradeStatusEachQuestion[currentQuestionIndex + 1].All(dict => dict.Value.All(value => value == true)))
         {
             if (manager.UnscoredProblemNumberList.Contains(currentQuestionIndex + 1) == false)
             {

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Threading;
 using System.Net.Http;
 using System.Text;
 using Jaltalia;
@@ -15,43 +17,65 @@ public class HomeJobsTests : HostJob
     const string Header = Detail + "/DetailPanel/DetailLayoutPanel/DetailHeader";
     const string Row = Toc + "/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Section(Clone)/Terms/Term(Clone)";
 
-    static string Link(string section, string term, string chapter = "c1")
+    const string English = "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02";
+
+    static string Link(string workbook, string chapter, string section, string term)
     {
-        return "jaltalia://open?workbook_id=" + Drill + "&block_id=b1&chapter_id=" + chapter + "&section_id=" + section + "&term_id=" + term;
+        return "jaltalia://open?workbook_id=" + workbook + "&block_id=b1&chapter_id=" + chapter + "&section_id=" + section + "&term_id=" + term;
     }
 
-    // taro signs in, then opens the app again from a text link to a term of なんでもドリル 1.
-    string Open(string section, string term, string chapter = "c1")
+    // taro signs in, then opens the app again from a text link to a term.
+    string Open(string workbook, string chapter, string section, string term)
     {
         Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
-        return OpenAgain(section, term, chapter);
+        return OpenAgain(workbook, chapter, section, term);
     }
 
-    string OpenAgain(string section, string term, string chapter = "c1")
+    string OpenAgain(string workbook, string chapter, string section, string term)
     {
         // A new start of the app: the link is pending until Login takes it (statics live on between the tests' boots).
         Login.textLinkProcessCount = 0;
-        Boot(Link(section, term, chapter));
+        Boot(Link(workbook, chapter, section, term));
         Assert.Equal("WelcomeScene", Scene());
         return Run("show");
     }
 
-    // An answer to なんでもドリル 1's t2 (qb-0002, three one-field questions) sent earlier from another device.
-    void Answered(bool allCorrect, bool flagSecond)
+    // An answer sent earlier from another device: one answer field a question, right or wrong, flagged for review or not.
+    void Answered(string workbook, string section, string term, string bundle, params (string id, bool ok, bool flag)[] qs)
     {
-        string q(string id, bool ok, bool flag) =>
-            "{\"question_id\":\"" + id + "\",\"question_version\":1,\"review_flag\":" + (flag ? "true" : "false") +
-            ",\"user_answers\":[{\"answer_result\":" + (ok ? "true" : "false") + "}],\"evaluation_axes_points\":[{\"quota\":1,\"solved\":" + (ok ? 1 : 0) + "}]}";
-        string body = "{\"workbook_id\":\"" + Drill + "\",\"block_id\":\"b1\",\"chapter_id\":\"c1\",\"section_id\":\"s2\",\"term_id\":\"t2\"," +
-            "\"term_name\":\"しるし・タップ・線\",\"question_bundle_id\":\"qb-0002\",\"file_name\":\"20240501120000\",\"created_at\":\"2024-05-01T12:00:00+09:00\"," +
-            "\"answer_time\":\"\",\"data\":[" + q("q-d1", true, false) + "," + q("q-e1", allCorrect, flagSecond) + "," + q("q-f1", true, false) + "]}";
+        var data = new StringBuilder();
+        foreach (var q in qs)
+            data.Append(data.Length > 0 ? "," : "").Append("{\"question_id\":\"" + q.id + "\",\"question_version\":1,\"review_flag\":" + (q.flag ? "true" : "false") +
+                ",\"user_answers\":[{\"answer_result\":" + (q.ok ? "true" : "false") + "}],\"evaluation_axes_points\":[{\"quota\":1,\"solved\":" + (q.ok ? 1 : 0) + "}]}");
+        string body = "{\"workbook_id\":\"" + workbook + "\",\"block_id\":\"b1\",\"chapter_id\":\"c1\",\"section_id\":\"" + section + "\",\"term_id\":\"" + term +
+            "\",\"question_bundle_id\":\"" + bundle + "\",\"file_name\":\"20240501120000\",\"created_at\":\"2024-05-01T12:00:00+09:00\",\"answer_time\":\"\",\"data\":[" + data + "]}";
         var token = JsonUtility.FromJson<AccessToken>(PlayerPrefs.GetString("token"));
         using var http = new HttpClient();
         http.DefaultRequestHeaders.Add("Authorization", "Bearer " + token.access_token);
         var reply = http.PostAsync(server.Url + "answers", new StringContent(body, Encoding.UTF8, "application/json")).Result;
         Assert.Contains("\"code\":1", reply.Content.ReadAsStringAsync().Result.Replace(" ", ""));
+    }
+
+    // Frames until the app has done something that runs off the frame loop (the image downloads' HttpClient tasks).
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++) { Run("wait 0.1"); Thread.Sleep(50); }
+        Assert.True(done());
+    }
+
+    // Stopped off the frame loop's thread: its stop awaits would queue to the engine's context and wait for a frame.
+    void StopServer()
+    {
+        System.Threading.Tasks.Task.Run(() => server.Dispose()).Wait();
+        server = null;
+    }
+
+    // t2 of なんでもドリル 1 (qb-0002: three questions of one answer field).
+    void AnsweredT2(bool flag = false)
+    {
+        Answered(Drill, "s2", "t2", "qb-0002", ("q-d1", true, false), ("q-e1", !flag, flag), ("q-f1", true, false));
     }
 
     [Fact]
@@ -91,10 +115,9 @@ public class HomeJobsTests : HostJob
         Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
-        Answered(true, false);
-        OpenAgain("s1", "t1");
+        AnsweredT2();
+        OpenAgain(Drill, "c1", "s1", "t1");
         string toc = Run("click \"" + Toc + "/Header/Name\"", "show WorkbooksCanvas");
-        File.WriteAllText("/tmp/home-dbg18.txt", Run("show"));
         foreach (var text in new[] { "Name: \"なんでもドリル 1\"", "Name: \"第1部 いろいろな答え方\"", "Name: \"第1章 ことばで答える\"",
             "Name: \"第2節 しるしをつける\"", "Name: \"ならべる・つなぐ\"", "Name: \"先生のオリジナル問題\"" })
             Assert.Contains(text, toc);
@@ -110,9 +133,8 @@ public class HomeJobsTests : HostJob
         Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
-        Answered(true, false);
-        string page = OpenAgain("s2", "t2");
-        File.WriteAllText("/tmp/home-dbg19.txt", page);
+        AnsweredT2();
+        string page = OpenAgain(Drill, "c1", "s2", "t2");
         Assert.Contains("第2節 しるしをつける　しるし・タップ・線", page);
         Assert.Contains("Text: \"全 3 問\"", page);
         // The history row of the answer: its date, rate and medal, and the button that opens it again.
@@ -133,32 +155,31 @@ public class HomeJobsTests : HostJob
     [Fact]
     public void J20_StartAndAHistoryRowFillStudySceneDataAndOpenStudyScene()
     {
+        // 英語ワーク's Words has no images, so its start goes straight to StudyScene.
         Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
-        Answered(true, false);
-        var err = new StreamWriter("/tmp/home-dbg20.err") { AutoFlush = true };
-        System.Console.SetError(err);
-        File.WriteAllText("/tmp/home-dbg20.txt", OpenAgain("s2", "t2"));
+        Answered(English, "0", "t1", "qb-0101", ("q-w1", true, false), ("q-w2", false, true));
+        OpenAgain(English, "c1", "0", "t1");
         Run("click " + Header + "/StartButton");
         Assert.Equal("StudyScene", Scene());
         var data = StudySceneData.Instance.GetComponent<StudySceneData>();
-        Assert.Equal(("t2", "qb-0002", "なんでもドリル 1", "第2節 しるしをつける"), (data.term_id, data.question_bundle_id, data.workbook_name, data.section_name));
-        Assert.Equal(3, data.questions.Count);
+        Assert.Equal(("t1", "qb-0101", "英語ワーク", "Words"), (data.term_id, data.question_bundle_id, data.workbook_name, data.term_name));
+        Assert.Equal(2, data.questions.Count);
         Assert.True(string.IsNullOrEmpty(data.save_data));
 
-        OpenAgain("s2", "t2");
+        OpenAgain(English, "c1", "0", "t1");
         Run("click \"" + Header.Replace("DetailHeader", "ResultPanel/ResultScrollView/Viewport/Content/ResultPanel(Clone)/ResultHeader/ResultButton") + "\"");
         Assert.Equal("StudyScene", Scene());
         data = StudySceneData.Instance.GetComponent<StudySceneData>();
-        Assert.Equal(("t2", "20240501120000"), (data.term_id, data.file_name));
-        Assert.Contains("q-e1", data.save_data);
+        Assert.Equal(("t1", "20240501120000"), (data.term_id, data.file_name));
+        Assert.Contains("q-w2", data.save_data);
     }
 
     [Fact]
     public void J24_ABookmarkIsSentSavedAndShownThenRemoved()
     {
-        Open("s2", "t2");
+        Open(Drill, "c1", "s2", "t2");
         string page = Run("click " + Header + "/ButtonBookMark", "show DetailCanvas");
         Assert.Contains("ButtonBookMark: button\n            Image: image icon_bookmark", page.Replace("\r", ""));
         Assert.Contains("\"term_id\":\"t2\"", File.ReadAllText(Path.Combine(App, "Bookmark", "bookmarks.json")));
@@ -169,5 +190,103 @@ public class HomeJobsTests : HostJob
         Assert.DoesNotContain("icon_bookmark", page);
         Assert.DoesNotContain("t2", File.ReadAllText(Path.Combine(App, "Bookmark", "bookmarks.json")));
         Assert.DoesNotContain("\"term_id\":\"t2\"", File.ReadAllText(Path.Combine(dir, "state", "state.json")));
+    }
+
+    [Fact]
+    public void J21_ARowWithoutItsImagesDownloadsThemThenOpensTheDetail()
+    {
+        Open(Drill, "c1", "s2", "t2");
+        Run("click \"" + Toc + "/Header/Name\"");
+        Assert.Contains("Name: \"書く・選ぶ・述べる\"\n                    AnsweredResultText: \"0%\"\n                    imageDownloadButton: button, image image_download",
+            Run("show WorkbooksCanvas").Replace("\r", ""));
+        Assert.DoesNotContain("書く・選ぶ・述べる", Run("call \"" + Row + "\" TermButton.SelectTerm", "show DetailCanvas"));
+
+        Run("click \"" + Row + "\"");
+        Until(() => File.Exists(Path.Combine(App, "Image", "m-q1.png")) && !Run("show WorkbooksCanvas").Contains("TermButtonImageProgress"));
+        foreach (var id in new[] { "m-q1", "m-footer1", "m-expl1" })
+        {
+            Assert.True(File.Exists(Path.Combine(App, "Image", id + ".png")), id);
+            Assert.True(File.Exists(Path.Combine(App, "ImageInfo", id + ".json")), id);
+        }
+        Assert.Contains("Name: \"書く・選ぶ・述べる\"\n                    AnsweredResultText: \"0%\"\n                    imageDownloadButton: button, image image_update",
+            Run("show WorkbooksCanvas").Replace("\r", ""));
+        Assert.Contains("第1節 書く・選ぶ　書く・選ぶ・述べる", Run("call \"" + Row + "\" TermButton.SelectTerm", "show DetailCanvas"));
+    }
+
+    [Fact]
+    public void J22_LoadingSceneDownloadsTheImagesThenStudiesAndShowsTheDialogOnAServerError()
+    {
+        Open(Drill, "c1", "s1", "t1");
+        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 1 " + Scene() + "\n");
+        Run("click " + Header + "/StartButton");
+        Assert.Contains(Scene(), new[] { "LoadingScene", "StudyScene" });
+        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 2 " + Scene() + "\n");
+        Until(() => Scene() == "StudyScene");
+        foreach (var id in new[] { "m-q1", "m-footer1", "m-expl1" })
+            Assert.True(File.Exists(Path.Combine(App, "Image", id + ".png")), id);
+        Assert.Equal("t1", StudySceneData.Instance.GetComponent<StudySceneData>().term_id);
+
+        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 3 " + Scene() + "\n");
+        Directory.Delete(Path.Combine(App, "Image"), true);
+        OpenAgain(Drill, "c1", "s1", "t1");
+        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 4 " + Scene() + "\n");
+        StopServer();
+        Run("click " + Header + "/StartButton");
+        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 5 " + Scene() + "\n");
+        Assert.Equal("LoadingScene", Scene());
+        Assert.Contains("textMessage: \"画像データの読み込みに失敗しました。", Run("show"));
+        Run("click Canvas_CommonDialog/panel/button0");
+        Assert.Equal("WelcomeScene", Scene());
+    }
+
+    [Fact]
+    public void J23_FlaggedQuestionsAreReviewedFromATermOrRefusedFromAChapterWithoutImages()
+    {
+        Serve();
+        Boot();
+        LogIn("taro@example.com", "taro-pass1");
+        AnsweredT2(flag: true);
+        Answered(English, "0", "t1", "qb-0101", ("q-w1", true, false), ("q-w2", false, true));
+        OpenAgain(Drill, "c1", "s2", "t2");
+        string chapter = Toc + "/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Header/ReviewButton";
+        Assert.Contains("ReviewButton: button\n", Run("show \"" + chapter + "\"").Replace("\r", ""));
+        Run("call \"" + chapter + "\" ReviewButton.LoadScene");
+        Assert.Contains("textMessage: \"復習問題の中に画像がダウンロードされていないものがあります。", Run("show Canvas_CommonDialog"));
+        Assert.Equal("WelcomeScene", Scene());
+
+        string page = OpenAgain(English, "c1", "0", "t1");
+        Assert.Contains("TermReviewButton: button\n", page.Replace("\r", ""));
+        Run("click " + Header + "/TermReviewButton");
+        Assert.Equal("StudyScene", Scene());
+        Assert.True(GameObject.Find("isReviewButton").GetComponent<ReviewButtonData>().is_review_button);
+        var review = GameObject.Find("ReviewStudyDataObject0").GetComponent<StudySceneReviewData>();
+        Assert.Equal(("t1", "qb-0101"), (review.term_id, review.question_bundle_id));
+        Assert.Equal(new[] { "q-w2" }, review.questions.ConvertAll(q => q.id).ToArray());
+        Assert.Null(GameObject.Find("ReviewStudyDataObject1"));
+    }
+
+    [Fact]
+    public void J15_HomeStartsOnTheDashboardAndAReturnToWelcomeReopensTheList()
+    {
+        Serve();
+        Boot();
+        string home = LogIn("taro@example.com", "taro-pass1");
+        Assert.Contains("TextCanvasTitle: \"ダッシュボード\"", home);
+        Assert.Contains("UnavailableText", home);
+        Answered(English, "0", "t1", "qb-0101", ("q-w1", true, false), ("q-w2", true, false));
+
+        // Back from LoadingScene (its download fails with the server away): the list tab and the list of the last
+        // learned term open again.
+        OpenAgain(Drill, "c1", "s1", "t1");
+        Assert.Equal("list", PlayerPrefs.GetString("PREV_LIST_DISPLAY"));
+        StopServer();
+        Run("click " + Header + "/StartButton", "click Canvas_CommonDialog/panel/button0");
+        Assert.Equal("WelcomeScene", Scene());
+        string list = Run("show WorkbooksCanvas");
+        Assert.Contains("Name: \"英語ワーク\"", list);
+        Assert.Contains("Name: \"Words\"", list);
+        Assert.DoesNotContain("なんでもドリル", list);
+        Assert.Contains("BackBookShelf: button", Run("show \"Base Canvas\""));
+        Assert.Equal("WelcomeScene", PlayerPrefs.GetString("PrevSceneName"));
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Jaltalia;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -48,9 +49,16 @@ public class HostTests : IDisposable
 
     static string Scene() { return SceneManager.GetActiveScene().name; }
 
+    // Off the frame loop's synchronization context, which only the frames pump.
+    void Stop()
+    {
+        SynchronizationContext.SetSynchronizationContext(null);
+        server?.Dispose();
+    }
+
     public void Dispose()
     {
-        server?.Dispose();
+        Stop();
         try { Directory.Delete(dir, true); } catch (IOException) { }
     }
 
@@ -121,14 +129,14 @@ public class HostTests : IDisposable
         string again = Run("click Canvas_CommonDialog/panel/button0", "show");
         Assert.Contains("textMessage: \"工事中です\"", again);
         Assert.DoesNotContain("inputFieldId", again);
-        server.Dispose();
+        Stop();
 
         Serve("{\"version\":\"4.0.1\",\"maintenance\":false,\"force_update\":true}");
         Boot();
         Run("click Canvas_CommonDialog/panel/button0");
         Assert.Contains(Setting.VERSION_UP_URL, Application.OpenedUrls);
         Assert.Equal("LoginScene2", Scene());
-        server.Dispose();
+        Stop();
 
         Serve("{\"version\":\"4.0.2\",\"maintenance\":false,\"force_update\":false}");
         Boot();

@@ -9,7 +9,7 @@ public class PopupsJobsTests : HostJob
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
     const string Player = "AudioCanvas/AudioContainer/AudioPanel(Clone)/AudioPlayer";
 
-    new static string Run(params string[] lines) { var o = HostJob.Run(lines); File.AppendAllText("/tmp/popups/out.txt", string.Join(" | ", lines) + "\n" + o); return o; }
+    new static string Run(params string[] lines) { File.AppendAllText("/tmp/popups/out.txt", "> " + string.Join(" | ", lines) + "\n"); var o = HostJob.Run(lines); File.AppendAllText("/tmp/popups/out.txt", string.Join(" | ", lines) + "\n" + o); return o; }
 
     // Signs in as taro and starts a term of なんでもドリル 1 behind the bookshelf's licence check, as StudyJobsTests does.
     string Study(string block, string chapter, string section, string term)
@@ -75,16 +75,26 @@ public class PopupsJobsTests : HostJob
         var token = JsonUtility.FromJson<Jaltalia.AccessToken>(PlayerPrefs.GetString("token"));
         token.expired_at = "someday";
         token.save();
+        File.AppendAllText("/tmp/popups/out.txt", "boot2\n");
         Boot();
+        File.AppendAllText("/tmp/popups/out.txt", "booted2\n");
         string posted = Await(Path.Combine(dir, "state", "log.jsonl"), "FormatException");
         Assert.Contains("FormatException", posted);
         Assert.Contains("LoginScene2", posted);
         Assert.False(File.Exists(Path.Combine(App, "log.txt")) && File.ReadAllText(Path.Combine(App, "log.txt")).Contains("FormatException"));
 
-        server.Dispose();
-        Boot();
+        // Stopped off the frame loop's thread: its shutdown awaits would wait for a frame.
+        Run("wait 1");
+        string url = server.Url;
+        File.AppendAllText("/tmp/popups/out.txt", "disposing\n");
+        System.Threading.Tasks.Task.Run(server.Dispose).Wait();
+        server = null;
+        File.AppendAllText("/tmp/popups/out.txt", "disposed\n");
+        Host.Program.Boot(url, App);
+        File.AppendAllText("/tmp/popups/out.txt", "booted\n");
+        Run("click Canvas_CommonDialog/panel/button0");
         string written = Await(Path.Combine(App, "log.txt"), "FormatException");
         Assert.Contains("FormatException", written);
-        Assert.Contains("LoginScene2", written);
+        Assert.Contains("WelcomeScene", written);
     }
 }

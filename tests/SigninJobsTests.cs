@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using Jaltalia;
 using UnityEngine;
 using Xunit;
@@ -67,7 +68,7 @@ public class SigninJobsTests : HostJob
         Assert.Equal(1, PlayerPrefs.GetInt("external_user"));
         Assert.Contains("shiro@example.com", File.ReadAllText(Path.Combine(dir, "state", "state.json")));
         Run("click canvasSetGroupComplete/buttonComplete");
-        Assert.Equal("WelcomeScene", Scene());
+        Assert.Equal("LoginScene2", Scene());
     }
 
     [Fact]
@@ -93,7 +94,7 @@ public class SigninJobsTests : HostJob
             "type canvasRegist/inputField_GroupId SAKURA1", "click canvasRegist/buttonRegist", "click canvasRegistConfirm/buttonConfirm");
         Assert.Equal("KariScene", Scene());
         string state = File.ReadAllText(Path.Combine(dir, "state", "state.json"));
-        Assert.Contains("\"to\": \"jiro@example.com\"", state);
+        Assert.Contains("\"to\":\"jiro@example.com\"", state);
     }
 
     [Fact]
@@ -119,8 +120,9 @@ public class SigninJobsTests : HostJob
         File.WriteAllText(message, "{\"messages\":[{\"question_id\":\"q-a1\",\"message_type\":2,\"body\":\"解答: 未送信\",\"is_original_question\":false}]}");
         File.WriteAllText(sheets, "{\"sheets\":[{\"id\":\"sh-1\",\"student_input\":{\"outlook_student_inputs\":[\"未送信の見通し\"]}}]}");
 
-        server.Dispose();
-        Boot();
+        string url = server.Url;
+        Stop();
+        Host.Program.Boot(url, App);
         Assert.True(File.Exists(answer) && File.Exists(message) && File.Exists(sheets));
 
         Serve();
@@ -131,5 +133,76 @@ public class SigninJobsTests : HostJob
         Assert.Contains("unsent-1", state);
         Assert.Contains("解答: 未送信", state);
         Assert.Contains("未送信の見通し", state);
+    }
+
+    [Fact]
+    public void J05_ThePortalsCookieSignsInAndLogoutRedirectsToThePortal()
+    {
+        Serve();
+        Boot();
+        LogIn("taro@example.com", "taro-pass1"); // the portal's session, on the same backend
+        var token = JsonUtility.FromJson<AccessToken>(PlayerPrefs.GetString("token"));
+        PlayerPrefs.DeleteKey("token");
+        Boot();
+        string screen = Run("scene DrametiaTestScene", "type TokenInput " + token.access_token, "type UuidInput " + token.uuid,
+            "type ExpiredAtInput " + Uri.EscapeDataString(token.expired_at), "click MoveLoginButton", "show");
+        Assert.Equal("WelcomeScene", Scene());
+        Assert.Contains("UserName: \"山田 太郎\"", screen);
+        Assert.Equal(token.access_token, JsonUtility.FromJson<AccessToken>(PlayerPrefs.GetString("token")).access_token);
+
+        Setting.DEVELOPMENT_DSIGHN = "QUADEVO_LOWER"; // the portal's design (its page URL also names the portal's API host)
+        Application.OpenedUrls.Clear();
+        Run("call \"Base Canvas/Tab Labels\" Tab.PressLogout");
+        Assert.Equal(new[] { "https://student.partner-portal.example/logout/index.html?token=" + token.access_token }, Application.OpenedUrls);
+        Assert.False(PlayerPrefs.HasKey("token"));
+    }
+
+    [Fact]
+    public void J06_TheSignInWebViewHandsThePagesPayloadToTheApp()
+    {
+        Serve();
+        Boot();
+        Run("scene WebViewScene");
+        Assert.StartsWith(server.Url + "auth/apple?r=", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Urls[0]);
+        string payload = Convert.ToBase64String(Encoding.UTF8.GetBytes("uid%3Dapple-0001%26email%3Dshiro%40example.com"));
+        string screen = Run("call WebViewObject WebViewObject.Deliver " + server.Url + "auth/apple3.html?p=" + payload, "show");
+        Assert.Equal("LoginScene2", Scene());
+        Assert.Equal("uid=apple-0001&email=shiro@example.com", Firebase.webViewDecoded);
+        Assert.DoesNotContain("inputFieldId", screen);
+    }
+
+    [Fact]
+    public void J10_ALinkToATermOpensItsDetailPage()
+    {
+        Serve();
+        Boot("jaltalia://open?workbook_id=5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01&block_id=b1&chapter_id=c1&section_id=s2&term_id=t2");
+        string screen = LogIn("taro@example.com", "taro-pass1");
+        Assert.Equal("WelcomeScene", Scene());
+        Assert.Contains("しるし・タップ・線", screen);
+    }
+
+    // The server stopped off the frame loop's thread, the frames running meanwhile (the stop awaits requests whose
+    // continuations run in frames).
+    void Stop()
+    {
+        var stop = System.Threading.Tasks.Task.Run(server.Dispose);
+        while (!stop.IsCompleted) EngineRuntime.Step();
+        server = null;
+    }
+
+    // What the jobs leave in the app's statics, gone when the app starts again.
+    public override void Dispose()
+    {
+        Kari.email = null;
+        RegistLink.uid_tmp = RegistLink.platform_tmp = RegistLink.email_tmp = "";
+        Firebase.token = Firebase.webViewDecoded = null;
+        Login.textLinkProcessCount = 0;
+        Login.isExistTextLinkQuestion = false;
+        Login.IS_DRAMETIA_AUTH = false;
+        Login.drametiaAuthProcessCount = 0;
+        Login.drametiaToken = Login.drametiaUuid = Login.drametiaExpiredAt = null;
+        Setting.DEVELOPMENT_DSIGHN = "MITABEX_ORIGINAL";
+        if (server != null) Stop();
+        base.Dispose();
     }
 }

@@ -99,7 +99,7 @@ namespace Jaltalia
 
         // 認証確認処理後にコールバックされたトークン情報を格納
         [MonoPInvokeCallback(typeof(Action<string, string, string>))]
-        private static void CookieCheckCallbackFunc(string drametiaTokenStr, string drametiaUuidStr, string drametiaExpiredAtStr)
+        public static void CookieCheckCallbackFunc(string drametiaTokenStr, string drametiaUuidStr, string drametiaExpiredAtStr)
         {
             drametiaToken = drametiaTokenStr;
             drametiaUuid = drametiaUuidStr;
@@ -382,8 +382,8 @@ namespace Jaltalia
                 textLinkInfo = new Dictionary<string, string>();
                 DeepLinkManager.Instance.LinkActivated += Instance_LinkActivated;
 
-                // The dictionary was just created empty, so at this point it always gets the five
-                // blank keys. A later link activation replaces the whole dictionary.
+                // Subscribing hands on at once the link the app was started with, which fills the
+                // dictionary; without one it gets the five blank keys. A later link replaces it.
                 if (!textLinkInfo.ContainsKey("workbook_id") || !textLinkInfo.ContainsKey("block_id") ||
                     !textLinkInfo.ContainsKey("chapter_id") || !textLinkInfo.ContainsKey("section_id") ||
                     !textLinkInfo.ContainsKey("term_id"))

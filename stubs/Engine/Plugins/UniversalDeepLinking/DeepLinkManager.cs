@@ -40,6 +40,9 @@ namespace ImaginationOverflow.UniversalDeepLinking
         public static void StartWith(string url)
         {
             var link = new LinkActivation(url);
+            // Handlers of objects destroyed since (an app run that ended) listen no more.
+            foreach (var h in Instance.handlers?.GetInvocationList() ?? Array.Empty<Delegate>())
+                if (h.Target is UnityEngine.Object o && o == null) Instance.handlers -= (LinkActivationHandler)h;
             if (Instance.handlers != null) Instance.handlers(link);
             else Instance.pending = link;
         }

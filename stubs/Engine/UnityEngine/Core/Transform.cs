@@ -52,6 +52,7 @@ namespace UnityEngine
         public Transform Find(string path)
         {
             var t = this;
+            if (path == "") return t;
             foreach (var part in path.Split('/'))
             {
                 Transform next = null;

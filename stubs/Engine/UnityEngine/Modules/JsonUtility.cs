@@ -20,7 +20,7 @@ namespace UnityEngine
             var t = obj.GetType();
             if (IsLeaf(t) || ListElement(t) != null) return "{}";
             var sb = new StringBuilder();
-            WriteObject(sb, obj, t, prettyPrint, 0);
+            WriteObject(sb, obj, t, prettyPrint, 0, 0);
             return sb.ToString();
         }
 
@@ -96,7 +96,8 @@ namespace UnityEngine
         // ---- writing ----
         static void Indent(StringBuilder sb, bool pretty, int level) { if (pretty) sb.Append('\n').Append(' ', level * 4); }
 
-        static void WriteObject(StringBuilder sb, object obj, Type t, bool pretty, int depth)
+        // depth counts nested classes as reading does (a list's items are at the list field's depth); level is the indent.
+        static void WriteObject(StringBuilder sb, object obj, Type t, bool pretty, int depth, int level)
         {
             if (obj == null) obj = depth < MaxDepth ? New(t) : null;
             sb.Append('{');
@@ -107,16 +108,16 @@ namespace UnityEngine
                     if (IsNested(f.FieldType) && depth + 1 >= MaxDepth) continue;
                     if (!first) sb.Append(',');
                     first = false;
-                    Indent(sb, pretty, depth + 1);
+                    Indent(sb, pretty, level + 1);
                     WriteString(sb, f.Name);
                     sb.Append(pretty ? ": " : ":");
-                    WriteValue(sb, f.GetValue(obj), f.FieldType, pretty, depth + 1);
+                    WriteValue(sb, f.GetValue(obj), f.FieldType, pretty, depth + 1, level + 1);
                 }
-            if (!first) Indent(sb, pretty, depth);
+            if (!first) Indent(sb, pretty, level);
             sb.Append('}');
         }
 
-        static void WriteValue(StringBuilder sb, object v, Type t, bool pretty, int depth)
+        static void WriteValue(StringBuilder sb, object v, Type t, bool pretty, int depth, int level)
         {
             var e = ListElement(t);
             if (e != null)
@@ -127,10 +128,10 @@ namespace UnityEngine
                     foreach (var item in (IEnumerable)v)
                     {
                         if (n++ > 0) sb.Append(',');
-                        Indent(sb, pretty, depth + 1);
-                        WriteValue(sb, item, e, pretty, depth + 1);
+                        Indent(sb, pretty, level + 1);
+                        WriteValue(sb, item, e, pretty, depth, level + 1);
                     }
-                if (n > 0) Indent(sb, pretty, depth);
+                if (n > 0) Indent(sb, pretty, level);
                 sb.Append(']');
             }
             else if (t == typeof(string)) WriteString(sb, (string)v ?? "");
@@ -146,7 +147,7 @@ namespace UnityEngine
             else if (t.IsEnum) sb.Append(Convert.ToInt64(v, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
             else if (t.IsPrimitive) sb.Append(Convert.ToString(v, CultureInfo.InvariantCulture));
             else if (IsObjRef(t)) sb.Append("{\"instanceID\":").Append(v is Object o && o ? o.GetInstanceID() : 0).Append('}');
-            else WriteObject(sb, v, t, pretty, depth);
+            else WriteObject(sb, v, t, pretty, depth, level);
         }
 
         static void WriteString(StringBuilder sb, string s)
