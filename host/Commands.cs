@@ -35,20 +35,23 @@ namespace Host
                     case "type": Type(Find(Next(ref rest)), rest); break;
                     case "drag": Drag(Find(Next(ref rest)), rest); break;
                     case "pointer": Pointer(Find(Next(ref rest)), Next(ref rest), Point(rest)); break;
-                    case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
+                    case "key": Input.PressKey(Enum.TryParse(rest, true, out KeyCode k) ? k : throw new CommandError("no key " + rest)); break;
                     case "call": Call(Find(Next(ref rest)), Next(ref rest), rest); break;
                     case "wait": EngineRuntime.RunFor(float.Parse(rest, CultureInfo.InvariantCulture)); break;
                     case "scene": SceneManager.LoadScene(rest); break;
                     case "show": Show(rest, output); break;
-                    default: throw new ArgumentException("unknown command " + cmd);
+                    default: throw new CommandError("unknown command " + cmd);
                 }
             }
-            catch (Exception e) when (e is ArgumentException || e is FormatException || e is OverflowException)
+            catch (Exception e) when (e is CommandError || e is FormatException || e is OverflowException)
             {
                 output.WriteLine("error: " + e.Message);
             }
+            catch (Exception e) { Debug.LogException(e); }   // the app's own, logged as Unity's event system does
             EngineRuntime.Settle();
         }
+
+        sealed class CommandError : Exception { public CommandError(string message) : base(message) { } }
 
         // The first word of rest, or a "quoted path" with spaces; rest keeps what follows.
         static string Next(ref string rest)
@@ -73,13 +76,13 @@ namespace Host
         static GameObject Find(string path)
         {
             path = path.Trim('"');
-            return GameObject.Find(path) ?? throw new ArgumentException("no active object " + path);
+            return GameObject.Find(path) ?? throw new CommandError("no active object " + path);
         }
 
         static Vector2 Point(string xy)
         {
             var p = xy.Split(',');
-            if (p.Length != 2) throw new FormatException("a point is X,Y: " + xy);
+            if (p.Length != 2) throw new CommandError("a point is X,Y: " + xy);
             return new Vector2(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture));
         }
 
@@ -92,7 +95,7 @@ namespace Host
         static void Send<T>(GameObject go, PointerEventData e, Action<T, PointerEventData> f, bool required = true) where T : IEventSystemHandler
         {
             if (!ExecuteEvents.Execute<T>(go, e, (h, d) => f(h, (PointerEventData)d)) && required)
-                throw new ArgumentException(go.name + " has no " + typeof(T).Name);
+                throw new CommandError(go.name + " has no " + typeof(T).Name);
         }
 
         // A tap: the button is down for one frame (code that polls Input sees it), then the click handlers run.
@@ -111,7 +114,7 @@ namespace Host
             var tmp = go.GetComponents<TMP_InputField>().FirstOrDefault();
             if (field != null) { field.text = text; field.onEndEdit.Invoke(field.text); }
             else if (tmp != null) { tmp.text = text; tmp.onEndEdit.Invoke(tmp.text); }
-            else throw new ArgumentException(go.name + " has no input field");
+            else throw new CommandError(go.name + " has no input field");
         }
 
         // drag PATH X,Y X,Y ... [--to PATH]: one frame a point; the drop goes to the --to object.
@@ -121,7 +124,7 @@ namespace Host
             int at = rest.IndexOf("--to ", StringComparison.Ordinal);
             if (at >= 0) { to = Find(rest.Substring(at + 5)); rest = rest.Substring(0, at); }
             var points = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(Point).ToArray();
-            if (points.Length == 0) throw new FormatException("drag needs points");
+            if (points.Length == 0) throw new CommandError("drag needs points");
             for (int i = 0; i < points.Length; i++)
             {
                 Input.SetMouse(points[i], true);
@@ -139,7 +142,7 @@ namespace Host
 
         static void Pointer(GameObject go, string upDown, Vector2 p)
         {
-            if (upDown != "down" && upDown != "up") throw new ArgumentException("pointer PATH down|up X,Y");
+            if (upDown != "down" && upDown != "up") throw new CommandError("pointer PATH down|up X,Y");
             Input.SetMouse(p, upDown == "down");
             if (upDown == "down") Send<IPointerDownHandler>(go, Event(p), (h, e) => h.OnPointerDown(e));
             else Send<IPointerUpHandler>(go, Event(p), (h, e) => h.OnPointerUp(e));
@@ -149,19 +152,20 @@ namespace Host
         static void Call(GameObject go, string target, string arg)
         {
             int dot = target.LastIndexOf('.');
-            if (dot < 0) throw new ArgumentException("call PATH Component.Method [ARG]");
+            if (dot < 0) throw new CommandError("call PATH Component.Method [ARG]");
             string type = target.Substring(0, dot), name = target.Substring(dot + 1);
             var comp = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type)
-                ?? throw new ArgumentException(go.name + " has no " + type);
+                ?? throw new CommandError(go.name + " has no " + type);
             var method = comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (arg == "" ? 0 : 1))
-                ?? throw new ArgumentException(type + " has no " + name + (arg == "" ? "()" : "(arg)"));
+                ?? throw new CommandError(type + " has no " + name + (arg == "" ? "()" : "(arg)"));
             var args = arg == "" ? null : new[] { Convert.ChangeType(arg, method.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
             try { method.Invoke(comp, args); }
-            catch (TargetInvocationException e) { Console.Error.WriteLine(e.InnerException); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
-        // The screen: active objects that show something (texts, inputs, toggles, sprites, buttons) or hold such.
+        // The screen: active objects (on a canvas that is switched on) that show something (texts, inputs, toggles, sprites,
+        // buttons) or hold such.
         static void Show(string path, TextWriter output)
         {
             var roots = path != "" ? new[] { Find(path) }
@@ -175,6 +179,9 @@ namespace Host
         static bool Print(GameObject go, int depth, StringBuilder sb)
         {
             if (!go.activeInHierarchy) return false;
+            // A screen the app has put away by switching its canvas off.
+            foreach (var canvas in go.GetComponents<Canvas>())
+                if (!canvas.enabled) return false;
             var what = new List<string>();
             foreach (var c in go.GetComponents<Component>())
             {

@@ -1,6 +1,7 @@
 // StudyScene's grading part: the Inspector's wiring of the grading prefabs (Resources/prefabs.grading.json lists their
 // components) that grading, the result screen, the memo and the message to the teacher rely on.
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -17,6 +18,17 @@ namespace Host
             Clicks("GradeResultCanvas", "BackWelcomeSceneButton", "ResultSendButton.OnClick");
             Clicks("NoSkillAnswerCanvas", "AnswerMenuPanel/DescAndMessagePanel/ReviewButton", "ReviewFlagButton.OnClick");
             Clicks("NoSkillAnswerCanvas", "AnswerMenuPanel/DescAndMessagePanel/MessageButton", "MessageButton.OnClick");
+            // The memo pad: its drawing space, buttons and the question beside it.
+            foreach (var (field, path) in new[] { ("textDraw", "TextRecognizePanel/WritingSpace"), ("closeButton", "CloseButton"),
+                ("destroyButton", "DestroyButton"), ("displayButton", "DisplayButton"), ("questionPanel", "QuestionPanel"),
+                ("questionImagePanel", "QuestionPanel/QuestionImagePanel"), ("questionImage", "QuestionPanel/QuestionImagePanel/QuestionImage"),
+                ("dropImagePanel", "QuestionPanel/DropImagePanel"), ("dropImage", "QuestionPanel/DropImagePanel/DropImage") })
+                Wire("MemoCanvas", "MemoPanel", "Memo", field, "MemoPanel/" + path);
+            // The message to the teacher: the panel's input field and its send button.
+            Child<InputField>(Resources.Load<GameObject>("Prefabs/Study/MessageCanvas"), "MessagePanel/MessageInput");
+            Wire("MessageCanvas", "MessagePanel/SendButton", "QuestionMessageButton", "messagePanel", "MessagePanel");
+            Wire("MessageCanvas", "MessagePanel/SendButton", "QuestionMessageButton", "MessageInput", "MessagePanel/MessageInput");
+            Clicks("MessageCanvas", "MessagePanel/SendButton", "QuestionMessageButton.OnClick");
         }
 
         static void Clicks(string prefab, string path, string target)

@@ -65,6 +65,12 @@ namespace Host
             Root("DrametiaTestCanvas").AddComponent<DrametiaTestCanvas>();
         }
 
+        // The page that previews a question (a web build's start, the code doesn't name it): the page hands it the question.
+        static void PreviewScene_Signin()
+        {
+            Root("PreviewLoadSceneData", typeof(PreviewLoadSceneData));
+        }
+
         // A canvas root named as comp's field canvas (set in it, active or not) with the named fields of comp as its children.
         static GameObject Fill(Component comp, string canvas, bool active, params string[] fields)
         {

@@ -16,6 +16,7 @@ namespace Host
         {
             var camera = Root("Main Camera");
             camera.tag = "MainCamera";
+            bool known = true;
             switch (scene)
             {
                 case "LoginScene2": LoginScene2(); break;
@@ -25,11 +26,17 @@ namespace Host
                 case "KariScene": Root("Kari").AddComponent<Kari>().canvasCommonDialog = Dialog(); break;
                 case "RegistScene": Root("Regist").AddComponent<Jaltalia.Regist.Regist>().canvasCommonDialog = Dialog(); break;
                 case "RegistLinkScene": Root("RegistLink").AddComponent<RegistLink>().canvasCommonDialog = Dialog(); break;
-                default: Console.Error.WriteLine("No scene " + scene); break;
+                default: known = false; break;
             }
             // Parts of a scene written beside it (host/Scenes.<Part>.cs): static void <Scene>_<Part>().
             foreach (var part in typeof(Scenes).GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                if (part.Name.StartsWith(scene + "_") && part.GetParameters().Length == 0) part.Invoke(null, null);
+                if (part.Name.StartsWith(scene + "_") && part.GetParameters().Length == 0)
+                {
+                    known = true;
+                    try { part.Invoke(null, null); }
+                    catch (TargetInvocationException e) { Console.Error.WriteLine(part.Name + ": " + e.InnerException); }
+                }
+            if (!known) Console.Error.WriteLine("No scene " + scene);
         }
 
         static void LoginScene2()
@@ -95,7 +102,7 @@ namespace Host
         static void StudyScene()
         {
             Dialog();
-            Root("CanvasWaitCircle").SetActive(false);
+            Root("CanvasWaitCircle");
             Root("Manager", typeof(Manager));
             Root("QuizSetting", typeof(QuizSetting));
             Root("SaveSetting", typeof(SaveSetting));

@@ -62,6 +62,7 @@ public class MemoDisplayButton : MonoBehaviour
   }
 
   private void DisplayMemo(){
+    memoPanel.SetActive(true);
   }
 
   private void ChangeActiveButtonColor(){

@@ -1112,7 +1112,7 @@ public class QuizSetting : MonoBehaviour
         }
 
         // メモが存在しているか
-        manager.HasMemo = false;
+        manager.HasMemo = this.json.has_memo;
         
         // 問題にメモがあるとき
         if (manager.HasMemo)

@@ -10,9 +10,9 @@ using Xunit;
 // The saved answers, best scores and homework of the app, read and written through its own files.
 public class DataTests : IDisposable
 {
-    // HomeworkJson and its siblings keep the folder they first saw in a static field, so every
-    // test of this class uses one folder, emptied before each test.
-    static readonly string Dir = Path.Combine(Path.GetTempPath(), "jaltalia-data-tests-" + Environment.ProcessId);
+    // HomeworkJson and its siblings keep the folder they first saw in a static field, so these tests use the one folder
+    // of the host's jobs too, emptied before each test.
+    static readonly string Dir = HostJob.AppFolder;
 
     public DataTests()
     {

@@ -17,22 +17,23 @@ public class GradingJobsTests : HostJob
     const string Yes = "Canvas_CommonDialog/panel/button1";
 
     // Logs taro in and opens the term from the detail page (the term is chosen behind the bookshelf's licence check).
-    void Study(string chapter = "c1", string section = "s1", string term = "t1")
+    void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01")
     {
-        Serve();
+        if (memo) ServeWithMemo(); else Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
         const string m = "call WorkbooksManager WorkbooksManager.set_Current";
-        Run(m + "WorkBookId 5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", m + "BlockId b1", m + "ChapterId " + chapter,
+        Run(m + "WorkBookId " + workbook, m + "BlockId b1", m + "ChapterId " + chapter,
             m + "SectionId " + section, m + "TermId " + term,
             "click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"", "wait 2");
+        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
         Assert.Equal("StudyScene", Scene());
     }
 
     // The app's JSON stores keep the data folder of their first use in static fields; a host process starts with one.
-    new void Boot()
+    new void Boot(string link = null)
     {
-        base.Boot();
+        base.Boot(link);
         foreach (var t in new[] { typeof(HomeworkJson), typeof(LastLearnedQuestionJson), typeof(SubmittedAllNumberJson) })
         {
             var f = t.GetField("_path", BindingFlags.Static | BindingFlags.NonPublic);
@@ -46,7 +47,7 @@ public class GradingJobsTests : HostJob
         Run("type " + Content + "/AnswerFieldPanel0-1/Container/AnswerField 4",
             "call " + Header + " QuestionMoveButton.OnClick 右", "call " + Header + " QuestionMoveButton.OnClick 右",
             "type " + Content + "/AnswerField0-0 春。花がさくから。", "click " + Grade);
-        return Run("show Canvas_CommonDialog", "click " + Yes, "wait 1", "show");
+        return Run("show Canvas_CommonDialog", "click " + Yes, "wait 3", "show");
     }
 
     // Self-grades the essay of question 3 as correct and opens the result screen (which sends the answer).
@@ -55,6 +56,27 @@ public class GradingJobsTests : HostJob
         Run("call " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber3 QuestionMenuButton.PushMenuPanel 3",
             "click " + Content + "/SelfGradePanel1/Correct", "click " + Result, "wait 1");
         return Run("show");
+    }
+
+    // The server with 英語ワーク marked as a workbook with a memo pad.
+    void ServeWithMemo()
+    {
+        string data = Server.App.DefaultDataDir, copy = Path.Combine(dir, "data");
+        foreach (var f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(copy, Path.GetRelativePath(data, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to, true);
+        }
+        string wb = Path.Combine(copy, "workbooks", "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02.json");
+        File.WriteAllText(wb, File.ReadAllText(wb).Replace("\"has_memo\": false", "\"has_memo\": true"));
+        server = Server.App.Start(0, copy, Path.Combine(dir, "state"));
+    }
+
+    // The objects drawn on the memo pad's writing space.
+    static int Lines()
+    {
+        return GameObject.Find("MemoCanvas/MemoPanel/TextRecognizePanel/WritingSpace").GetComponentsInChildren<Transform>().Length - 2;
     }
 
     string Answers()
@@ -76,6 +98,7 @@ public class GradingJobsTests : HostJob
         Assert.Contains("JudgeIcon2: image icon_batu", screen);
         Assert.Contains("ModelAnswerImage: image icon_correct", screen);
         Assert.DoesNotContain("GradeButton:", screen);
+        Assert.DoesNotContain("MemoDisplayButton", screen);
     }
 
     [Fact]
@@ -109,12 +132,127 @@ public class GradingJobsTests : HostJob
         Assert.False(PlayerPrefs.HasKey("AnswerSaveData"));
 
         Run("click GradeResultCanvas/BackWelcomeSceneButton", "wait 1");
-        server.Dispose();
         Run("click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"", "wait 2");
+        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
+        server.Dispose();
         AnswerAndGrade();
         screen = Finish();
         Assert.Contains("解答の送信に失敗しました。", screen);
         Assert.Contains("\"question_bundle_id\":\"qb-0001\"", File.ReadAllText(Directory.GetFiles(Path.Combine(App, "AnswerUnsent")).Single()));
         Assert.Contains("Title: \"採 点 結 果\"", Run("click Canvas_CommonDialog/panel/button0", "show"));
+    }
+
+    [Fact]
+    public void J49_AWorkbookWithAMemoPadShowsTheMemoButton()
+    {
+        Study(section: "0", memo: true, workbook: "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02");
+        Assert.Contains("MemoDisplayButton", Run("show"));
+        string pad = Run("click MemoDisplayButtonCanvas/MemoDisplayButton", "show MemoCanvas");
+        Assert.Contains("MemoPanel", pad);
+        const string square = "MemoCanvas/MemoPanel/TextRecognizePanel/WritingSpace/square0";
+        Run("pointer " + square + " down 100,100", "drag " + square + " 100,100 140,100 180,120 220,160", "pointer " + square + " up 220,160");
+        int drawn = Lines();
+        Assert.True(drawn > 0);
+        Run("click MemoCanvas/MemoPanel/CloseButton");
+        Assert.DoesNotContain("MemoPanel", Run("show"));
+        var memo = Object.FindObjectOfType<Manager>().MemoUserPoints;
+        Assert.True(memo[0].Values.Sum(line => line.Count) > 0);
+        Run("click MemoDisplayButtonCanvas/MemoDisplayButton");
+        Assert.Equal(drawn, Lines());
+        Run("click MemoCanvas/MemoPanel/DestroyButton");
+        Assert.Equal(0, Lines());
+        Run("click MemoCanvas/MemoPanel/CloseButton");
+        Assert.Equal(0, memo[0].Values.Sum(line => line.Count));
+    }
+
+    [Fact]
+    public void J58_BackAndNextAfterTheResult()
+    {
+        Study();
+        AnswerAndGrade();
+        Finish();
+        Run("click GradeResultCanvas/NextQuestionButton", "wait 2");
+        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
+        Assert.Equal("StudyScene", Scene());
+        Assert.Contains("QuestionTermTitle: \"しるし・タップ・線\"", Run("show"));
+        Run("click " + Header + "/ExitPageButton", "click " + Yes, "wait 2");
+        Assert.Equal("WelcomeScene", Scene());
+    }
+
+    [Fact]
+    public void J59_LeavingMidwayKeepsTheAnswersForTheNextVisit()
+    {
+        Study();
+        Run("type " + Content + "/AnswerFieldPanel0-1/Container/AnswerField 4", "call " + Header + " QuestionMoveButton.OnClick 右");
+        Assert.Contains("はい", Run("click " + Header + "/ExitPageButton", "show Canvas_CommonDialog"));
+        Run("click " + Yes, "wait 2");
+        Assert.Equal("WelcomeScene", Scene());
+        Assert.True(PlayerPrefs.HasKey("AnswerSaveData"));
+        Run("click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"", "wait 2");
+        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
+        string screen = Run("call " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber1 QuestionMenuButton.PushMenuPanel 1", "show");
+        Assert.Contains("TexDraw: \"4\"", screen);
+    }
+
+    [Fact]
+    public void J57_TheReviewFlagIsSavedWithTheAnswer()
+    {
+        Study();
+        AnswerAndGrade();
+        const string review = "click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/ReviewButton";
+        // The saved answer of question 1 (up to question 2's entry).
+        string First() { string s = PlayerPrefs.GetString("AnswerSaveData"); int a = s.IndexOf("\"q-a1\""); return s.Substring(a, s.IndexOf("\"question_id\"", a) - a); }
+        Assert.Contains("\"review_flag\": false", First());
+        Run(review);
+        Assert.Contains("\"review_flag\": true", First());
+        Run(review);
+        Assert.Contains("\"review_flag\": false", First());
+    }
+
+    [Fact]
+    public void J50_AMessageToTheTeacherCarriesTheAnswersOrWaitsUnsent()
+    {
+        Study();
+        AnswerAndGrade();
+        Assert.Contains("MessageInput: input \"\"", Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/MessageButton", "show MessageCanvas"));
+        Run("type MessageCanvas/MessagePanel/MessageInput 4 で合っていますか", "click MessageCanvas/MessagePanel/SendButton");
+        Assert.Contains("textMessage: \"メッセージを送信しました。\"", Run("show Canvas_CommonDialog"));
+        var token = JsonUtility.FromJson<AccessToken>(PlayerPrefs.GetString("token"));
+        using (var http = new HttpClient())
+        {
+            http.DefaultRequestHeaders.Add("Authorization", "Bearer " + token.access_token);
+            string sent = http.GetStringAsync(server.Url + "messages").Result;
+            Assert.Contains("4 で合っていますか", sent);
+            Assert.Contains("正解: ", sent);
+            Assert.Contains("解答: ", sent);
+        }
+        Run("click Canvas_CommonDialog/panel/button0");
+        server.Dispose();
+        Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/MessageButton", "type MessageCanvas/MessagePanel/MessageInput もう一度", "click MessageCanvas/MessagePanel/SendButton");
+        Assert.Contains("メッセージの送信に失敗しました。", Run("show Canvas_CommonDialog"));
+        string unsent = File.ReadAllText(Directory.GetFiles(Path.Combine(App, "MessageUnsent")).Single());
+        Assert.Contains("もう一度", unsent);
+        Assert.DoesNotContain("正解: ", unsent);
+    }
+
+    [Fact]
+    public void J60_APastResultReopensAsAPreview()
+    {
+        Study();
+        AnswerAndGrade();
+        Finish();
+        // A new start of the app from a link to the term opens its detail page with the history row.
+        Login.textLinkProcessCount = 0;
+        Boot("jaltalia://open?workbook_id=5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01&block_id=b1&chapter_id=c1&section_id=s1&term_id=t1");
+        const string row = "\"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/ResultPanel/ResultScrollView/Viewport/Content/ResultPanel(Clone)/ResultHeader/ResultButton\"";
+        Run("click " + row, "wait 3");
+        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
+        string screen = Run("show");
+        Assert.Contains("SelectText: \"問題番号を選択して確認することもできます\"", screen);
+        Assert.Contains("JudgeIcon1: image icon_maru", screen);
+        Assert.Contains("TexDraw: \"4\"", screen);
+        Run("click " + Result, "click " + Yes, "wait 2");
+        Assert.Equal("WelcomeScene", Scene());
+        Assert.Contains("ResultButton: button", Run("show DetailCanvas"));
     }
 }

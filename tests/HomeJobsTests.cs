@@ -12,12 +12,11 @@ using Xunit;
 public class HomeJobsTests : HostJob
 {
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
+    const string English = "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02";
     const string Toc = "WorkbooksCanvas/WorkbookPanel(Clone)";
     const string Detail = "DetailCanvas/DetailBackgroundPanel";
     const string Header = Detail + "/DetailPanel/DetailLayoutPanel/DetailHeader";
     const string Row = Toc + "/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Section(Clone)/Terms/Term(Clone)";
-
-    const string English = "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02";
 
     static string Link(string workbook, string chapter, string section, string term)
     {
@@ -65,10 +64,10 @@ public class HomeJobsTests : HostJob
         Assert.True(done());
     }
 
-    // Stopped off the frame loop's thread: its stop awaits would queue to the engine's context and wait for a frame.
+    // The server goes away (HostJob.Dispose then has nothing to stop).
     void StopServer()
     {
-        System.Threading.Tasks.Task.Run(() => server.Dispose()).Wait();
+        server.Dispose();
         server = null;
     }
 
@@ -104,7 +103,10 @@ public class HomeJobsTests : HostJob
         Boot();
         string screen = LogIn("taro@example.com", "taro-pass1");
         Assert.Equal("WelcomeScene", Scene());
-        Assert.NotEmpty(Directory.GetFiles(Path.Combine(App, "Licenses"), "*.json"));
+        var licences = Directory.GetFiles(Path.Combine(App, "Licenses"), "*.json");
+        Assert.NotEmpty(licences);
+        foreach (var f in licences)
+            Assert.True(DateTime.Parse(JsonUtility.FromJson<LicenseListData>(File.ReadAllText(f)).expired_at) < DateTime.Now, f);
         Assert.Contains("UnavailableText: \"現在、利用できる教材はありません。\"", screen);
         Assert.DoesNotContain("TeachingMaterialRegionPanelPrefab", screen);
     }
@@ -147,9 +149,9 @@ public class HomeJobsTests : HostJob
         Assert.Contains("第1節 書く・選ぶ　書く・選ぶ・述べる", first);
         Assert.Contains("解答結果はありません。", first);
         Assert.Contains("BackQuestionButton\n", first.Replace("\r", ""));   // no button: t1 is the first term
-        Run("click " + Detail + "/ButtonControlePanel/DetailCloseButton");
-        Assert.False(GameObject.Find("DetailCanvas").GetComponent<Canvas>().enabled);
-        Assert.True(GameObject.Find(Toc).activeInHierarchy);
+        string list = Run("click " + Detail + "/ButtonControlePanel/DetailCloseButton", "show");
+        Assert.DoesNotContain("DetailCanvas", list);
+        Assert.Contains("Name: \"書く・選ぶ・述べる\"", list);
     }
 
     [Fact]
@@ -161,7 +163,7 @@ public class HomeJobsTests : HostJob
         LogIn("taro@example.com", "taro-pass1");
         Answered(English, "0", "t1", "qb-0101", ("q-w1", true, false), ("q-w2", false, true));
         OpenAgain(English, "c1", "0", "t1");
-        Run("click " + Header + "/StartButton");
+        Run("click " + Header + "/StartButton", "wait 1");
         Assert.Equal("StudyScene", Scene());
         var data = StudySceneData.Instance.GetComponent<StudySceneData>();
         Assert.Equal(("t1", "qb-0101", "英語ワーク", "Words"), (data.term_id, data.question_bundle_id, data.workbook_name, data.term_name));
@@ -169,7 +171,7 @@ public class HomeJobsTests : HostJob
         Assert.True(string.IsNullOrEmpty(data.save_data));
 
         OpenAgain(English, "c1", "0", "t1");
-        Run("click \"" + Header.Replace("DetailHeader", "ResultPanel/ResultScrollView/Viewport/Content/ResultPanel(Clone)/ResultHeader/ResultButton") + "\"");
+        Run("click \"" + Header.Replace("DetailHeader", "ResultPanel/ResultScrollView/Viewport/Content/ResultPanel(Clone)/ResultHeader/ResultButton") + "\"", "wait 1");
         Assert.Equal("StudyScene", Scene());
         data = StudySceneData.Instance.GetComponent<StudySceneData>();
         Assert.Equal(("t1", "20240501120000"), (data.term_id, data.file_name));
@@ -202,14 +204,13 @@ public class HomeJobsTests : HostJob
         Assert.DoesNotContain("書く・選ぶ・述べる", Run("call \"" + Row + "\" TermButton.SelectTerm", "show DetailCanvas"));
 
         Run("click \"" + Row + "\"");
-        Until(() => File.Exists(Path.Combine(App, "Image", "m-q1.png")) && !Run("show WorkbooksCanvas").Contains("TermButtonImageProgress"));
+        const string done = "Name: \"書く・選ぶ・述べる\"\n                    AnsweredResultText: \"0%\"\n                    imageDownloadButton: button, image image_update";
+        Until(() => Run("show WorkbooksCanvas").Replace("\r", "").Contains(done));
         foreach (var id in new[] { "m-q1", "m-footer1", "m-expl1" })
         {
             Assert.True(File.Exists(Path.Combine(App, "Image", id + ".png")), id);
             Assert.True(File.Exists(Path.Combine(App, "ImageInfo", id + ".json")), id);
         }
-        Assert.Contains("Name: \"書く・選ぶ・述べる\"\n                    AnsweredResultText: \"0%\"\n                    imageDownloadButton: button, image image_update",
-            Run("show WorkbooksCanvas").Replace("\r", ""));
         Assert.Contains("第1節 書く・選ぶ　書く・選ぶ・述べる", Run("call \"" + Row + "\" TermButton.SelectTerm", "show DetailCanvas"));
     }
 
@@ -217,25 +218,20 @@ public class HomeJobsTests : HostJob
     public void J22_LoadingSceneDownloadsTheImagesThenStudiesAndShowsTheDialogOnAServerError()
     {
         Open(Drill, "c1", "s1", "t1");
-        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 1 " + Scene() + "\n");
         Run("click " + Header + "/StartButton");
         Assert.Contains(Scene(), new[] { "LoadingScene", "StudyScene" });
-        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 2 " + Scene() + "\n");
         Until(() => Scene() == "StudyScene");
         foreach (var id in new[] { "m-q1", "m-footer1", "m-expl1" })
             Assert.True(File.Exists(Path.Combine(App, "Image", id + ".png")), id);
         Assert.Equal("t1", StudySceneData.Instance.GetComponent<StudySceneData>().term_id);
 
-        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 3 " + Scene() + "\n");
         Directory.Delete(Path.Combine(App, "Image"), true);
         OpenAgain(Drill, "c1", "s1", "t1");
-        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 4 " + Scene() + "\n");
         StopServer();
         Run("click " + Header + "/StartButton");
-        File.AppendAllText("/tmp/home-t22.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " 5 " + Scene() + "\n");
         Assert.Equal("LoadingScene", Scene());
         Assert.Contains("textMessage: \"画像データの読み込みに失敗しました。", Run("show"));
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/panel/button0", "wait 1");
         Assert.Equal("WelcomeScene", Scene());
     }
 
@@ -256,7 +252,7 @@ public class HomeJobsTests : HostJob
 
         string page = OpenAgain(English, "c1", "0", "t1");
         Assert.Contains("TermReviewButton: button\n", page.Replace("\r", ""));
-        Run("click " + Header + "/TermReviewButton");
+        Run("click " + Header + "/TermReviewButton", "wait 1");
         Assert.Equal("StudyScene", Scene());
         Assert.True(GameObject.Find("isReviewButton").GetComponent<ReviewButtonData>().is_review_button);
         var review = GameObject.Find("ReviewStudyDataObject0").GetComponent<StudySceneReviewData>();
@@ -280,7 +276,7 @@ public class HomeJobsTests : HostJob
         OpenAgain(Drill, "c1", "s1", "t1");
         Assert.Equal("list", PlayerPrefs.GetString("PREV_LIST_DISPLAY"));
         StopServer();
-        Run("click " + Header + "/StartButton", "click Canvas_CommonDialog/panel/button0");
+        Run("click " + Header + "/StartButton", "click Canvas_CommonDialog/panel/button0", "wait 1");
         Assert.Equal("WelcomeScene", Scene());
         string list = Run("show WorkbooksCanvas");
         Assert.Contains("Name: \"英語ワーク\"", list);

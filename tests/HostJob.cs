@@ -9,7 +9,12 @@ public abstract class HostJob : IDisposable
     protected readonly string dir = Path.Combine(Path.GetTempPath(), "host-job-" + Guid.NewGuid().ToString("N"));
     protected Server.App server;
 
-    protected string App => Path.Combine(dir, "app");
+    // The app's data folder: one for the process, emptied for each test. The app's file stores keep the path they first
+    // see in static fields (a device's never changes), so every test must use the same one.
+    public static readonly string AppFolder = Path.Combine(Path.GetTempPath(), "jaltalia-app-" + Environment.ProcessId);
+    protected static string App => AppFolder;
+
+    protected HostJob() { if (Directory.Exists(AppFolder)) Directory.Delete(AppFolder, true); }
 
     // The server on a free port; config replaces its cf.json.
     protected void Serve(string config = null)

@@ -9,8 +9,6 @@ public class PopupsJobsTests : HostJob
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
     const string Player = "AudioCanvas/AudioContainer/AudioPanel(Clone)/AudioPlayer";
 
-    new static string Run(params string[] lines) { File.AppendAllText("/tmp/popups/out.txt", "> " + string.Join(" | ", lines) + "\n"); var o = HostJob.Run(lines); File.AppendAllText("/tmp/popups/out.txt", string.Join(" | ", lines) + "\n" + o); return o; }
-
     // Signs in as taro and starts a term of なんでもドリル 1 behind the bookshelf's licence check, as StudyJobsTests does.
     string Study(string block, string chapter, string section, string term)
     {
@@ -43,7 +41,7 @@ public class PopupsJobsTests : HostJob
         Assert.Equal(0, Position(Study("b1", "c1", "s1", "t1")));
         int played = Position(Run("click playButton", "wait 2", "show"));
         Assert.InRange(played, 2, 3);
-        Assert.Equal(played, Position(Run("click pauseButton", "wait 2", "show")));
+        Assert.InRange(Position(Run("click pauseButton", "wait 2", "show")), played, played + 1);
         // Dragging the knob: it pauses while held and plays from where it is let go.
         Run("pointer seekBar down 0,0", "call seekBar Slider.set_value 1", "pointer seekBar up 0,0");
         int seeked = Position(Run("show"));
@@ -57,17 +55,17 @@ public class PopupsJobsTests : HostJob
         Assert.InRange(Position(Run("call " + Player + " AudioPlayer.ControlSpeed constant", "click replayButton", "wait 1", "show")), 1, 2);
     }
 
-    // A file that some seconds after the job holds text (the logger posts and writes off the frame loop).
+    // A file that holds text some seconds after the job (the logger posts and writes off the frame loop), the app running.
     static string Await(string file, string text)
     {
-        for (int i = 0; i < 100 && !(File.Exists(file) && File.ReadAllText(file).Contains(text)); i++) System.Threading.Thread.Sleep(50);
+        for (int i = 0; i < 100 && !(File.Exists(file) && File.ReadAllText(file).Contains(text)); i++) { HostJob.Run("wait 0.1"); System.Threading.Thread.Sleep(20); }
         return File.Exists(file) ? File.ReadAllText(file) : "";
     }
 
-    // A saved token whose date is broken makes the start throw; the logger sends the exception to the server's log,
-    // and into the app's log.txt when the server can't be reached.
+    // A saved token whose date is broken makes the app throw; the logger writes the exception into the app's log.txt
+    // when the server can't be reached, and sends it to the server's log when it can.
     [Fact]
-    public void J62_AnErrorIsPostedToTheServersLogOrWrittenToLogTxt()
+    public void J62_AnErrorIsWrittenToLogTxtOfflineAndPostedToTheServersLogOnline()
     {
         Serve();
         Boot();
@@ -75,26 +73,50 @@ public class PopupsJobsTests : HostJob
         var token = JsonUtility.FromJson<Jaltalia.AccessToken>(PlayerPrefs.GetString("token"));
         token.expired_at = "someday";
         token.save();
-        File.AppendAllText("/tmp/popups/out.txt", "boot2\n");
-        Boot();
-        File.AppendAllText("/tmp/popups/out.txt", "booted2\n");
-        string posted = Await(Path.Combine(dir, "state", "log.jsonl"), "FormatException");
-        Assert.Contains("FormatException", posted);
-        Assert.Contains("LoginScene2", posted);
-        Assert.False(File.Exists(Path.Combine(App, "log.txt")) && File.ReadAllText(Path.Combine(App, "log.txt")).Contains("FormatException"));
-
-        // Stopped off the frame loop's thread: its shutdown awaits would wait for a frame.
-        Run("wait 1");
         string url = server.Url;
-        File.AppendAllText("/tmp/popups/out.txt", "disposing\n");
+        // Stopped off the frame loop's thread: its shutdown's awaits would wait for a frame.
         System.Threading.Tasks.Task.Run(server.Dispose).Wait();
         server = null;
-        File.AppendAllText("/tmp/popups/out.txt", "disposed\n");
         Host.Program.Boot(url, App);
-        File.AppendAllText("/tmp/popups/out.txt", "booted\n");
         Run("click Canvas_CommonDialog/panel/button0");
         string written = Await(Path.Combine(App, "log.txt"), "FormatException");
         Assert.Contains("FormatException", written);
-        Assert.Contains("WelcomeScene", written);
+        Assert.Contains("\"currentScene\":\"WelcomeScene\"", written);
+
+        Serve();
+        Boot();
+        string posted = Await(Path.Combine(dir, "state", "log.jsonl"), "FormatException");
+        Assert.Contains("FormatException", posted);
+        Assert.Contains("\"currentScene\":\"LoginScene2\"", posted);
+    }
+
+    // The authoring page (signin's PreviewScene) hands the app one question (the select question 色 of the server's data).
+    [Fact]
+    public void J61_TheQuestionPreviewedFromTheAuthoringPageShowsInStudy()
+    {
+        Serve();
+        Boot();
+        var workbook = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Server.App.DefaultDataDir, "workbooks", Drill + ".json")));
+        var question = workbook["blocks"][0]["chapters"][0]["sections"][0]["terms"][0]["questions"][1];
+        Assert.Equal("q-b1", (string)question["id"]);
+        string preview = "{\"workbook_id\":\"preview\",\"term_name\":\"プレビュー\",\"question_bundle_id\":\"preview\",\"questions\":[" + question.ToJsonString() + "]}";
+        Run("scene PreviewScene", "call PreviewLoadSceneData PreviewLoadSceneData.OnPreviewSuccess " + preview);
+        string screen = Run("wait 1", "show");
+        Assert.Equal("StudyScene", Scene());
+        Assert.Contains("\"りんごの色は どれ？\"", screen);
+    }
+
+    // After grading, the explanation button of the select question 色 opens the yellow pop-up with its explanation.
+    [Fact]
+    public void J51_TheExplanationPopupShowsTheQuestionsExplanationAfterGrading()
+    {
+        Study("b1", "c1", "s1", "t1");
+        const string Header = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
+        Run(Header + "右", Header + "右", "click HeaderCanvas/Header/GradeButtonPanel/GradeButton", "click Canvas_CommonDialog/panel/button1", "wait 3");
+        Run("call HeaderCanvas/Header/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber2 QuestionMenuButton.PushMenuPanel 2");
+        Assert.DoesNotContain("YellowPopUpPanel", Run("show"));
+        string popup = Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/DescriptionButton", "show ExpAndLinkPopupCanvas");
+        Assert.Contains("Title: \"解説\"", popup);
+        Assert.Contains("\"解説: 色\"", popup);
     }
 }

@@ -172,6 +172,21 @@ public class SigninJobsTests : HostJob
     }
 
     [Fact]
+    public void J09_ThePagesUrlSwitchesTheDesignOfAPreview()
+    {
+        Serve();
+        Boot("http://127.0.0.1/index.html?d=n_m");
+        // What the preview page hands the app: one question of 英語ワーク.
+        string preview = @"{""workbook_id"":""5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02"",""term_id"":""t1"",""question_bundle_id"":""qb-0101"",""questions"":[{""id"":""q-w1"",""type"":""A"",""version"":1,""title"":""Fruit"",""description"":{""text"":""「りんご」を英語で書きましょう。"",""is_latex"":false},""explanation"":{""text"":""解説: Fruit"",""is_latex"":false},""explanation_image"":"""",""image"":"""",""audio"":"""",""footer_images"":[],""message"":{""title"":"""",""content"":"""",""is_latex"":false},""evaluation_axis"":[1],""external_link"":"""",""answer_fields"":[{""type"":""A"",""judge_type"":""auto"",""title"":"""",""suffix"":"""",""answers"":[{""prefix"":"""",""texts"":[{""value"":""apple""},{""value"":""Apple""}]}],""display_answer"":""apple"",""answer_column_count"":1,""answer_patterns"":[],""max_choice_count"":0,""max_char_count"":0,""answer"":"""",""is_latex"":false,""text"":"""",""answer_count"":0,""image"":"""",""colors"":[],""panels"":[],""areas"":[],""upper"":[],""lower"":[],""selectable_type"":"""",""character_recognition_type"":""english""}]}]}";
+        string screen = Run("scene PreviewScene", "call PreviewLoadSceneData PreviewLoadSceneData.OnPreviewSuccess " + preview, "show");
+        Assert.Equal("StudyScene", Scene());
+        Assert.Contains("「りんご」を英語で書きましょう。", screen);
+        Assert.Equal("MITABEX_MAP_MASTER", Setting.DEVELOPMENT_DSIGHN);
+        Assert.IsType<SentenceController.MapMasterSentence>(SentenceController.sentence);
+        Assert.Equal(server.Url, Setting.API_URL_BASE);
+    }
+
+    [Fact]
     public void J10_ALinkToATermOpensItsDetailPage()
     {
         Serve();
@@ -202,6 +217,7 @@ public class SigninJobsTests : HostJob
         Login.drametiaAuthProcessCount = 0;
         Login.drametiaToken = Login.drametiaUuid = Login.drametiaExpiredAt = null;
         Setting.DEVELOPMENT_DSIGHN = "MITABEX_ORIGINAL";
+        Application.absoluteURL = "http://127.0.0.1/index.html";
         if (server != null) Stop();
         base.Dispose();
     }

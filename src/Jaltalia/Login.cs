@@ -464,6 +464,7 @@ namespace Jaltalia
         public void CallCfJsonApiProc()
         {
             //cf.jsonを読みに行く
+            isCallCfJsonApiFinished = false;
             string url = Setting.API_URL_BASE + "__config/cf.json";
             Api api = new Api();
             api.CallWapi(url, Start2, StartFailure);

@@ -40,6 +40,7 @@ namespace ImaginationOverflow.UniversalDeepLinking
         public static void StartWith(string url)
         {
             var link = new LinkActivation(url);
+            UnityEngine.Application.absoluteURL = url; // in a web build the link is the page's URL
             // Handlers of objects destroyed since (an app run that ended) listen no more.
             foreach (var h in Instance.handlers?.GetInvocationList() ?? Array.Empty<Delegate>())
                 if (h.Target is UnityEngine.Object o && o == null) Instance.handlers -= (LinkActivationHandler)h;

@@ -27,14 +27,23 @@ namespace UnityEngine
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         static readonly List<Task> tracked = new List<Task>();
         static readonly Dictionary<Tuple<Type, string>, MethodInfo> methods = new Dictionary<Tuple<Type, string>, MethodInfo>();
-        static readonly FrameContext context = new FrameContext();
+        static int generation;
+        static FrameContext context = new FrameContext(0);
         internal static Thread mainThread;
         static float fixedTime;
         const float FixedStep = 0.02f;
 
         // ---------------------------------------------------------------- host API
+        // The app quits (OnDisable/OnDestroy for everything, requests in flight let finish, their callbacks dropped) and
+        // the next run starts from nothing.
         public static void Reset()
         {
+            foreach (var go in objects.ToArray()) if (!go.destroyed && go.transform.parentT == null) DestroyNow(go);
+            Task[] running;
+            lock (tracked) running = tracked.ToArray();
+            try { Task.WaitAll(running, 10000); } catch (AggregateException) { }
+            Thread.Sleep(20);
+            context = new FrameContext(++generation);
             foreach (var go in objects) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear(); sceneRequests.Clear();
             while (posted.TryDequeue(out _)) { }
@@ -117,7 +126,9 @@ namespace UnityEngine
 
         sealed class FrameContext : SynchronizationContext
         {
-            public override void Post(SendOrPostCallback d, object state) { EngineRuntime.Post(() => d(state)); }
+            readonly int gen; // continuations of a run before the last Reset are dropped
+            public FrameContext(int gen) { this.gen = gen; }
+            public override void Post(SendOrPostCallback d, object state) { if (gen == generation) EngineRuntime.Post(() => d(state)); }
             public override void Send(SendOrPostCallback d, object state)
             {
                 if (Thread.CurrentThread == mainThread) { d(state); return; }

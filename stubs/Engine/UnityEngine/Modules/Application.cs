@@ -19,10 +19,10 @@ namespace UnityEngine
         public static string persistentDataPath
         {
             get { if (persistent == null) persistentDataPath = Path.Combine(Path.GetTempPath(), "Jaltalia", "persistent"); return persistent; }
-            set { Directory.CreateDirectory(value); persistent = value; }
+            set { Directory.CreateDirectory(value); persistent = value; PlayerPrefs.Reload(); }
         }
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string absoluteURL => "http://127.0.0.1/index.html";
+        public static string absoluteURL { get; set; } = "http://127.0.0.1/index.html"; // set: the page the app was opened at
         public static RuntimePlatform platform => RuntimePlatform.WebGLPlayer;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 

@@ -12,6 +12,9 @@ namespace UnityEngine
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
+        // The app (re)starts on its data folder: the next read loads the file again.
+        internal static void Reload() { lock (gate) prefs = null; }
+
         static Dictionary<string, object> Prefs()
         {
             string path = FilePath;
