@@ -255,4 +255,25 @@ public class GradingJobsTests : HostJob
         Assert.Equal("WelcomeScene", Scene());
         Assert.Contains("ResultButton: button", Run("show DetailCanvas"));
     }
+
+    const string Line = "SkillImageCanvas/Screen/SingleFreelineImagePanel", Pen = "PencilFooterCanvas/PencilFooter/";
+
+    [Fact]
+    public void J48_PenColourUndoAndRedoOfAFreeLine()
+    {
+        Study(section: "s2", term: "t2");
+        Run("call " + Header + " QuestionMoveButton.OnClick 右", "call " + Header + " QuestionMoveButton.OnClick 右", "wait 1");
+        Run("call " + Pen + "PencilPanels/PencilPanel1 ChangePencilColor.OnClick 0");
+        Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1641,-969 1841,-969 2041,-969 2241,-969 2361,-969", "pointer " + Line + " up 2361,-969");
+        Assert.Contains("\"answer_result\": true", Third());
+        var mm = Object.FindObjectOfType<Manager>(); System.Console.Error.WriteLine("DBG idx=" + mm.CurrentHistoryIndex[2] + " count=" + mm.EachFreelineUserAnswerHistories[2].Count + " pts=" + mm.FreelineUserAnswerPoints[0].Count + " type=" + mm.QuestionType + " cq=" + mm.CurrentQuestionIndex);
+        Run("call " + Pen + "UndoButton RedoUndoButton.OnClick UndoButton");
+        System.Console.Error.WriteLine("DBG idx=" + mm.CurrentHistoryIndex[2] + " count=" + mm.EachFreelineUserAnswerHistories[2].Count + " pts=" + mm.FreelineUserAnswerPoints[0].Count + " jr=" + mm.JudgementResultList[2][0][0]);
+        Assert.Contains("\"answer_result\": false", Third());
+        Run("call " + Pen + "RedoButton RedoUndoButton.OnClick RedoButton");
+        Assert.Contains("\"answer_result\": true", Third());
+    }
+
+    // The saved answer of question 3.
+    static string Third() { string s = PlayerPrefs.GetString("AnswerSaveData"); return s.Substring(s.IndexOf("\"q-f1\"")); }
 }

@@ -27,7 +27,7 @@ namespace UnityEngine
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         static readonly List<Task> tracked = new List<Task>();
         static readonly Dictionary<Tuple<Type, string>, MethodInfo> methods = new Dictionary<Tuple<Type, string>, MethodInfo>();
-        static int generation;
+        static int generation, asyncVoids;
         static FrameContext context = new FrameContext(0);
         internal static Thread mainThread;
         static float fixedTime;
@@ -44,6 +44,7 @@ namespace UnityEngine
             try { Task.WaitAll(running, 10000); } catch (AggregateException) { }
             Thread.Sleep(20);
             context = new FrameContext(++generation);
+            asyncVoids = 0;
             foreach (var go in objects) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear(); sceneRequests.Clear();
             while (posted.TryDequeue(out _)) { }
@@ -89,7 +90,8 @@ namespace UnityEngine
             while (Time.time < end) { WaitTracked(1f / 30f); Step(); }
         }
 
-        // Steps frames until nothing tracked, posted or requested is pending (then 3 quiet frames and 20 ms more, so that
+        // Steps frames until nothing tracked, posted, requested or running as an async void method of the app is pending
+        // (then 3 quiet frames and 20 ms more, so that
         // the continuations of a task that just finished get posted and run).
         public static void Settle(float maxRealSeconds = 30)
         {
@@ -107,7 +109,7 @@ namespace UnityEngine
         static bool Pending()
         {
             lock (tracked) if (tracked.RemoveAll(t => t.IsCompleted) > 0 || tracked.Count > 0) return true;
-            return !posted.IsEmpty || sceneRequests.Count > 0 || toDestroy.Count > 0;
+            return !posted.IsEmpty || sceneRequests.Count > 0 || toDestroy.Count > 0 || asyncVoids > 0;
         }
 
         // While something asynchronous runs, frames keep to real time (a frame waits at most dt for it).
@@ -116,6 +118,7 @@ namespace UnityEngine
             Task[] open;
             lock (tracked) open = tracked.Where(t => !t.IsCompleted).ToArray();
             if (open.Length > 0) Task.WaitAny(open, (int)(dt * 1000));
+            else if (asyncVoids > 0) Thread.Sleep((int)(dt * 1000)); // an async void method's own work runs in real time
         }
 
         static void Install()
@@ -128,6 +131,9 @@ namespace UnityEngine
         {
             readonly int gen; // continuations of a run before the last Reset are dropped
             public FrameContext(int gen) { this.gen = gen; }
+            // An async void method started on the frame loop counts as pending work until it returns.
+            public override void OperationStarted() { if (gen == generation) Interlocked.Increment(ref asyncVoids); }
+            public override void OperationCompleted() { if (gen == generation) Interlocked.Decrement(ref asyncVoids); }
             public override void Post(SendOrPostCallback d, object state) { if (gen == generation) EngineRuntime.Post(() => d(state)); }
             public override void Send(SendOrPostCallback d, object state)
             {
