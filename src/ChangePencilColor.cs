@@ -9,6 +9,7 @@ public class ChangePencilColor : MonoBehaviour
         // TapController.
         manager.CurrentLineColor = argument;
         SaveSetting ss = FindObjectOfType<SaveSetting>();
+        ss.SelectLineColorSave();
         ss.AutoSave();
     }
 }

@@ -258,19 +258,26 @@ public class GradingJobsTests : HostJob
 
     const string Line = "SkillImageCanvas/Screen/SingleFreelineImagePanel", Pen = "PencilFooterCanvas/PencilFooter/";
 
+    // Term t2's question 3 is a free line from (1441,-969) to (2361,-969) (see StudyJobsTests.J41) with one pen.
     [Fact]
-    public void J48_PenColourUndoAndRedoOfAFreeLine()
+    public void J48_PenColourUndoRedoAndResetOfAFreeLine()
     {
         Study(section: "s2", term: "t2");
         Run("call " + Header + " QuestionMoveButton.OnClick 右", "call " + Header + " QuestionMoveButton.OnClick 右", "wait 1");
-        Run("call " + Pen + "PencilPanels/PencilPanel1 ChangePencilColor.OnClick 0");
-        Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1641,-969 1841,-969 2041,-969 2241,-969 2361,-969", "pointer " + Line + " up 2361,-969");
+        Run("call " + Pen + "PencilPanels/PencilPanel1 ChangePencilColor.OnClick 1");
+        Assert.Contains("\"select_pencil_color\": 1", Third());
+        // Unity's input module sends the pointer-up before the end of a drag, which then saves the stroke once.
+        Run("call " + Pen + "PencilPanels/PencilPanel1 ChangePencilColor.OnClick 0", "pointer " + Line + " down 1441,-969",
+            "drag " + Line + " 1441,-969 1641,-969 1841,-969 2041,-969 2241,-969 2361,-969");
         Assert.Contains("\"answer_result\": true", Third());
-        var mm = Object.FindObjectOfType<Manager>(); System.Console.Error.WriteLine("DBG idx=" + mm.CurrentHistoryIndex[2] + " count=" + mm.EachFreelineUserAnswerHistories[2].Count + " pts=" + mm.FreelineUserAnswerPoints[0].Count + " type=" + mm.QuestionType + " cq=" + mm.CurrentQuestionIndex);
-        Run("call " + Pen + "UndoButton RedoUndoButton.OnClick UndoButton");
-        System.Console.Error.WriteLine("DBG idx=" + mm.CurrentHistoryIndex[2] + " count=" + mm.EachFreelineUserAnswerHistories[2].Count + " pts=" + mm.FreelineUserAnswerPoints[0].Count + " jr=" + mm.JudgementResultList[2][0][0]);
+        const string undo = "call " + Pen + "UndoButton RedoUndoButton.OnClick UndoButton";
+        Run(undo);
         Assert.Contains("\"answer_result\": false", Third());
         Run("call " + Pen + "RedoButton RedoUndoButton.OnClick RedoButton");
+        Assert.Contains("\"answer_result\": true", Third());
+        Run("call " + Pen + "FreeLineDefaultBackButton FreelineDefaultButton.OnClick");
+        Assert.Contains("\"answer_result\": false", Third());
+        Run(undo);
         Assert.Contains("\"answer_result\": true", Third());
     }
 
