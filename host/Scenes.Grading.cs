@@ -29,6 +29,14 @@ namespace Host
             Wire("MessageCanvas", "MessagePanel/SendButton", "QuestionMessageButton", "messagePanel", "MessagePanel");
             Wire("MessageCanvas", "MessagePanel/SendButton", "QuestionMessageButton", "MessageInput", "MessagePanel/MessageInput");
             Clicks("MessageCanvas", "MessagePanel/SendButton", "QuestionMessageButton.OnClick");
+            // The result screen's review toggles: onValueChanged → ReviewCheckbox.Checked.
+            var review = Resources.Load<GameObject>("Prefabs/Study/GradeResultPanel").transform.Find("Toggle").gameObject;
+            if (review.GetComponent<ReviewToggle>() == null) review.AddComponent<ReviewToggle>();
+        }
+
+        public class ReviewToggle : MonoBehaviour
+        {
+            void Awake() { GetComponent<Toggle>().onValueChanged.AddListener(on => GetComponent<ReviewCheckbox>().Checked()); }
         }
 
         static void Clicks(string prefab, string path, string target)

@@ -215,6 +215,7 @@ public class GradeResultScreen : MonoBehaviour
 
                 // 設問の表示
                 var gradeResultPanel = c.CreateGameObject(parent, gradeResultPanelPrefabName, false);
+                gradeResultPanel.name = gradeResultPanelPrefabName + (key + 1); // ReviewCheckbox finds the panels by these names
                 gradeResultPanels.Add(gradeResultPanel);
 
                 // 境界線の表示

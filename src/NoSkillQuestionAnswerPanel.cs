@@ -377,6 +377,7 @@ public class NoSkillQuestionAnswerPanel : MonoBehaviour
         answerMenuPanel.GetComponent<HorizontalLayoutGroup>().spacing = 28;
         answerMenuPanel.transform.Find("AnswerText").GetComponent<Text>().text = SentenceController.sentence.DisplayAnswerText;
 
+        CreateTextRecognizeCanvas();
         // とりあえず
         descAndMessageButton.SetActive(false);
         descriptionButton.SetActive(false);
@@ -397,6 +398,11 @@ public class NoSkillQuestionAnswerPanel : MonoBehaviour
     // 文字認識用のモーダルの有効化
     public void RecognizeEventAddListener(GameObject gameObject)
     {
+        ChangeRecognizeOrKeyboardMode(manager.AnswerInputMethod);
+        EventTrigger.Entry entry = new EventTrigger.Entry();
+        entry.eventID = EventTriggerType.PointerClick;
+        entry.callback.AddListener((data) => { OnclickRecognizeInputfield(gameObject); });
+        gameObject.GetComponent<EventTrigger>().triggers.Add(entry);
     }
 
     public void OnclickRecognizeInputfield(GameObject gameObject)

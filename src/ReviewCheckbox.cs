@@ -17,8 +17,8 @@ public class ReviewCheckbox : MonoBehaviour
         SaveSetting saveSetting = FindObjectOfType<SaveSetting>();
         //Assets/workspace/Scripts/QuizPage/GradeResultScreen.csに記載しているtoggleと連動させる
         Toggle toggle = gameObject.GetComponent<Toggle>();
-        //オブジェクトの名前から末尾の数字だけを文字列として抜き出す
-        int n = int.Parse(Regex.Match(gameObject.transform.name, "[0-9]+$").Value) - 1;
+        //オブジェクト（設問パネル GradeResultPanel{n}）の名前から末尾の数字だけを文字列として抜き出す
+        int n = int.Parse(Regex.Match(gameObject.transform.parent.name, "[0-9]+$").Value) - 1;
         //連動関係にあるToggleをオンオフを分けて記述する
         bool isOn = toggle.isOn;
         // Sibling panels are looked up by the names GradeResultPanel1, GradeResultPanel2 and so on

@@ -17,9 +17,11 @@ public class GradingJobsTests : HostJob
     const string Yes = "Canvas_CommonDialog/panel/button1";
 
     // Logs taro in and opens the term from the detail page (the term is chosen behind the bookshelf's licence check).
-    void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01")
+    void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", bool group = false)
     {
-        if (memo) ServeWithMemo(); else Serve();
+        if (memo) ServeEdited("5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02", "\"has_memo\": false", "\"has_memo\": true");
+        else if (group) ServeEdited(workbook, "\"question_groups\": []", "\"question_groups\": [{\"id\": \"q-a1\", \"question_group\": [{\"id\": \"q-a1\"}, {\"id\": \"q-c1\"}]}]");
+        else Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
         const string m = "call WorkbooksManager WorkbooksManager.set_Current";
@@ -58,18 +60,20 @@ public class GradingJobsTests : HostJob
         return Run("show");
     }
 
-    // The server with 英語ワーク marked as a workbook with a memo pad.
-    void ServeWithMemo()
+    // The server with the first `from` in a workbook's file replaced (英語ワーク with a memo pad; term t1's questions 1 and 3
+    // in one review group).
+    void ServeEdited(string workbook, string from, string to)
     {
         string data = Server.App.DefaultDataDir, copy = Path.Combine(dir, "data");
         foreach (var f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
         {
-            string to = Path.Combine(copy, Path.GetRelativePath(data, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to, true);
+            string at = Path.Combine(copy, Path.GetRelativePath(data, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(at));
+            File.Copy(f, at, true);
         }
-        string wb = Path.Combine(copy, "workbooks", "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02.json");
-        File.WriteAllText(wb, File.ReadAllText(wb).Replace("\"has_memo\": false", "\"has_memo\": true"));
+        string wb = Path.Combine(copy, "workbooks", workbook + ".json"), s = File.ReadAllText(wb);
+        int i = s.IndexOf(from);
+        File.WriteAllText(wb, s.Substring(0, i) + to + s.Substring(i + from.Length));
         server = Server.App.Start(0, copy, Path.Combine(dir, "state"));
     }
 
@@ -119,7 +123,7 @@ public class GradingJobsTests : HostJob
     [Fact]
     public void J47_TheResultIsShownSentAndKeptLocallyOrKeptUnsent()
     {
-        Study();
+        Study(group: true);
         AnswerAndGrade();
         string screen = Finish();
         Assert.Contains("Title: \"採 点 結 果\"", screen);
@@ -130,6 +134,10 @@ public class GradingJobsTests : HostJob
         Assert.Contains("\"submitted\":true", File.ReadAllText(Path.Combine(App, "Homeworks", "hw-0001.json")));
         Assert.Single(Directory.GetFiles(Path.Combine(App, "Study", "qb-0001")));
         Assert.False(PlayerPrefs.HasKey("AnswerSaveData"));
+        // The review toggles: question 1's ticks question 3's, its group.
+        const string panels = "GradeResultCanvas/GradeResultScreen/GradeResultsPanel/ViewPort/Content/Panel/GradeResultPanel";
+        screen = Run("click " + panels + "1/Toggle", "show " + panels + "3");
+        Assert.Contains("Toggle: [x]", screen);
 
         Run("click GradeResultCanvas/BackWelcomeSceneButton", "wait 1");
         Run("click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"", "wait 2");
@@ -233,6 +241,10 @@ public class GradingJobsTests : HostJob
         string unsent = File.ReadAllText(Directory.GetFiles(Path.Combine(App, "MessageUnsent")).Single());
         Assert.Contains("もう一度", unsent);
         Assert.DoesNotContain("正解: ", unsent);
+        // Without a token the button explains the registration instead.
+        PlayerPrefs.DeleteKey("token");
+        Run("click Canvas_CommonDialog/panel/button0");
+        Assert.Contains("名前とグループIDを登録することで", Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/MessageButton", "show Canvas_CommonDialog"));
     }
 
     [Fact]

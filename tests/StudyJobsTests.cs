@@ -163,11 +163,11 @@ public class StudyJobsTests : HostJob
         Assert.True(Saved().data[2].user_answer_status);
         Run("call PencilFooterCanvas/PencilFooter/FreeLineDefaultBackButton FreelineDefaultButton.OnClick");
         Assert.False(Saved().data[2].user_answer_status);
-        Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1481,-969 1521,-969 1561,-969 1601,-969 1641,-969 1681,-969 1721,-969 1761,-969 1801,-969 1841,-969 1881,-969 1921,-969 1961,-969 2001,-969 2041,-969 2081,-969 2121,-969 2161,-969 2201,-969 2241,-969 2281,-969 2321,-969 2361,-969", "pointer " + Line + " up 2361,-969");
+        Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1481,-969 1521,-969 1561,-969 1601,-969 1641,-969 1681,-969 1721,-969 1761,-969 1801,-969 1841,-969 1881,-969 1921,-969 1961,-969 2001,-969 2041,-969 2081,-969 2121,-969 2161,-969 2201,-969 2241,-969 2281,-969 2321,-969 2361,-969");
         Assert.True(Answer(2).answer_result);
         Run("call PencilFooterCanvas/PencilFooter/FreeLineDefaultBackButton FreelineDefaultButton.OnClick");
         Assert.False(Answer(2).answer_result);
-        Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1481,-969 1521,-969 1561,-969 1601,-969 1641,-969 1681,-969 1721,-969 1761,-739 1801,-739 1841,-739 1881,-739 1921,-739 1961,-969 2001,-969 2041,-969 2081,-969 2121,-969 2161,-969 2201,-969 2241,-969 2281,-969 2321,-969 2361,-969", "pointer " + Line + " up 2361,-969");
+        Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1481,-969 1521,-969 1561,-969 1601,-969 1641,-969 1681,-969 1721,-969 1761,-739 1801,-739 1841,-739 1881,-739 1921,-739 1961,-969 2001,-969 2041,-969 2081,-969 2121,-969 2161,-969 2201,-969 2241,-969 2281,-969 2321,-969 2361,-969");
         Assert.False(Answer(2).answer_result);
         Assert.True(Saved().data[2].user_answer_status);
     }
