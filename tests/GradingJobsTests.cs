@@ -32,17 +32,6 @@ public class GradingJobsTests : HostJob
         Assert.Equal("StudyScene", Scene());
     }
 
-    // The app's JSON stores keep the data folder of their first use in static fields; a host process starts with one.
-    new void Boot(string link = null)
-    {
-        base.Boot(link);
-        foreach (var t in new[] { typeof(HomeworkJson), typeof(LastLearnedQuestionJson), typeof(SubmittedAllNumberJson) })
-        {
-            var f = t.GetField("_path", BindingFlags.Static | BindingFlags.NonPublic);
-            f.SetValue(null, Application.persistentDataPath + "/" + ((string)f.GetValue(null)).TrimEnd('/').Split('/').Last() + "/");
-        }
-    }
-
     // Answers 4 to the word question, views every question, writes the essay and grades (confirming).
     string AnswerAndGrade()
     {

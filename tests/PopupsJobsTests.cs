@@ -10,13 +10,13 @@ public class PopupsJobsTests : HostJob
     const string Player = "AudioCanvas/AudioContainer/AudioPanel(Clone)/AudioPlayer";
 
     // Signs in as taro and starts a term of なんでもドリル 1 behind the bookshelf's licence check, as StudyJobsTests does.
-    string Study(string block, string chapter, string section, string term)
+    string Study(string block, string chapter, string section, string term, string workbook = Drill)
     {
         Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
         const string m = "call WorkbooksManager WorkbooksManager.set_Current";
-        Run(m + "WorkBookId " + Drill, m + "BlockId " + block, m + "ChapterId " + chapter, m + "SectionId " + section, m + "TermId " + term);
+        Run(m + "WorkBookId " + workbook, m + "BlockId " + block, m + "ChapterId " + chapter, m + "SectionId " + section, m + "TermId " + term);
         var start = new GameObject("StartButton");
         start.AddComponent<Button>();
         start.AddComponent<LoadQuestionSceneWithResult>().LoadScene();
@@ -118,5 +118,66 @@ public class PopupsJobsTests : HostJob
         string popup = Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/DescriptionButton", "show ExpAndLinkPopupCanvas");
         Assert.Contains("Title: \"解説\"", popup);
         Assert.Contains("\"解説: 色\"", popup);
+    }
+
+    // The question images are downloaded into the app's Image folder before study and read from there (the first
+    // question's picture); the third question's animated GIF is decoded frame by frame and plays: red, then blue.
+    [Fact]
+    public void J54_QuestionImagesLoadFromTheAppsCacheAndTheGifAnimates()
+    {
+        Study("b1", "c1", "s1", "t1");
+        Assert.True(File.Exists(Path.Combine(App, "Image", "m-q1.png")));
+        Assert.True(File.Exists(Path.Combine(App, "Image", "m-gif1.gif")));
+        var image = GameObject.Find("ContentCanvas/QuestionPanel/QuestionInfo/Content/QuestionImagePanel/QuestionImage").GetComponent<Image>();
+        Assert.Equal(665, image.sprite.texture.width);
+        const string Header = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
+        Run(Header + "右", Header + "右");
+        var seen = new System.Collections.Generic.List<Color32>();
+        for (int i = 0; i < 20; i++) { Run("wait 0.05"); seen.Add(image.sprite.texture.GetPixels32()[0]); }
+        Assert.Equal(8, image.sprite.texture.width);
+        Assert.Contains(new Color32(255, 0, 0, 255), seen);
+        Assert.Contains(new Color32(0, 0, 255, 255), seen);
+    }
+
+    // The second question of Sentences (英語ワーク) is a LaTeX question: TEXDraw shows it without the $ delimiters; its
+    // math essay field is answered through its TEXDraw (as the handwriting pad fills it) and the answer is recorded.
+    [Fact]
+    public void J56_ALatexQuestionShowsThroughTexDrawAndItsFormulaIsAnswered()
+    {
+        Study("b1", "c1", "0", "t2", "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02");
+        string screen = Run("call HeaderCanvas/Header QuestionMoveButton.OnClick 右", "wait 1", "show");
+        Assert.Contains("QuestionLaTex: \"\\frac{1}{2} + \\frac{1}{2} を式で書きましょう。\"", screen);
+        Run("call \"NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content/AnswerField0-0/Scroll View/Viewport/Content/TexDraw\" TEXDraw.set_text \\frac{1}{2}+\\frac{1}{2}=1", "wait 0.5");
+        Assert.Contains("\"essay_user_answer\": \"\\\\frac{1}{2}+\\\\frac{1}{2}=1\"", PlayerPrefs.GetString("AnswerSaveData"));
+    }
+
+    // The first question's footer image 資料 shows as a thumbnail in the footer; clicking it opens the footer image modal
+    // with the picture.
+    [Fact]
+    public void J52_TheFooterImageShowsAndOpensInTheModal()
+    {
+        Study("b1", "c1", "s1", "t1");
+        const string Thumb = "FooterCanvas/Footer/FooterImagePanel/Viewport/Content/FooterImage(Clone)";
+        string footer = Run("show FooterCanvas");
+        Assert.Contains("Caption: \"資料\"", footer);
+        Assert.Equal(64, GameObject.Find(Thumb + "/Thumbnail").GetComponent<Image>().sprite.texture.width);
+        Assert.DoesNotContain("FooterImage1", Run("show FooterPopupCanvas"));
+        Assert.Contains("FooterImage1: image", Run("click " + Thumb + "/Thumbnail", "wait 1", "show FooterPopupCanvas"));
+        Assert.Equal(64, GameObject.Find("FooterPopupCanvas/SkillFooterImageModal/MovingPanel/MaskPanel/FooterImagePanel/FooterImage1").GetComponent<Image>().sprite.texture.width);
+    }
+
+    // The tap question's picture (t2's second question) zooms with the scale buttons and goes back to its size on reset.
+    [Fact]
+    public void J52_TheSkillImageZoomsAndResets()
+    {
+        Study("b1", "c1", "s2", "t2");
+        const string Tap = "SkillImageCanvas/Screen/SingleTapImagePanel";
+        Run("call HeaderCanvas/Header QuestionMoveButton.OnClick 右", "wait 0.5");
+        var panel = GameObject.Find(Tap).transform;
+        string a = panel.localScale.ToString();
+        Run("call " + Tap + " SkillImageScaleHandler.ControlScale positive");
+        string b = panel.localScale.ToString();
+        Run("call " + Tap + " SkillImageScaleHandler.ReturnDefault");
+        Assert.Fail(a + " " + b + " " + panel.localScale + Run("show SkillImageScaleHeaderCanvas"));
     }
 }
