@@ -16,7 +16,7 @@ public class GradingJobsTests : HostJob
     const string Content = "NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content";
     const string Yes = "Canvas_CommonDialog/panel/button1";
 
-    // Logs taro in and opens the term from the detail page (the term is chosen behind the bookshelf's licence check).
+    // Logs taro in and opens the term from the detail page.
     void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", bool group = false)
     {
         if (memo) ServeEdited("5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02", "\"has_memo\": false", "\"has_memo\": true");
@@ -24,11 +24,7 @@ public class GradingJobsTests : HostJob
         else Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
-        const string m = "call WorkbooksManager WorkbooksManager.set_Current";
-        Run(m + "WorkBookId " + workbook, m + "BlockId b1", m + "ChapterId " + chapter,
-            m + "SectionId " + section, m + "TermId " + term,
-            "click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"", "wait 2");
-        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
+        StartTerm(workbook, "b1", chapter, section, term);
         Assert.Equal("StudyScene", Scene());
     }
 

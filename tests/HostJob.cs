@@ -52,6 +52,19 @@ public abstract class HostJob : IDisposable
 
     protected static string Scene() { return SceneManager.GetActiveScene().name; }
 
+    // Opens a term with the detail page's start button (LoadQuestionSceneWithResult), through LoadingScene where its
+    // images are missing. The bookshelf's licence check keeps the user away from the contents (all licences are
+    // expired), so the term is chosen behind it, as a term row does (TermButton.SelectTerm).
+    protected static string StartTerm(string workbook, string block, string chapter, string section, string term)
+    {
+        const string m = "call WorkbooksManager WorkbooksManager.set_Current";
+        string shown = Run(m + "WorkBookId " + workbook, m + "BlockId " + block, m + "ChapterId " + chapter, m + "SectionId " + section,
+            m + "TermId " + term, "click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"", "wait 1");
+        // LoadingScene downloads the images on worker tasks that the frame loop doesn't see: give them real time.
+        for (int i = 0; i < 100 && Scene() == "LoadingScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
+        return shown;
+    }
+
     public virtual void Dispose()
     {
         server?.Dispose();

@@ -8,20 +8,13 @@ public class StudyJobsTests : HostJob
 {
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
 
-    // Signs in as taro and starts a term of なんでもドリル 1. The bookshelf's licence check keeps the user away from the
-    // contents (all licences are expired), so the term is chosen behind it as TermButton.SelectTerm does, and the detail
-    // page's start (LoadQuestionSceneWithResult) opens it.
+    // Signs in as taro and starts a term of なんでもドリル 1.
     string Study(string block, string chapter, string section, string term)
     {
         Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
-        const string m = "call WorkbooksManager WorkbooksManager.set_Current";
-        Run(m + "WorkBookId " + Drill, m + "BlockId " + block, m + "ChapterId " + chapter, m + "SectionId " + section, m + "TermId " + term);
-        Run("click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"");
-        // LoadingScene downloads the term's images first, on a worker task that the frame loop doesn't wait for:
-        // give it real time.
-        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
+        StartTerm(Drill, block, chapter, section, term);
         return Run("wait 1", "show");
     }
 
