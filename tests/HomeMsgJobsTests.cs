@@ -103,7 +103,7 @@ public class HomeMsgJobsTests : HostJob
         Login.textLinkProcessCount = 0;
         Boot("jaltalia://open?workbook_id=5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01&block_id=b1&chapter_id=c1&section_id=s1&term_id=t1");
         string screen = Run("call \"WorkbooksCanvas/WorkbookPanel(Clone)/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Header/SheetButton\" SheetButton.OpenSheetModal",
-            "show SheetCanvas");
+            "wait 1", "show SheetCanvas");
         Assert.Contains("SheetSectionName: \"第1章 見通し振り返りシート\"", screen);
         Assert.Contains("Heading: \"できるようになりたいこと\"", screen);
         screen = Run("type \"" + Sheet + "OutlookParts/Panel/Panel2/FormPairPanel(Clone)/Input\" 漢字を書けるようになりたい",

@@ -91,13 +91,13 @@ namespace UnityEngine
         }
 
         // Steps frames until nothing tracked, posted, requested or running as an async void method of the app is pending
-        // (then 3 quiet frames and 20 ms more, so that
+        // (then 10 quiet frames and 20 ms more, so that
         // the continuations of a task that just finished get posted and run).
         public static void Settle(float maxRealSeconds = 30)
         {
             var sw = Stopwatch.StartNew();
             double busy = 0;
-            for (int quiet = 0; (quiet < 3 || sw.Elapsed.TotalSeconds - busy < 0.02) && sw.Elapsed.TotalSeconds < maxRealSeconds;)
+            for (int quiet = 0; (quiet < 10 || sw.Elapsed.TotalSeconds - busy < 0.02) && sw.Elapsed.TotalSeconds < maxRealSeconds;)
             {
                 WaitTracked(1f / 30f);
                 Step();
@@ -286,7 +286,11 @@ namespace UnityEngine
         // Serialized fields of engine types still null on a project component of an object from an asset get blanks
         // named after the field (components on a new from-asset root of the current scene); null lists, arrays and
         // [Serializable] classes get empty ones.
-        static void FillBlanks(MonoBehaviour mb)
+        // A component added to an object from an asset (a prefab template too) gets its data at once, as Unity's
+        // serializer gives it on load; blank objects come when it wakes.
+        internal static void FillData(MonoBehaviour mb) { FillBlanks(mb, false); }
+
+        static void FillBlanks(MonoBehaviour mb, bool objects = true)
         {
             var engine = typeof(Object).Assembly;
             for (var t = mb.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
@@ -300,7 +304,7 @@ namespace UnityEngine
                         f.SetValue(mb, NewData(ft, 0));
                         continue;
                     }
-                    if (!typeof(Object).IsAssignableFrom(ft) || ft.Assembly != engine || ft.IsAbstract || f.GetValue(mb) != null) continue;
+                    if (!objects || !typeof(Object).IsAssignableFrom(ft) || ft.Assembly != engine || ft.IsAbstract || f.GetValue(mb) != null) continue;
                     if (ft == typeof(Object) || ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) continue;
                     try { f.SetValue(mb, Blank(ft, f.Name)); }
                     catch (Exception e) { Console.Error.WriteLine("No blank " + ft.Name + " for " + t.Name + "." + f.Name + ": " + e.Message); }

@@ -58,6 +58,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             components.Add(c);
+            if (fromAsset && c is MonoBehaviour mb && mb.GetType().Assembly != typeof(Object).Assembly) EngineRuntime.FillData(mb);
             if (!template) EngineRuntime.Added(c);
             return c;
         }

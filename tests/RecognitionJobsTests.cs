@@ -1,0 +1,89 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Issue 14's handwriting recognition (J55) and the contact-column and link pop-ups (J51) on the host's path.
+public class RecognitionJobsTests : HostJob
+{
+    const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
+    const string Field = "NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content/AnswerFieldPanel0-1/Container/AnswerField";
+    const string Pad = "TextRecognizeCanvas(Clone)/TextRecognizePanel/";
+
+    // taro studies なんでもドリル 1 term t1 (q-a1: a math word field) with the workbook's answer input method, each question
+    // carrying a contact-column message with a link.
+    void Study(string inputMethod = "handwriting")
+    {
+        string data = Server.App.DefaultDataDir, copy = Path.Combine(dir, "data");
+        foreach (var f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(copy, Path.GetRelativePath(data, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to, true);
+        }
+        string wb = Path.Combine(copy, "workbooks", Drill + ".json");
+        File.WriteAllText(wb, File.ReadAllText(wb).Replace("\"answer_input_method\": \"keyboard\"", "\"answer_input_method\": \"" + inputMethod + "\"")
+            .Replace("\"content\": \"\",", "\"content\": \"<link=\\\"http://127.0.0.1/contact\\\">お知らせ</link>\","));
+        server = Server.App.Start(0, copy, Path.Combine(dir, "state"));
+        Boot();
+        LogIn("taro@example.com", "taro-pass1");
+        const string m = "call WorkbooksManager WorkbooksManager.set_Current";
+        Run(m + "WorkBookId " + Drill, m + "BlockId b1", m + "ChapterId c1", m + "SectionId s1", m + "TermId t1",
+            "click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"");
+        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
+        Run("wait 1");
+        Assert.Equal("StudyScene", Scene());
+    }
+
+    // One straight stroke down the pad's writing box (the server's stand-in reads it as "1").
+    static void Stroke()
+    {
+        const string square = Pad + "WhiteBoard/WritingSpace/square0";
+        Run("pointer " + square + " down 100,-50", "drag " + square + " 100,-50 100,-100 101,-150 100,-200 100,-250",
+            "pointer " + square + " up 100,-250");
+    }
+
+    [Fact]
+    public void J55_AStrokeDrawnOnThePadIsRecognisedIntoTheWordField()
+    {
+        Study();
+        Assert.DoesNotContain("TextRecognizePanel", Run("show"));
+        Assert.Contains("TextRecognizePanel", Run("click " + Field, "show"));
+        Stroke();
+        Run("click " + Pad + "Recognize", "wait 1");
+        Assert.Contains("TexDraw: \"1\"", Run("show " + Pad + "Panel/WordTextPanel"));
+        string screen = Run("click " + Pad + "Panel/ReflectAnswerFieldButton", "wait 0.5", "show");
+        Assert.DoesNotContain("TextRecognizePanel", screen);
+        Assert.Contains("TexDraw: \"1\"", Run("show " + Field));
+        Assert.Equal("1", JsonUtility.FromJson<SaveData>(PlayerPrefs.GetString("AnswerSaveData")).data[0].user_answers[0].word_user_answer);
+
+        // A token the server no longer takes: the session-expired dialog, then the login screen without the token.
+        var token = JsonUtility.FromJson<Jaltalia.AccessToken>(PlayerPrefs.GetString("token"));
+        token.access_token = "expired";
+        PlayerPrefs.SetString("token", JsonUtility.ToJson(token));
+        Run("click " + Field);
+        Stroke();
+        Assert.Contains("ログインの有効期限が切れました。", Run("click " + Pad + "Recognize", "wait 1", "show Canvas_CommonDialog"));
+        Run("click Canvas_CommonDialog/panel/button0", "wait 1");
+        Assert.Equal("LoginScene2", Scene());
+        Assert.False(PlayerPrefs.HasKey("token"));
+    }
+
+    [Fact]
+    public void J51_ContactColumnAndWorkbookLinksOpenTheirPopupsAndUrls()
+    {
+        Study("keyboard");
+        const string Contact = "ContactPopupCanvas/ContactColumnPopupPanel";
+        Assert.Contains("ContactColumnPopupButton: button, \"連絡欄\"", Run("show"));
+        Assert.Contains("Text_Ruby: \"<link=\"http://127.0.0.1/contact\">お知らせ</link>\"",
+            Run("click FooterCanvas/Footer/ContactColumnPopupButton", "show " + Contact));
+        Run("click " + Contact + "/TextPanel/Content/Text_Ruby");
+        Assert.Equal("http://127.0.0.1/contact", Application.OpenedUrls[^1]);
+        Run("click " + Contact + "/TitlePanel/CloseButton");
+        Assert.DoesNotContain("ContactColumnPopupPanel", Run("show"));
+
+        const string Row = "ExpAndLinkPopupCanvas/YellowPopUpPanel/Viewport/WorkBookLinkPanel/ExternalLinkText(Clone)";
+        Assert.Contains("ExternalLinkText(Clone): button, \"・参考ページ\"", Run("click HeaderCanvas/Header/WorkBookButton", "show"));
+        Run("click " + Row);
+        Assert.Equal("http://127.0.0.1/reference", Application.OpenedUrls[^1]);
+    }
+}
