@@ -21,7 +21,7 @@ public class PopupsJobsTests : HostJob
         start.AddComponent<Button>();
         start.AddComponent<LoadQuestionSceneWithResult>().LoadScene();
         // The loading scene downloads the images in real time.
-        for (int i = 0; i < 40 && Scene() != "StudyScene"; i++) { Run("wait 0.5"); System.Threading.Thread.Sleep(50); }
+        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { Run("wait 0.1"); System.Threading.Thread.Sleep(100); }
         return Run("wait 1", "show");
     }
 
@@ -174,10 +174,13 @@ public class PopupsJobsTests : HostJob
         const string Tap = "SkillImageCanvas/Screen/SingleTapImagePanel";
         Run("call HeaderCanvas/Header QuestionMoveButton.OnClick 右", "wait 0.5");
         var panel = GameObject.Find(Tap).transform;
-        string a = panel.localScale.ToString();
+        Assert.Equal(1f, panel.localScale.x);
         Run("call " + Tap + " SkillImageScaleHandler.ControlScale positive");
-        string b = panel.localScale.ToString();
+        Assert.Equal(1.5f, panel.localScale.x, 3);
+        Run("call " + Tap + " SkillImageScaleHandler.ControlScale negative");
+        Run("call " + Tap + " SkillImageScaleHandler.ControlScale positive", "call " + Tap + " SkillImageScaleHandler.ControlScale positive");
+        Assert.Equal(2f, panel.localScale.x, 3);
         Run("call " + Tap + " SkillImageScaleHandler.ReturnDefault");
-        Assert.Fail(a + " " + b + " " + panel.localScale + Run("show SkillImageScaleHeaderCanvas"));
+        Assert.Equal(1f, panel.localScale.x, 3);
     }
 }
