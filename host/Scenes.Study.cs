@@ -14,9 +14,6 @@ namespace Host
             // Controller.Awake finds the wait circle by name (GameObject.Find sees active objects only); Start shows it
             // and WaitCircle hides it when the question's images have loaded.
             SceneManager.GetActiveScene().GetRootGameObjects().First(go => go.name == "CanvasWaitCircle").SetActive(true);
-            // TapController.AfterTapProcess takes no tap while the dialog's "Panel_Common" shows (the host names the
-            // dialog's panel "panel"; this one stays hidden).
-            Child(GameObject.Find("Canvas_CommonDialog"), "Panel_Common").SetActive(false);
 
             Wire("HeaderCanvas", "Header", "QuestionMoveButton", "leftButton", "Header/PrevQuestionButton");
             Wire("HeaderCanvas", "Header", "QuestionMoveButton", "rightButton", "Header/NextQuestionButton");

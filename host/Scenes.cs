@@ -115,13 +115,14 @@ namespace Host
             Root("Controller", typeof(Controller));
         }
 
-        // Canvas_CommonDialog: the app's dialog, its panel hidden until a message is shown.
+        // Canvas_CommonDialog: the app's dialog, its panel (Panel_Common, as TapController finds it) hidden until a
+        // message is shown.
         static GameObject Dialog()
         {
             var go = Root("Canvas_CommonDialog");
             var d = go.AddComponent<CommonDialog>();
             d.canvas = go;
-            d.panel = Child(go, "panel");
+            d.panel = Child(go, "Panel_Common");
             d.panel.SetActive(false);
             d.textMessage = Child<Text>(d.panel, "textMessage");
             d.button0 = Button(d.panel, "button0", d.pressButton1).gameObject;

@@ -14,7 +14,7 @@ public class GradingJobsTests : HostJob
     const string Grade = Header + "/GradeButtonPanel/GradeButton";
     const string Result = Header + "/GradeButtonPanel/GradeResultButton";
     const string Content = "NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content";
-    const string Yes = "Canvas_CommonDialog/panel/button1";
+    const string Yes = "Canvas_CommonDialog/Panel_Common/button1";
 
     // Logs taro in and opens the term from the detail page.
     void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", bool group = false)
@@ -132,7 +132,7 @@ public class GradingJobsTests : HostJob
         screen = Finish();
         Assert.Contains("解答の送信に失敗しました。", screen);
         Assert.Contains("\"question_bundle_id\":\"qb-0001\"", File.ReadAllText(Directory.GetFiles(Path.Combine(App, "AnswerUnsent")).Single()));
-        Assert.Contains("Title: \"採 点 結 果\"", Run("click Canvas_CommonDialog/panel/button0", "show"));
+        Assert.Contains("Title: \"採 点 結 果\"", Run("click Canvas_CommonDialog/Panel_Common/button0", "show"));
     }
 
     [Fact]
@@ -219,7 +219,7 @@ public class GradingJobsTests : HostJob
             Assert.Contains("正解: ", sent);
             Assert.Contains("解答: ", sent);
         }
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
         server.Dispose();
         Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/MessageButton", "type MessageCanvas/MessagePanel/MessageInput もう一度", "click MessageCanvas/MessagePanel/SendButton");
         Assert.Contains("メッセージの送信に失敗しました。", Run("show Canvas_CommonDialog"));
@@ -228,7 +228,7 @@ public class GradingJobsTests : HostJob
         Assert.DoesNotContain("正解: ", unsent);
         // Without a token the button explains the registration instead.
         PlayerPrefs.DeleteKey("token");
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
         Assert.Contains("名前とグループIDを登録することで", Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/MessageButton", "show Canvas_CommonDialog"));
     }
 

@@ -231,7 +231,7 @@ public class HomeJobsTests : HostJob
         Run("click " + Header + "/StartButton");
         Assert.Equal("LoadingScene", Scene());
         Assert.Contains("textMessage: \"画像データの読み込みに失敗しました。", Run("show"));
-        Run("click Canvas_CommonDialog/panel/button0", "wait 1");
+        Run("click Canvas_CommonDialog/Panel_Common/button0", "wait 1");
         Assert.Equal("WelcomeScene", Scene());
     }
 
@@ -276,7 +276,7 @@ public class HomeJobsTests : HostJob
         OpenAgain(Drill, "c1", "s1", "t1");
         Assert.Equal("list", PlayerPrefs.GetString("PREV_LIST_DISPLAY"));
         StopServer();
-        Run("click " + Header + "/StartButton", "click Canvas_CommonDialog/panel/button0", "wait 1");
+        Run("click " + Header + "/StartButton", "click Canvas_CommonDialog/Panel_Common/button0", "wait 1");
         Assert.Equal("WelcomeScene", Scene());
         string list = Run("show WorkbooksCanvas");
         Assert.Contains("Name: \"英語ワーク\"", list);

@@ -113,7 +113,7 @@ public class HomeMsgJobsTests : HostJob
         Assert.Contains("漢字を書けるようになりたい", File.ReadAllText(Path.Combine(App, "Sheets", "sheets.json")));
 
         // No server: the sheet stays queued for the next start.
-        Run("click Canvas_CommonDialog/panel/button0",
+        Run("click Canvas_CommonDialog/Panel_Common/button0",
             "call \"WorkbooksCanvas/WorkbookPanel(Clone)/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Header/SheetButton\" SheetButton.OpenSheetModal");
         Api.api_server = "http://127.0.0.1:9/";   // nothing listens there
         try

@@ -33,10 +33,10 @@ public class HostTests : HostJob
         Serve();
         Boot();
         Assert.Contains("textMessage: \"ログインに失敗しました\"", LogIn("taro@example.com", "wrong-pass"));
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
         Assert.Contains("textMessage: \"ログインに失敗しました\"", LogIn("taro@example.com", ""));
         Assert.False(PlayerPrefs.HasKey("token"));
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
 
         string screen = LogIn("taro@example.com", "taro-pass1");
         Assert.Equal("WelcomeScene", Scene());
@@ -70,14 +70,14 @@ public class HostTests : HostJob
         Serve("{\"version\":\"4.0.1\",\"maintenance\":true,\"maintenance_message\":\"工事中です\",\"force_update\":false}");
         Boot();
         Assert.Contains("textMessage: \"工事中です\"", Run("show"));
-        string again = Run("click Canvas_CommonDialog/panel/button0", "show");
+        string again = Run("click Canvas_CommonDialog/Panel_Common/button0", "show");
         Assert.Contains("textMessage: \"工事中です\"", again);
         Assert.DoesNotContain("inputFieldId", again);
         server.Dispose();
 
         Serve("{\"version\":\"4.0.1\",\"maintenance\":false,\"force_update\":true}");
         Boot();
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
         Assert.Contains(Setting.VERSION_UP_URL, Application.OpenedUrls);
         Assert.Equal("LoginScene2", Scene());
         server.Dispose();
@@ -85,7 +85,7 @@ public class HostTests : HostJob
         Serve("{\"version\":\"4.0.2\",\"maintenance\":false,\"force_update\":false}");
         Boot();
         Assert.Contains("アプリの新しいバージョンがあります", LogIn("taro@example.com", "taro-pass1"));
-        Run("click Canvas_CommonDialog/panel/button2");
+        Run("click Canvas_CommonDialog/Panel_Common/button2");
         Assert.Equal("WelcomeScene", Scene());
         Assert.Equal("4.0.2", PlayerPrefs.GetString("last_check_latest_version"));
     }

@@ -96,6 +96,7 @@ public class PluginTests
     [Fact]
     public void DeepLinkGivenAtStartReachesTheFirstSubscriberOnce()
     {
+        EngineRuntime.Reset(); // an earlier run's subscribers (a Login) are gone
         DeepLinkManager.StartWith("jaltalia://open?workbook_id=3&term_id=9");
         var got = new List<string>();
         LinkActivationHandler h = s => got.Add(s.RawQueryString);

@@ -78,7 +78,7 @@ public class PopupsJobsTests : HostJob
         System.Threading.Tasks.Task.Run(server.Dispose).Wait();
         server = null;
         Host.Program.Boot(url, App);
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
         string written = Await(Path.Combine(App, "log.txt"), "FormatException");
         Assert.Contains("FormatException", written);
         Assert.Contains("\"currentScene\":\"WelcomeScene\"", written);
@@ -112,7 +112,7 @@ public class PopupsJobsTests : HostJob
     {
         Study("b1", "c1", "s1", "t1");
         const string Header = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
-        Run(Header + "右", Header + "右", "click HeaderCanvas/Header/GradeButtonPanel/GradeButton", "click Canvas_CommonDialog/panel/button1", "wait 3");
+        Run(Header + "右", Header + "右", "click HeaderCanvas/Header/GradeButtonPanel/GradeButton", "click Canvas_CommonDialog/Panel_Common/button1", "wait 3");
         Run("call HeaderCanvas/Header/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber2 QuestionMenuButton.PushMenuPanel 2");
         Assert.DoesNotContain("YellowPopUpPanel", Run("show"));
         string popup = Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/DescriptionButton", "show ExpAndLinkPopupCanvas");

@@ -63,7 +63,7 @@ public class RecognitionJobsTests : HostJob
         Run("click " + Field);
         Stroke();
         Assert.Contains("ログインの有効期限が切れました。", Run("click " + Pad + "Recognize", "wait 1", "show Canvas_CommonDialog"));
-        Run("click Canvas_CommonDialog/panel/button0", "wait 1");
+        Run("click Canvas_CommonDialog/Panel_Common/button0", "wait 1");
         Assert.Equal("LoginScene2", Scene());
         Assert.False(PlayerPrefs.HasKey("token"));
     }

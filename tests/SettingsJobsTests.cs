@@ -56,7 +56,7 @@ public class SettingsJobsTests : HostJob
 
         Run("click canvasChangePasswordComplete/buttonClose", "wait 1", "click CanvasSetting/Button8");
         Assert.Contains("ログインに失敗しました", LogIn("hanako@example.com", "hanako-pass1"));
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
         LogIn("hanako@example.com", "hanako-pass2");
         Assert.Equal("WelcomeScene", Scene());
     }
@@ -97,19 +97,19 @@ public class SettingsJobsTests : HostJob
         screen = Run("type InputGroupCode/Input SAKURA2", "click InputGroupCode/Button", "show GroupLicenseCanvas/ConfirmModal");
         Assert.Contains("Item3: \"グループ名：　1年2組\"", screen);
         Assert.Contains("グループ所属申請が完了しました。", Run("click GroupLicenseCanvas/ConfirmModal/EnterButton", "show Canvas_CommonDialog"));
-        screen = Run("click Canvas_CommonDialog/panel/button0", "show GroupLicenseCanvas");
+        screen = Run("click Canvas_CommonDialog/Panel_Common/button0", "show GroupLicenseCanvas");
         Assert.Contains("GroupName\n                Text: \"1年2組\"", screen.Replace("\r", ""));
         Assert.Contains("Applying", screen);
         Assert.Single(Directory.GetFiles(Path.Combine(App, "Groups")));
 
         Run("click GroupTable/Records/GroupRecord1/Applying/Button", "click GroupLicenseCanvas/ConfirmModal/EnterButton");
-        Assert.Contains("NoGroupsText", Run("click Canvas_CommonDialog/panel/button0", "show GroupLicenseCanvas"));
+        Assert.Contains("NoGroupsText", Run("click Canvas_CommonDialog/Panel_Common/button0", "show GroupLicenseCanvas"));
         Assert.Empty(Directory.GetFiles(Path.Combine(App, "Groups")));
 
         Assert.Contains("入力されたシリアルコードは無効です。", Run("type InputLicenseKey/Input ABCD-1234", "click InputLicenseKey/Button", "show Canvas_CommonDialog"));
-        Run("click Canvas_CommonDialog/panel/button0", "click LicenseTable/Records/LicenseRecord1/LicenseKey/ReleaseButton");
+        Run("click Canvas_CommonDialog/Panel_Common/button0", "click LicenseTable/Records/LicenseRecord1/LicenseKey/ReleaseButton");
         Assert.Contains("すでに解除済のシリアルコードです。", Run("click GroupLicenseCanvas/ConfirmModal/EnterButton", "show Canvas_CommonDialog"));
-        Run("click Canvas_CommonDialog/panel/button0", "wait 1");
+        Run("click Canvas_CommonDialog/Panel_Common/button0", "wait 1");
         Assert.Equal("WelcomeScene", Scene());
         Assert.Single(Directory.GetFiles(Path.Combine(App, "Licenses")));
     }
@@ -158,7 +158,7 @@ public class SettingsJobsTests : HostJob
         Run("click CanvasSetting/AccountDeleteModal/EnterButton", "wait 1");
         Assert.Equal("LoginScene2", Scene());
         Assert.Contains("ログインに失敗しました", LogIn("hanako@example.com", "hanako-pass1"));
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
         LogIn("taro@example.com", "taro-pass1");
         Assert.Equal("WelcomeScene", Scene());
     }

@@ -17,12 +17,12 @@ public class SigninJobsTests : HostJob
         Assert.Equal("KariScene", Scene());
         Assert.Contains("本登録手続きメールを再送しました", Run("click canvasKari/buttonMail", "show"));
         Assert.Contains("kari@example.com", File.ReadAllText(Path.Combine(dir, "state", "state.json")));
-        Run("click Canvas_CommonDialog/panel/button0", "click canvasKari/buttonLogin");
+        Run("click Canvas_CommonDialog/Panel_Common/button0", "click canvasKari/buttonLogin");
         Assert.Equal("LoginScene2", Scene());
 
         Kari.email = null; // the app started again: the login's e-mail is gone
         Assert.Contains("ログインの有効期限が切れました", Run("scene KariScene", "click canvasKari/buttonMail", "show"));
-        Run("click Canvas_CommonDialog/panel/button0");
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
         Assert.Equal("LoginScene2", Scene());
     }
 
@@ -58,11 +58,11 @@ public class SigninJobsTests : HostJob
         Run("type canvasRegist/inputField_Name 四郎", "type canvasRegist/inputField_NameKana しろう", "click canvasRegist/buttonRegist");
         Assert.Contains("すでに登録済のメールアドレスです。", Run("click canvasRegistConfirm/buttonConfirmRegist", "show"));
         RegistLink.email_tmp = "shiro@example.com";
-        Run("click Canvas_CommonDialog/panel/button0", "scene RegistLinkScene", "type canvasRegist/inputField_Name 四郎",
+        Run("click Canvas_CommonDialog/Panel_Common/button0", "scene RegistLinkScene", "type canvasRegist/inputField_Name 四郎",
             "type canvasRegist/inputField_NameKana しろう", "type canvasRegist/inputField_GroupId NOPE", "click canvasRegist/buttonRegist");
         Assert.Contains("入力されたグループIDが存在しません。", Run("click canvasRegistConfirm/buttonConfirmRegist", "show"));
 
-        Run("click Canvas_CommonDialog/panel/button0", "click canvasRegistConfirm/buttonConfirmCancel",
+        Run("click Canvas_CommonDialog/Panel_Common/button0", "click canvasRegistConfirm/buttonConfirmCancel",
             "type canvasRegist/inputField_GroupId SAKURA1", "click canvasRegist/buttonRegist", "click canvasRegistConfirm/buttonConfirmRegist");
         Assert.Contains("canvasSetGroupComplete", Run("show"));
         Assert.Equal(1, PlayerPrefs.GetInt("external_user"));
@@ -86,11 +86,11 @@ public class SigninJobsTests : HostJob
             "type canvasRegist/inputField_Password2 jiro-pass1", "type canvasRegist/inputField_Name 次郎",
             "type canvasRegist/inputField_NameKana じろう", "click canvasRegist/buttonRegist");
         Assert.Contains("すでに登録済のメールアドレスです。", Run("click canvasRegistConfirm/buttonConfirm", "show"));
-        Run("click Canvas_CommonDialog/panel/button0", "click canvasRegistConfirm/buttonModify",
+        Run("click Canvas_CommonDialog/Panel_Common/button0", "click canvasRegistConfirm/buttonModify",
             "type canvasRegist/inputField_LoginId jiro@example.com", "type canvasRegist/inputField_GroupId NOPE", "click canvasRegist/buttonRegist");
         Assert.Contains("入力されたグループIDが存在しません。", Run("click canvasRegistConfirm/buttonConfirm", "show"));
 
-        Run("click Canvas_CommonDialog/panel/button0", "click canvasRegistConfirm/buttonModify",
+        Run("click Canvas_CommonDialog/Panel_Common/button0", "click canvasRegistConfirm/buttonModify",
             "type canvasRegist/inputField_GroupId SAKURA1", "click canvasRegist/buttonRegist", "click canvasRegistConfirm/buttonConfirm");
         Assert.Equal("KariScene", Scene());
         string state = File.ReadAllText(Path.Combine(dir, "state", "state.json"));

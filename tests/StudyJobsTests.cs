@@ -92,7 +92,7 @@ public class StudyJobsTests : HostJob
         Assert.Contains("文字カウント :\u3000201/200文字", screen);
         Assert.Contains("textMessage: \"入力可能な最大文字数を超えている解答欄があります。\"", screen);
         Assert.Contains("QuestionRuby: \"好きな季節と その理由を 書きましょう。\"", screen);
-        screen = Run("click Canvas_CommonDialog/panel/button0", "show");
+        screen = Run("click Canvas_CommonDialog/Panel_Common/button0", "show");
         Assert.Contains("QuestionRuby: \"りんごの色は どれ？\"", screen);
     }
 
