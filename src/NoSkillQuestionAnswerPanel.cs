@@ -1424,6 +1424,11 @@ public class NoSkillQuestionAnswerPanel : MonoBehaviour
     /// </summary>
     public void TenKeyEventAddListener(GameObject gameObject, TEXDraw targetTexDraw)
     {
+        if (tenKeyCanvas == null) tenKeyCanvas = controller.CreateGameObject(null, "TenKeyCanvas", true).GetComponent<Canvas>();
+        EventTrigger.Entry entry = new EventTrigger.Entry();
+        entry.eventID = EventTriggerType.PointerClick;
+        entry.callback.AddListener((data) => { OnclickTenKeyCanvas(gameObject, targetTexDraw); });
+        gameObject.GetComponent<EventTrigger>().triggers.Add(entry);
     }
     public void OnclickTenKeyCanvas(GameObject gameObject, TEXDraw targetTexDraw)
     {

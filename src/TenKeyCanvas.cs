@@ -26,6 +26,48 @@ public class TenKeyCanvas : MonoBehaviour
     }
 
     /// <summary>
+    /// A key types its text at the end of target: a digit, "-", "." (decimal key) or a part of a fraction
+    /// 1\frac{1}{2} (fraction keys "\frac{", "}{", "}").
+    /// </summary>
+    public void OnClickKey(string key)
+    {
+        if (target == null || (key == "." && !decimalEnabled) || (key.Contains("{") || key.Contains("}")) && !fractionEnabled)
+        {
+            return;
+        }
+        target.text += key;
+    }
+
+    /// <summary>
+    /// Deletes the last key's text (a whole fraction part at once).
+    /// </summary>
+    public void OnClickBackspace()
+    {
+        if (target == null || target.text.Length == 0)
+        {
+            return;
+        }
+        string text = target.text;
+        foreach (string part in new[] { "\\frac{", "}{" })
+        {
+            if (text.EndsWith(part))
+            {
+                target.text = text.Substring(0, text.Length - part.Length);
+                return;
+            }
+        }
+        target.text = text.Substring(0, text.Length - 1);
+    }
+
+    /// <summary>
+    /// Enter: the answer is in target; the pad closes.
+    /// </summary>
+    public void OnClickEnter()
+    {
+        gameObject.SetActive(false);
+    }
+
+    /// <summary>
     /// Empties the field the pad types into.
     /// </summary>
     public void Clear()
