@@ -203,6 +203,24 @@ public class GradingJobsTests : HostJob
     }
 
     [Fact]
+    public void J57_TheFlagShowsInTheQuestionMenuUntilGrading()
+    {
+        Study();
+        var flag = GameObject.Find(Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber1").transform.Find("FlagImage1").gameObject;
+        Assert.False(flag.activeSelf);
+        Assert.Contains("FlagButton: button", Run("show " + Header));
+        Run("click " + Header + "/FlagButton", "wait 0.1");
+        Assert.True(flag.activeSelf);
+        Assert.False(flag.transform.parent.parent.Find("QuestionNumber2/FlagImage2").gameObject.activeSelf);
+        Run("click " + Header + "/FlagButton", "wait 0.1");
+        Assert.False(flag.activeSelf);
+        Run("click " + Header + "/FlagButton", "wait 0.1");
+        AnswerAndGrade();
+        Assert.False(flag.activeSelf);
+        Assert.DoesNotContain("FlagButton", Run("show " + Header));
+    }
+
+    [Fact]
     public void J50_AMessageToTheTeacherCarriesTheAnswersOrWaitsUnsent()
     {
         Study();
@@ -276,6 +294,44 @@ public class GradingJobsTests : HostJob
         Assert.Contains("\"answer_result\": false", Third());
         Run(undo);
         Assert.Contains("\"answer_result\": true", Third());
+    }
+
+    // Term t2's question 1: the user marks 猫 (character 3) of 吾輩は猫である。, the model answer is 吾輩 (0–1); x -50..50, 6.25 a
+    // character (see StudyJobsTests.Mark).
+    [Fact]
+    public void J46_TheMarkerModelAnswerIsDrawnBesideTheUsersMark()
+    {
+        Study(section: "s2", term: "t2");
+        const string marker = "MarkerCanvas/MarkerScreen/MarkerInputField";
+        Run("pointer " + marker + " down -31.25,0", "drag " + marker + " -31.25,0 -25,0", "pointer " + marker + " up -25,0");
+        Run("call " + Header + " QuestionMoveButton.OnClick 右", "call " + Header + " QuestionMoveButton.OnClick 右",
+            "call " + Header + " QuestionMoveButton.OnClick 左", "call " + Header + " QuestionMoveButton.OnClick 左", "click " + Grade);
+        string screen = Run("click " + Yes, "wait 1", "show");
+        // The model answer in bold blue, the user's mark as marked.
+        Assert.Contains("MarkerAnswerField: input \"<color=#2878DC><b>吾輩</b></color>は<mark=#FF1DCEaa>猫</mark>である。", screen);
+        Assert.Contains("正解 （必須）", screen);
+        Assert.Contains("JudgeIcon1: image icon_batu", screen);
+        Assert.Contains("SkillModelAnswerImage(Clone): image skillIncorrect", screen);
+    }
+
+    // Term t2's question 3: a free line drawn as in J48; after grading its model line is drawn over the image.
+    [Fact]
+    public void J46_TheFreeLineModelAnswerIsDrawnAfterGrading()
+    {
+        Study(section: "s2", term: "t2");
+        Run("call " + Header + " QuestionMoveButton.OnClick 右", "call " + Header + " QuestionMoveButton.OnClick 右", "wait 1");
+        var image = GameObject.Find(Line + "/Image").transform;
+        string Drawn() => string.Join(",", image.Cast<Transform>().Select(c => c.name));
+        Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1641,-969 1841,-969 2041,-969 2241,-969 2361,-969");
+        Assert.DoesNotContain("LineRendererObject", Drawn());
+        Run("click " + Grade, "click " + Yes, "wait 1");
+        string screen = Run("call " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber3 QuestionMenuButton.PushMenuPanel 3", "wait 0.1", "show");
+        // The model line (one object a segment) and the outline of the area to avoid (CommonSkillDraw), beside the user's line.
+        Assert.Contains("LineRendererObject01,", Drawn());
+        Assert.Contains("IncorrectJudgeObject01Line", Drawn());
+        Assert.Contains("FreeLineObject0", Drawn());
+        Assert.Contains("正解　　　　：点線", screen);
+        Assert.Contains("SkillModelAnswerImage(Clone): image skillCorrect", screen);
     }
 
     // The saved answer of question 3.
