@@ -9,19 +9,13 @@ public class PopupsJobsTests : HostJob
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
     const string Player = "AudioCanvas/AudioContainer/AudioPanel(Clone)/AudioPlayer";
 
-    // Signs in as taro and starts a term of なんでもドリル 1 behind the bookshelf's licence check, as StudyJobsTests does.
+    // Signs in as taro and starts a term of なんでもドリル 1.
     string Study(string block, string chapter, string section, string term, string workbook = Drill)
     {
         Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
-        const string m = "call WorkbooksManager WorkbooksManager.set_Current";
-        Run(m + "WorkBookId " + workbook, m + "BlockId " + block, m + "ChapterId " + chapter, m + "SectionId " + section, m + "TermId " + term);
-        var start = new GameObject("StartButton");
-        start.AddComponent<Button>();
-        start.AddComponent<LoadQuestionSceneWithResult>().LoadScene();
-        // The loading scene downloads the images in real time.
-        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { Run("wait 0.1"); System.Threading.Thread.Sleep(100); }
+        StartTerm(workbook, block, chapter, section, term);
         return Run("wait 1", "show");
     }
 

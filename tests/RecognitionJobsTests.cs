@@ -26,10 +26,7 @@ public class RecognitionJobsTests : HostJob
         server = Server.App.Start(0, copy, Path.Combine(dir, "state"));
         Boot();
         LogIn("taro@example.com", "taro-pass1");
-        const string m = "call WorkbooksManager WorkbooksManager.set_Current";
-        Run(m + "WorkBookId " + Drill, m + "BlockId b1", m + "ChapterId c1", m + "SectionId s1", m + "TermId t1",
-            "click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"");
-        for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
+        StartTerm(Drill, "b1", "c1", "s1", "t1");
         Run("wait 1");
         Assert.Equal("StudyScene", Scene());
     }
