@@ -49,17 +49,7 @@ public class GradingJobsTests : HostJob
     // in one review group).
     void ServeEdited(string workbook, string from, string to)
     {
-        string data = Server.App.DefaultDataDir, copy = Path.Combine(dir, "data");
-        foreach (var f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-        {
-            string at = Path.Combine(copy, Path.GetRelativePath(data, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(at));
-            File.Copy(f, at, true);
-        }
-        string wb = Path.Combine(copy, "workbooks", workbook + ".json"), s = File.ReadAllText(wb);
-        int i = s.IndexOf(from);
-        File.WriteAllText(wb, s.Substring(0, i) + to + s.Substring(i + from.Length));
-        server = Server.App.Start(0, copy, Path.Combine(dir, "state"));
+        ServeEdited("workbooks/" + workbook + ".json", s => { int i = s.IndexOf(from); return s.Substring(0, i) + to + s.Substring(i + from.Length); });
     }
 
     // The objects drawn on the memo pad's writing space.

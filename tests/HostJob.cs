@@ -19,20 +19,23 @@ public abstract class HostJob : IDisposable
     // The server on a free port; config replaces its cf.json.
     protected void Serve(string config = null)
     {
-        string data = Server.App.DefaultDataDir;
-        if (config != null)
+        if (config != null) ServeEdited("config.json", _ => config);
+        else server = Server.App.Start(0, Server.App.DefaultDataDir, Path.Combine(dir, "state"));
+    }
+
+    // The server on a copy of its data in which one file (its path under the data folder) is rewritten by edit.
+    protected void ServeEdited(string file, Func<string, string> edit)
+    {
+        string data = Server.App.DefaultDataDir, copy = Path.Combine(dir, "data");
+        foreach (var f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
         {
-            string copy = Path.Combine(dir, "data");
-            foreach (var f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-            {
-                string to = Path.Combine(copy, Path.GetRelativePath(data, f));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(f, to, true);
-            }
-            File.WriteAllText(Path.Combine(copy, "config.json"), config);
-            data = copy;
+            string to = Path.Combine(copy, Path.GetRelativePath(data, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to, true);
         }
-        server = Server.App.Start(0, data, Path.Combine(dir, "state"));
+        string edited = Path.Combine(copy, file);
+        File.WriteAllText(edited, edit(File.ReadAllText(edited)));
+        server = Server.App.Start(0, copy, Path.Combine(dir, "state"));
     }
 
     protected void Boot(string link = null) { Host.Program.Boot(server.Url, App, link); }

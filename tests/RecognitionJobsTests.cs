@@ -13,17 +13,8 @@ public class RecognitionJobsTests : HostJob
     // carrying a contact-column message with a link.
     void Study(string inputMethod = "handwriting")
     {
-        string data = Server.App.DefaultDataDir, copy = Path.Combine(dir, "data");
-        foreach (var f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(copy, Path.GetRelativePath(data, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to, true);
-        }
-        string wb = Path.Combine(copy, "workbooks", Drill + ".json");
-        File.WriteAllText(wb, File.ReadAllText(wb).Replace("\"answer_input_method\": \"keyboard\"", "\"answer_input_method\": \"" + inputMethod + "\"")
+        ServeEdited("workbooks/" + Drill + ".json", s => s.Replace("\"answer_input_method\": \"keyboard\"", "\"answer_input_method\": \"" + inputMethod + "\"")
             .Replace("\"content\": \"\",", "\"content\": \"<link=\\\"http://127.0.0.1/contact\\\">お知らせ</link>\","));
-        server = Server.App.Start(0, copy, Path.Combine(dir, "state"));
         Boot();
         LogIn("taro@example.com", "taro-pass1");
         StartTerm(Drill, "b1", "c1", "s1", "t1");
