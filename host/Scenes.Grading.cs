@@ -38,10 +38,5 @@ namespace Host
         {
             void Awake() { GetComponent<Toggle>().onValueChanged.AddListener(on => GetComponent<ReviewCheckbox>().Checked()); }
         }
-
-        static void Clicks(string prefab, string path, string target)
-        {
-            PrefabOnClick(Resources.Load<GameObject>("Prefabs/Study/" + prefab).transform.Find(path).gameObject, target);
-        }
     }
 }

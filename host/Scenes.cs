@@ -168,5 +168,36 @@ namespace Host
             b.onClick.AddListener(handler);
             return b;
         }
+
+        // A prefab's button wired in the Inspector to a method of a component beside it: Unity keeps that wiring in the
+        // copies, so the copy wires its own onClick when it wakes.
+        static void PrefabOnClick(GameObject prefab, string target)
+        {
+            var click = prefab.GetComponent<PrefabClick>() ?? prefab.AddComponent<PrefabClick>();
+            click.target = target;
+        }
+
+        // The same for a StudyScene prefab's button at path.
+        static void Clicks(string prefab, string path, string target)
+        {
+            PrefabOnClick(Resources.Load<GameObject>("Prefabs/Study/" + prefab).transform.Find(path).gameObject, target);
+        }
+    }
+
+    // The Inspector's onClick of a prefab's button, "Component.Method" of a component on the same object.
+    public class PrefabClick : MonoBehaviour
+    {
+        public string target;
+
+        void Awake()
+        {
+            int dot = target.LastIndexOf('.');
+            foreach (var c in GetComponents<MonoBehaviour>())
+                if (c.GetType().Name == target.Substring(0, dot))
+                {
+                    var method = c.GetType().GetMethod(target.Substring(dot + 1));
+                    GetComponent<Button>().onClick.AddListener(() => method.Invoke(c, null));
+                }
+        }
     }
 }
