@@ -23,7 +23,6 @@ namespace Host
             Wire("FooterImage", "", "FooterImage", "expandButton", "ExpandButton");
             Wire("FooterImage", "", "FooterImage", "caption", "Caption");
             Wire("FooterImage", "", "FooterImage", "changeFooterImage", "");
-            Resources.Load<GameObject>("Prefabs/Study/FooterPopupCanvas").transform.Find("SkillFooterImageModal").GetComponent<SkillFooterImageModal>().dragPanelName = "";
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Host
         {
             var pad = transform.root.GetComponent<TenKeyCanvas>();
             var m = typeof(TenKeyCanvas).GetMethod(method);
-            GetComponent<Button>().onClick.AddListener(() => m.Invoke(pad, key == null ? null : new object[] { key }));
+            GetComponent<Button>().onClick.AddListener(() => m.Invoke(pad, string.IsNullOrEmpty(key) ? null : new object[] { key }));
         }
     }
 }

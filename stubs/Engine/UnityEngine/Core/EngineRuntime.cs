@@ -284,8 +284,8 @@ namespace UnityEngine
         }
 
         // Serialized fields of engine types still null on a project component of an object from an asset get blanks
-        // named after the field (components on a new from-asset root of the current scene); null lists, arrays and
-        // [Serializable] classes get empty ones.
+        // named after the field (components on a new from-asset root of the current scene); null strings, lists, arrays
+        // and [Serializable] classes get empty ones.
         // A component added to an object from an asset (a prefab template too) gets its data at once, as Unity's
         // serializer gives it on load; blank objects come when it wakes.
         internal static void FillData(MonoBehaviour mb) { FillBlanks(mb, false); }
@@ -298,6 +298,7 @@ namespace UnityEngine
                 {
                     var ft = f.FieldType;
                     if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    if (ft == typeof(string) && f.GetValue(mb) == null) { f.SetValue(mb, ""); continue; } // nor null strings
                     if (f.GetValue(mb) == null && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && (ft.IsArray || !ft.IsAbstract
                         && (typeof(System.Collections.IList).IsAssignableFrom(ft) || ft.IsClass && ft.IsSerializable && ft.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(ft))))
                     {   // Unity's serializer has no null lists, arrays or [Serializable] class fields on a loaded object
