@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The StudyScene jobs J37–J44 (start-up, moving between questions, answering each type) on the host's path.
+// The StudyScene jobs J37–J44 (start-up, moving between questions, answering each type, with J48's undo/redo) on the host's path.
 public class StudyJobsTests : HostJob
 {
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
@@ -25,6 +25,8 @@ public class StudyJobsTests : HostJob
 
     const string Answers = "NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content/";
     const string Move = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
+    const string Undo = "call PencilFooterCanvas/PencilFooter/UndoButton RedoUndoButton.OnClick UndoButton";
+    const string Redo = "call PencilFooterCanvas/PencilFooter/RedoButton RedoUndoButton.OnClick RedoButton";
 
     [Fact]
     public void J37_StudySceneStartsShowsTheFirstQuestionAndCountsTheAnswerTime()
@@ -139,6 +141,11 @@ public class StudyJobsTests : HostJob
         Assert.True(Answer(0, 1).answer_result);
         screen = Run("show " + Areas.TrimEnd('/'));
         Assert.Contains("DropPanel1\n    DragPanel1\n      Text: \"東\"", screen.Replace("\r", ""));
+        // undo takes 西 off its area again, redo puts it back (J48: the buttons sit in the footer)
+        Run("call " + Dnd + "Footer/UndoButton RedoUndoButton.OnClick UndoButton");
+        Assert.False(Answer(0, 1).answer_result);
+        Run("call " + Dnd + "Footer/RedoButton RedoUndoButton.OnClick RedoButton");
+        Assert.True(Answer(0, 1).answer_result);
     }
 
     // The free line's image is shown at twice its size around (1241,-639): the model line (100,165)-(560,165) is at
@@ -184,6 +191,9 @@ public class StudyJobsTests : HostJob
         Run("pointer " + Tap + " down 1401,-779", "pointer " + Tap + " up 1401,-779", Move + "右");
         Assert.False(Answer(1).answer_result);
         Assert.Single(Answer(1).tap_position_x);
+        // undo takes the tap back (J48)
+        Run(Move + "左", Undo, Move + "右");
+        Assert.Empty(Answer(1).tap_position_x);
     }
 
     const string Marker = "MarkerCanvas/MarkerScreen/MarkerInputField";
@@ -210,6 +220,11 @@ public class StudyJobsTests : HostJob
         Mark(0, 2);   // 吾輩
         Assert.True(Answer(0).answer_result);
         Assert.Contains("MarkerInputField: input \"<mark=#FF1DCEaa>吾輩</mark>は猫である。", Run("show MarkerCanvas"));
+        // undo and redo the mark (J48)
+        Run(Undo);
+        Assert.Equal("吾輩は猫である。名前はまだ無い。", Answer(0).user_marker_text);
+        Run(Redo);
+        Assert.True(Answer(0).answer_result);
     }
 
     const string Rows = "CombiCanvas/ConnectLineScreen/ConnectLineRow/";
@@ -235,5 +250,10 @@ public class StudyJobsTests : HostJob
             "click " + Rows + "ConnectLineTopRow/ConnectLineButton2", "click " + Rows + "ConnectLineBottomRow/ConnectLineButton1");
         Assert.Equal(new[] { 2, 1 }, Answer(1).connect_line_user_answer_bottom);
         Assert.True(Answer(1).answer_result);
+        // undo takes the last line back, redo draws it again (J48)
+        Run(Undo);
+        Assert.Equal(new[] { 2, 0 }, Object.FindObjectOfType<Manager>().ConnectLineUserAnswersBottomRow);
+        Run(Redo);
+        Assert.Equal(new[] { 2, 1 }, Object.FindObjectOfType<Manager>().ConnectLineUserAnswersBottomRow);
     }
 }
