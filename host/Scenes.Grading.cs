@@ -1,5 +1,5 @@
 // StudyScene's grading part: the Inspector's wiring of the grading prefabs (Resources/prefabs.grading.json lists their
-// components) that grading, the result screen, the memo and the message to the teacher rely on.
+// components) that grading, the model answers, the result screen, the memo and the message to the teacher rely on.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,6 +18,11 @@ namespace Host
             Clicks("GradeResultCanvas", "BackWelcomeSceneButton", "ResultSendButton.OnClick");
             Clicks("NoSkillAnswerCanvas", "AnswerMenuPanel/DescAndMessagePanel/ReviewButton", "ReviewFlagButton.OnClick");
             Clicks("NoSkillAnswerCanvas", "AnswerMenuPanel/DescAndMessagePanel/MessageButton", "MessageButton.OnClick");
+            Clicks("DNDCanvas", "DragDropScreen/Footer/ModelAnswerModalButton", "ModelAnswerModalButton.OnClick");
+            // The connect line's model answer: the rows it draws between.
+            foreach (var row in new[] { "Top", "Bottom" })
+                Wire("CombiCanvas", "ConnectLineScreen/ConnectLineModelAnswers", "ConnectLineModelAnswer", "connectLine" + row + "Row",
+                    "ConnectLineScreen/ConnectLineRow/ConnectLine" + row + "Row");
             // The memo pad: its drawing space, buttons and the question beside it.
             foreach (var (field, path) in new[] { ("textDraw", "TextRecognizePanel/WritingSpace"), ("closeButton", "CloseButton"),
                 ("destroyButton", "DestroyButton"), ("displayButton", "DisplayButton"), ("questionPanel", "QuestionPanel"),

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Jaltalia;
 using UnityEngine;
 using Xunit;
@@ -17,10 +18,11 @@ public class GradingJobsTests : HostJob
     const string Yes = "Canvas_CommonDialog/Panel_Common/button1";
 
     // Logs taro in and opens the term from the detail page.
-    void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", bool group = false)
+    void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", bool group = false, System.Func<string, string> edit = null)
     {
         if (memo) ServeEdited("5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02", "\"has_memo\": false", "\"has_memo\": true");
         else if (group) ServeEdited(workbook, "\"question_groups\": []", "\"question_groups\": [{\"id\": \"q-a1\", \"question_group\": [{\"id\": \"q-a1\"}, {\"id\": \"q-c1\"}]}]");
+        else if (edit != null) ServeEdited("workbooks/" + workbook + ".json", edit);
         else Serve();
         Boot();
         LogIn("taro@example.com", "taro-pass1");
@@ -322,6 +324,78 @@ public class GradingJobsTests : HostJob
         Assert.Contains("FreeLineObject0", Drawn());
         Assert.Contains("正解　　　　：点線", screen);
         Assert.Contains("SkillModelAnswerImage(Clone): image skillCorrect", screen);
+    }
+
+    const string Right = "call " + Header + " QuestionMoveButton.OnClick 右", Left = "call " + Header + " QuestionMoveButton.OnClick 左";
+
+    // From question 1 of a skill term: views its three questions (leaving one judges it), grades and shows question n.
+    string GradeAndShow(int n)
+    {
+        Run(Right, Right, Left, Left, "click " + Grade, "click " + Yes, "wait 1");
+        return Run("call " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber" + n + " QuestionMenuButton.PushMenuPanel " + n, "wait 0.1", "show");
+    }
+
+    // Term t2's question 2: a tap on the right circle (see StudyJobsTests.J42). After grading the pens and the reset are
+    // put away; the areas' outlines stay beside the tap and the footer shows ○.
+    [Fact]
+    public void J46_TheTapModelAnswerShowsTheAreasAndTheJudgement()
+    {
+        Study(section: "s2", term: "t2");
+        const string tap = "SkillImageCanvas/Screen/SingleTapImagePanel";
+        Run(Right, "pointer " + tap + " down 1841,-909", "pointer " + tap + " up 1841,-909", Left);
+        string screen = GradeAndShow(2);
+        Assert.Contains("JudgeIcon2: image icon_maru", screen);
+        Assert.Contains("SkillModelAnswerImage(Clone): image skillCorrect", screen);
+        Assert.DoesNotContain("TapResetButton", screen);
+        Assert.False(GameObject.Find("PencilFooterCanvas/PencilFooter").transform.Find("PencilPanels").gameObject.activeSelf);
+        Assert.Equal("LineObject0,ModelJudgeObject01Line,ModelJudgeObject01,IncorrectJudgeObject01Line,IncorrectJudgeObject01",
+            string.Join(",", GameObject.Find(tap + "/Image").transform.Cast<Transform>().Select(c => c.name)));
+    }
+
+    // Term t3's question 1: 西 on the area of 東. After grading the footer's button opens the model answer in a modal.
+    [Fact]
+    public void J46_TheDragAndDropModelAnswerOpensInAModal()
+    {
+        Study(chapter: "c2", section: "0", term: "t3");
+        const string dnd = "DNDCanvas/DragDropScreen/";
+        Run("drag " + dnd + "Footer/DragDropFooter/ScrollPanel/Content/DragPanel2 100,100 200,200 --to " + dnd + "DropAnswerImagePanel/DropAnswerImage/DropPanel1");
+        Assert.DoesNotContain("ModelAnswerModalButton", Run("show"));
+        GradeAndShow(1);
+        string modal = Run("click " + dnd + "Footer/ModelAnswerModalButton", "show ModelAnswerModalCanvas(Clone)").Replace("\r", "");
+        Assert.Contains("DropPanel1\n          DragPanel1\n            Text: \"東\"", modal);
+        Assert.Contains("DropPanel2\n          DragPanel2\n            Text: \"西\"", modal);
+        Assert.DoesNotContain("ModelAnswerModalCanvas", Run("click ModelAnswerModalCanvas(Clone)/ModelAnswerModal/CloseButton", "show"));
+    }
+
+    // Term t3's question 2 served with its pairs straight down (りんご–黄色, バナナ–赤): a crossing pair gets ceil(distance)×8
+    // dots, none here where no layout spreads the buttons. Only りんご is connected: バナナ's pair gets the dotted line.
+    [Fact]
+    public void J46_TheConnectLineModelAnswerDotsEachWrongPair()
+    {
+        Study(chapter: "c2", section: "0", term: "t3", edit: s => Regex.Replace(s, "(?<=target_id\": \"u)[12]", m => m.Value == "1" ? "2" : "1"));
+        const string rows = "CombiCanvas/ConnectLineScreen/ConnectLineRow/";
+        Run(Right, "click " + rows + "ConnectLineTopRow/ConnectLineButton1", "click " + rows + "ConnectLineBottomRow/ConnectLineButton1", Left);
+        Assert.Contains("SkillModelAnswerImage(Clone): image skillIncorrect", GradeAndShow(2));
+        int Dots(int top) => GameObject.Find(rows + "ConnectLineTopRow/ConnectLineButton" + top + "/ModelAnswerBottomObject").transform.childCount;
+        Assert.Equal(0, Dots(1));
+        Assert.Equal(8, Dots(2));
+    }
+
+    // Term t2's question 3 served as self-graded: after grading the footer offers ○/× instead of the model answer, and the
+    // result screen opens only once the line is self-graded.
+    [Fact]
+    public void J46_ASelfGradedFreeLineHoldsTheResultUntilItIsGraded()
+    {
+        Study(section: "s2", term: "t2", edit: s => s.Replace("\"F\",\n             \"judge_type\": \"auto", "\"F\",\n             \"judge_type\": \"manual"));
+        Run(Right, Right, "wait 1", "pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1841,-969 2361,-969", Left, Left);
+        string screen = GradeAndShow(3);
+        Assert.Contains("Correct: image skillSelfGradeCorrect", screen);
+        Assert.DoesNotContain("SkillModelAnswerImage", screen);
+        Assert.DoesNotContain("採 点 結 果", Run("click " + Result, "wait 1", "show"));
+        screen = Run("call " + Pen + "ScrollGradePanel/ScrollPanel/Content/SkillSelfGradePanel1/Correct SkillSelfGradeButton.SelfGrading 0", "show");
+        Assert.Contains("Correct: image skillCorrect", screen);
+        Assert.Contains("JudgeIcon3: image icon_maru", screen);
+        Assert.Contains("Title: \"採 点 結 果\"", Run("click " + Result, "wait 1", "show"));
     }
 
     // The saved answer of question 3.

@@ -61,7 +61,8 @@ namespace UnityEngine
         public static void Track(Task t) { lock (tracked) tracked.Add(t); }
 
         // One frame: posted actions, Start, FixedUpdate (0.02 s steps) and 2D physics, Update, coroutines, Invoke timers,
-        // LateUpdate, WaitForEndOfFrame coroutines, destroys, scene loads, Input.EndFrame.
+        // LateUpdate, WaitForEndOfFrame coroutines, destroys, OnGUI (Unity: after the destroys and rendering), scene loads,
+        // Input.EndFrame.
         public static void Step(float dt = 1f / 30f)
         {
             Install();
@@ -77,6 +78,7 @@ namespace UnityEngine
             foreach (var c in coroutines.ToArray())
                 if (c.wait is WaitForEndOfFrame && Alive(c)) Advance(c);
             RunDestroys();
+            Message("OnGUI");
             RunSceneLoads();
             objects.RemoveAll(g => g.destroyed);
             behaviours.RemoveAll(b => b.destroyed);
