@@ -39,9 +39,15 @@ public class CommonSkillDraw : MonoBehaviour
     /// Outlines area modelIndex of pen colour colorIndex, kind "correct" or "incorrect", in that
     /// pen's colour (incorrect areas at half alpha). The points are scaled as
     /// TapModelAnswer.SetColiderPoint scales the collider, so outline and collider coincide.
+    /// The areas are part of the model answer, drawn once graded (FreelineModelAnswer hands over
+    /// its image only then).
     /// </summary>
     public void DrawShape(int colorIndex, int modelIndex, string kind)
     {
+        if (!manager.JudgeStatus)
+        {
+            return;
+        }
         bool correct = kind == "correct";
         List<Vector2> shapePoints = correct
             ? manager.CorrectShapePoints[colorIndex][modelIndex]

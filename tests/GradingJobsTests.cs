@@ -336,20 +336,22 @@ public class GradingJobsTests : HostJob
     }
 
     // Term t2's question 2: a tap on the right circle (see StudyJobsTests.J42). After grading the pens and the reset are
-    // put away; the areas' outlines stay beside the tap and the footer shows ○.
+    // put away, the areas' outlines are drawn beside the tap and the footer shows ○.
     [Fact]
     public void J46_TheTapModelAnswerShowsTheAreasAndTheJudgement()
     {
         Study(section: "s2", term: "t2");
         const string tap = "SkillImageCanvas/Screen/SingleTapImagePanel";
-        Run(Right, "pointer " + tap + " down 1841,-909", "pointer " + tap + " up 1841,-909", Left);
+        Run(Right, "pointer " + tap + " down 1841,-909", "pointer " + tap + " up 1841,-909");
+        string Drawn() => string.Join(",", GameObject.Find(tap + "/Image").transform.Cast<Transform>().Select(c => c.name));
+        Assert.DoesNotContain("Line", Drawn().Replace("LineObject0", ""));
+        Run(Left);
         string screen = GradeAndShow(2);
         Assert.Contains("JudgeIcon2: image icon_maru", screen);
         Assert.Contains("SkillModelAnswerImage(Clone): image skillCorrect", screen);
         Assert.DoesNotContain("TapResetButton", screen);
         Assert.False(GameObject.Find("PencilFooterCanvas/PencilFooter").transform.Find("PencilPanels").gameObject.activeSelf);
-        Assert.Equal("LineObject0,ModelJudgeObject01Line,ModelJudgeObject01,IncorrectJudgeObject01Line,IncorrectJudgeObject01",
-            string.Join(",", GameObject.Find(tap + "/Image").transform.Cast<Transform>().Select(c => c.name)));
+        Assert.Equal("LineObject0,ModelJudgeObject01Line,ModelJudgeObject01,IncorrectJudgeObject01Line,IncorrectJudgeObject01", Drawn());
     }
 
     // Term t3's question 1: 西 on the area of 東. After grading the footer's button opens the model answer in a modal.

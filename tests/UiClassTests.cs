@@ -60,6 +60,7 @@ public class UiClassTests
         manager.CorrectShapePoints = new List<List<List<Vector2>>> { new List<List<Vector2>> { square } };
         manager.IncorrectShapePoints = new List<List<List<Vector2>>> { new List<List<Vector2>> { square } };
         manager.PenColor = new List<string> { "#FF0000" };
+        manager.JudgeStatus = true;     // the areas are drawn once graded
         var csd = new GameObject("CommonSkillDraw").AddComponent<CommonSkillDraw>();
         var image = new GameObject("Image");
         csd.SetDisplayInfo("E", image, 1330, 661, new Vector2(665, 330), 0.5f, false);
