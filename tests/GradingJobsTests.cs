@@ -16,6 +16,7 @@ public class GradingJobsTests : HostJob
     const string Result = Header + "/GradeButtonPanel/GradeResultButton";
     const string Content = "NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content";
     const string Yes = "Canvas_CommonDialog/Panel_Common/button1";
+    const string Right = "call " + Header + " QuestionMoveButton.OnClick 右", Left = "call " + Header + " QuestionMoveButton.OnClick 左";
 
     // Logs taro in and opens the term from the detail page.
     void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", bool group = false, System.Func<string, string> edit = null)
@@ -33,8 +34,7 @@ public class GradingJobsTests : HostJob
     // Answers 4 to the word question, views every question, writes the essay and grades (confirming).
     string AnswerAndGrade()
     {
-        Run("type " + Content + "/AnswerFieldPanel0-1/Container/AnswerField 4",
-            "call " + Header + " QuestionMoveButton.OnClick 右", "call " + Header + " QuestionMoveButton.OnClick 右",
+        Run("type " + Content + "/AnswerFieldPanel0-1/Container/AnswerField 4", Right, Right,
             "type " + Content + "/AnswerField0-0 春。花がさくから。", "click " + Grade);
         return Run("show Canvas_CommonDialog", "click " + Yes, "wait 3", "show");
     }
@@ -168,7 +168,7 @@ public class GradingJobsTests : HostJob
     public void J59_LeavingMidwayKeepsTheAnswersForTheNextVisit()
     {
         Study();
-        Run("type " + Content + "/AnswerFieldPanel0-1/Container/AnswerField 4", "call " + Header + " QuestionMoveButton.OnClick 右");
+        Run("type " + Content + "/AnswerFieldPanel0-1/Container/AnswerField 4", Right);
         Assert.Contains("はい", Run("click " + Header + "/ExitPageButton", "show Canvas_CommonDialog"));
         Run("click " + Yes, "wait 2");
         Assert.Equal("WelcomeScene", Scene());
@@ -270,7 +270,7 @@ public class GradingJobsTests : HostJob
     public void J48_PenColourUndoRedoAndResetOfAFreeLine()
     {
         Study(section: "s2", term: "t2");
-        Run("call " + Header + " QuestionMoveButton.OnClick 右", "call " + Header + " QuestionMoveButton.OnClick 右", "wait 1");
+        Run(Right, Right, "wait 1");
         Run("call " + Pen + "PencilPanels/PencilPanel1 ChangePencilColor.OnClick 1");
         Assert.Contains("\"select_pencil_color\": 1", Third());
         // Unity's input module sends the pointer-up before the end of a drag, which then saves the stroke once.
@@ -296,9 +296,7 @@ public class GradingJobsTests : HostJob
         Study(section: "s2", term: "t2");
         const string marker = "MarkerCanvas/MarkerScreen/MarkerInputField";
         Run("pointer " + marker + " down -31.25,0", "drag " + marker + " -31.25,0 -25,0", "pointer " + marker + " up -25,0");
-        Run("call " + Header + " QuestionMoveButton.OnClick 右", "call " + Header + " QuestionMoveButton.OnClick 右",
-            "call " + Header + " QuestionMoveButton.OnClick 左", "call " + Header + " QuestionMoveButton.OnClick 左", "click " + Grade);
-        string screen = Run("click " + Yes, "wait 1", "show");
+        string screen = GradeAndShow(1);
         // The model answer in bold blue, the user's mark as marked.
         Assert.Contains("MarkerAnswerField: input \"<color=#2878DC><b>吾輩</b></color>は<mark=#FF1DCEaa>猫</mark>である。", screen);
         Assert.Contains("正解 （必須）", screen);
@@ -311,7 +309,7 @@ public class GradingJobsTests : HostJob
     public void J46_TheFreeLineModelAnswerIsDrawnAfterGrading()
     {
         Study(section: "s2", term: "t2");
-        Run("call " + Header + " QuestionMoveButton.OnClick 右", "call " + Header + " QuestionMoveButton.OnClick 右", "wait 1");
+        Run(Right, Right, "wait 1");
         var image = GameObject.Find(Line + "/Image").transform;
         string Drawn() => string.Join(",", image.Cast<Transform>().Select(c => c.name));
         Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1641,-969 1841,-969 2041,-969 2241,-969 2361,-969");
@@ -325,8 +323,6 @@ public class GradingJobsTests : HostJob
         Assert.Contains("正解　　　　：点線", screen);
         Assert.Contains("SkillModelAnswerImage(Clone): image skillCorrect", screen);
     }
-
-    const string Right = "call " + Header + " QuestionMoveButton.OnClick 右", Left = "call " + Header + " QuestionMoveButton.OnClick 左";
 
     // From question 1 of a skill term: views its three questions (leaving one judges it), grades and shows question n.
     string GradeAndShow(int n)
