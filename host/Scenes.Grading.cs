@@ -10,15 +10,6 @@ namespace Host
         static void StudyScene_Grading()
         {
             Wire("HeaderCanvas", "Header/GradeButtonPanel/GradeButton", "GradeButton", "gradeButtonPanel", "Header/GradeButtonPanel");
-            // Buttons whose onClick the Inspector wires to a method of a component beside them.
-            Clicks("HeaderCanvas", "Header/GradeButtonPanel/GradeButton", "GradeButton.OnClick");
-            Clicks("HeaderCanvas", "Header/GradeButtonPanel/GradeResultButton", "GradeResultButton.OnClick");
-            Clicks("HeaderCanvas", "Header/ExitPageButton", "ExitButton.OnClick");
-            Clicks("HeaderCanvas", "Header/FlagButton", "FlagButton.OnClick");
-            Clicks("GradeResultCanvas", "BackWelcomeSceneButton", "ResultSendButton.OnClick");
-            Clicks("NoSkillAnswerCanvas", "AnswerMenuPanel/DescAndMessagePanel/ReviewButton", "ReviewFlagButton.OnClick");
-            Clicks("NoSkillAnswerCanvas", "AnswerMenuPanel/DescAndMessagePanel/MessageButton", "MessageButton.OnClick");
-            Clicks("DNDCanvas", "DragDropScreen/Footer/ModelAnswerModalButton", "ModelAnswerModalButton.OnClick");
             // The connect line's model answer: the rows it draws between.
             foreach (var row in new[] { "Top", "Bottom" })
                 Wire("CombiCanvas", "ConnectLineScreen/ConnectLineModelAnswers", "ConnectLineModelAnswer", "connectLine" + row + "Row",
@@ -33,15 +24,6 @@ namespace Host
             Child<InputField>(Resources.Load<GameObject>("Prefabs/Study/MessageCanvas"), "MessagePanel/MessageInput");
             Wire("MessageCanvas", "MessagePanel/SendButton", "QuestionMessageButton", "messagePanel", "MessagePanel");
             Wire("MessageCanvas", "MessagePanel/SendButton", "QuestionMessageButton", "MessageInput", "MessagePanel/MessageInput");
-            Clicks("MessageCanvas", "MessagePanel/SendButton", "QuestionMessageButton.OnClick");
-            // The result screen's review toggles: onValueChanged → ReviewCheckbox.Checked.
-            var review = Resources.Load<GameObject>("Prefabs/Study/GradeResultPanel").transform.Find("Toggle").gameObject;
-            if (review.GetComponent<ReviewToggle>() == null) review.AddComponent<ReviewToggle>();
-        }
-
-        public class ReviewToggle : MonoBehaviour
-        {
-            void Awake() { GetComponent<Toggle>().onValueChanged.AddListener(on => GetComponent<ReviewCheckbox>().Checked()); }
         }
     }
 }

@@ -27,16 +27,16 @@ namespace Host
             var review = Child(layout, "DetailHeader/TermReviewButton", typeof(ReviewButton)).GetComponent<ReviewButton>();
             review.reviewButtonText = Child<TMP_Text>(review.gameObject, "Text (TMP)");
             Set(review, "isTermReviewButton", true);
-            review.GetComponent<Button>().onClick.AddListener(review.LoadScene);
+            OnClick(review.gameObject, review.LoadScene);
             var title = Child(layout, "DetailHeader/DetailTermName", typeof(VerticalScrollText)).GetComponent<VerticalScrollText>();
             Set(title, "_contentText", Child<Text>(title.gameObject, "Text"));
             var bookmark = Child(layout, "DetailHeader/ButtonBookMark", typeof(ToggleBookmark)).GetComponent<ToggleBookmark>();
-            bookmark.GetComponent<Button>().onClick.AddListener(bookmark.Bookmark);
+            OnClick(bookmark.gameObject, bookmark.Bookmark);
             Child<Image>(bookmark.gameObject, "Image").sprite = Resources.Load<Sprite>("Images/List/icon_bookmark");
             Child(layout, "DetailHeader/StartButton", typeof(LoadQuestionSceneWithResult));
             Child(layout, "ResultPanel/ResultScrollView", typeof(ResultDetailScrollPanel));
             var close = Child(detail, "DetailBackgroundPanel/ButtonControlePanel/DetailCloseButton", typeof(ButtonCloseDetail));
-            close.GetComponent<Button>().onClick.AddListener(close.GetComponent<ButtonCloseDetail>().OnClick);
+            OnClick(close, close.GetComponent<ButtonCloseDetail>().OnClick);
             Child(detail, "Blank").SetActive(false);
 
             // Prefab wiring (project-typed fields and children the Inspector sets).

@@ -50,7 +50,6 @@ namespace Host
             title.dateText = Child<TMP_Text>(title.gameObject, "Date");
             title.imageCheck = Child(title.gameObject, "Image");
             title.imageNext = Child(title.gameObject, "Next");
-            PrefabOnClick(title.gameObject, "AnnounceTitle.Press");
 
             // The inbox (J26): topics on the left (Tab clicks the first to show), the thread of one on the right.
             var message = Root("MessageCanvas", typeof(MessageList));
@@ -72,7 +71,7 @@ namespace Host
                 ("threadModelAnswer", "ThreadHeaderPanel/ThreadMenu/ThreadModelAnswer"), ("threadBodyPanel", "ThreadBodyPanel"),
                 ("threadBorder1", "ThreadHeaderPanel/ThreadMenu/Border1"), ("threadBorder2", "ThreadHeaderPanel/ThreadMenu/Border2") })
                 Set(arrow, field, path == "" ? thread : Child(thread, path));
-            arrow.GetComponent<Button>().onClick.AddListener(arrow.OnClick);
+            OnClick(arrow.gameObject, arrow.OnClick);
             inbox.topicPrefab = Resources.Load<GameObject>("Prefabs/Message/TopicRenderer");
             foreach (var (field, path) in new[] { ("Snippet", "Snippet"), ("StatusIcon", "StatusIcon"), ("SendAt", "SendAt"), ("imageCheck", "Image") })
                 Set(inbox.topicPrefab.GetComponent<TopicRenderer>(), field, Child(inbox.topicPrefab, path));
@@ -90,9 +89,9 @@ namespace Host
             var layout = Child(sheet, "SheetBackgroundPanel/SheetPanel/SheetLayoutPanel");
             var send = Child(layout, "SheetContent/Scroll View/Viewport/Content/Panel/Button").GetComponent<SheetSendButton>();
             Set(send, "commonDialog", GameObject.Find("Canvas_CommonDialog"));
-            send.GetComponent<Button>().onClick.AddListener(send.Send);
+            OnClick(send.gameObject, send.Send);
             var close = Child(layout, "SheetHeader/CloseButton", typeof(ButtonCloseSheets)).GetComponent<ButtonCloseSheets>();
-            close.GetComponent<Button>().onClick.AddListener(close.OnClick);
+            OnClick(close.gameObject, close.OnClick);
             var form = Resources.Load<GameObject>("Prefabs/List/SheetParts/FormPairPanel");
             Child<TMP_Text>(form, "Heading");
             SheetField(form, "Input");

@@ -9,7 +9,6 @@ namespace Host
     {
         static void StudyScene_Popups()
         {
-            Clicks("NoSkillAnswerCanvas", "AnswerMenuPanel/DescAndMessagePanel/DescriptionButton", "DescriptionButton.ShowDescription");
             // The footer's thumbnail prefab (FooterImage, with its thumbnail loader and the modal opener beside it) and its
             // strip; the modal's drag-panel name is the Inspector's empty string.
             var footer = Resources.Load<GameObject>("Prefabs/Study/FooterCanvas").transform.Find("Footer").GetComponent<Footer>();

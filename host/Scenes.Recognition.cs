@@ -10,9 +10,6 @@ namespace Host
         static void StudyScene_Recognition()
         {
             Wire("FooterCanvas", "Footer", "Footer", "popupButton", "Footer/ContactColumnPopupButton");
-            Clicks("FooterCanvas", "Footer/ContactColumnPopupButton", "ContactColumnPopupButton.OnClick");
-            Clicks("HeaderCanvas", "Header/WorkBookButton", "WorkBookButton.ShowWorkBookLink");
-            PrefabOnClick(Resources.Load<GameObject>("Prefabs/Study/ExternalLinkText"), "ExternalLink.OnClick");
             Resources.Load<GameObject>("Prefabs/Study/square").GetComponent<RectTransform>().sizeDelta = new Vector2(400, 400);
         }
     }

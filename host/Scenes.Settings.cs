@@ -85,7 +85,7 @@ namespace Host
             var panel = settings.canvasTutorialList.transform.Find("TutorialListPanel").gameObject;
             settings.canvasTutorialList = panel;
             var help = Child(GameObject.Find("Base Canvas"), "InfomationPanel/Information Bar/Button", typeof(HelpButton));
-            help.GetComponent<Button>().onClick.AddListener(help.GetComponent<HelpButton>().On);
+            OnClick(help, help.GetComponent<HelpButton>().On);
             var list = panel.GetComponent<TutorialList>();
             list.gridLeft = Child(panel, "Scroll View/Viewport/Content/GridLeft");
             list.gridRight = Child(panel, "Scroll View/Viewport/Content/GridRight");
@@ -95,7 +95,7 @@ namespace Host
             list.itemPrefab.GetComponent<TutorialListItem>().textItemName = Child<Text>(list.itemPrefab, "Button/Text");
             Button(panel, "CloseButton", list.Close);
             var checkbox = Child(panel, "Toggle", typeof(TutorialCheckbox)).GetComponent<TutorialCheckbox>();
-            checkbox.GetComponent<Toggle>().onValueChanged.AddListener(on => checkbox.SaveToggleStatus());
+            UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(checkbox.GetComponent<Toggle>().onValueChanged, checkbox.SaveToggleStatus);
             checkbox.gameObject.SetActive(false);
             list.panelTutorial = Hidden("CanvasTutorial", typeof(TutorialPopup));
             var popup = list.panelTutorial.GetComponent<TutorialPopup>();

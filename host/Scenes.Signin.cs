@@ -90,7 +90,7 @@ namespace Host
         static void Wire(GameObject button, UnityEngine.Events.UnityAction handler)
         {
             button.AddComponent<ButtonState>();
-            button.GetComponent<Button>().onClick.AddListener(handler);
+            OnClick(button, handler);
         }
     }
 }

@@ -7,6 +7,7 @@ using Jaltalia;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
+using UnityEditor.Events;
 
 namespace Host
 {
@@ -161,43 +162,17 @@ namespace Host
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
-        // A button whose onClick the Inspector wires to handler.
+        // A button whose onClick the Inspector wires to handler, a method of a component in the scene.
         static Button Button(GameObject parent, string path, UnityAction handler)
         {
             var b = Child<Button>(parent, path);
-            b.onClick.AddListener(handler);
+            OnClick(b.gameObject, handler);
             return b;
         }
 
-        // A prefab's button wired in the Inspector to a method of a component beside it: Unity keeps that wiring in the
-        // copies, so the copy wires its own onClick when it wakes.
-        static void PrefabOnClick(GameObject prefab, string target)
+        static void OnClick(GameObject button, UnityAction handler)
         {
-            var click = prefab.GetComponent<PrefabClick>() ?? prefab.AddComponent<PrefabClick>();
-            click.target = target;
-        }
-
-        // The same for a StudyScene prefab's button at path.
-        static void Clicks(string prefab, string path, string target)
-        {
-            PrefabOnClick(Resources.Load<GameObject>("Prefabs/Study/" + prefab).transform.Find(path).gameObject, target);
-        }
-    }
-
-    // The Inspector's onClick of a prefab's button, "Component.Method" of a component on the same object.
-    public class PrefabClick : MonoBehaviour
-    {
-        public string target;
-
-        void Awake()
-        {
-            int dot = target.LastIndexOf('.');
-            foreach (var c in GetComponents<MonoBehaviour>())
-                if (c.GetType().Name == target.Substring(0, dot))
-                {
-                    var method = c.GetType().GetMethod(target.Substring(dot + 1));
-                    GetComponent<Button>().onClick.AddListener(() => method.Invoke(c, null));
-                }
+            UnityEventTools.AddPersistentListener(button.GetComponent<Button>().onClick, handler);
         }
     }
 }

@@ -10,9 +10,9 @@ namespace TMPro
 {
     public class TMP_InputField : Selectable, IPointerDownHandler, IDragHandler
     {
-        public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
-        public class SelectionEvent : UnityEvent<string> { }
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        [Serializable] public class SelectionEvent : UnityEvent<string> { }
 
         private string m_Text = "";
         private int m_Anchor, m_Focus, m_CharacterLimit;
@@ -21,9 +21,9 @@ namespace TMPro
         private TMP_Text m_TextComponent;
         private Graphic m_Placeholder;
         [NonSerialized] private bool m_Focused;
-        [NonSerialized] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [NonSerialized] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [NonSerialized] private SelectionEvent m_OnSelect = new SelectionEvent(), m_OnDeselect = new SelectionEvent();
+        private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        private SubmitEvent m_OnEndEdit = new SubmitEvent();
+        private SelectionEvent m_OnSelect = new SelectionEvent(), m_OnDeselect = new SelectionEvent();
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public SelectionEvent onSelect { get { return m_OnSelect; } set { m_OnSelect = value; } }

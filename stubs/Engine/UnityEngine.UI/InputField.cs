@@ -7,14 +7,14 @@ namespace UnityEngine.UI
 {
     public class InputField : Selectable, IPointerDownHandler
     {
-        public class OnChangeEvent : UnityEvent<string> { }
-        public class SubmitEvent : UnityEvent<string> { }
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         private string m_Text = "";
         private int m_Anchor, m_Focus;
         [NonSerialized] private bool m_Focused;
-        [NonSerialized] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [NonSerialized] private SubmitEvent m_OnEndEdit = new SubmitEvent();
+        private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        private SubmitEvent m_OnEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 

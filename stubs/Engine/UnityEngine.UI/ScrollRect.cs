@@ -7,11 +7,11 @@ namespace UnityEngine.UI
 {
     public class ScrollRect : UIBehaviour
     {
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         private RectTransform m_Content, m_Viewport;
         private float m_H, m_V = 1f;   // starts at the top-left
-        [NonSerialized] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         // Not wired in code: the usual "Viewport/Content" children (on asset objects the blank rule makes them).

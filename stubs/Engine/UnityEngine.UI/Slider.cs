@@ -6,10 +6,10 @@ namespace UnityEngine.UI
 {
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         private float m_MinValue, m_MaxValue = 1f, m_Value;
-        [NonSerialized] private SliderEvent m_OnValueChanged = new SliderEvent();
+        private SliderEvent m_OnValueChanged = new SliderEvent();
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }

@@ -7,10 +7,10 @@ namespace UnityEngine.UI
 {
     public class Toggle : Selectable, IPointerClickHandler
     {
-        public class ToggleEvent : UnityEvent<bool> { }
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         private bool m_IsOn;
-        [NonSerialized] private ToggleEvent m_OnValueChanged = new ToggleEvent();
+        private ToggleEvent m_OnValueChanged = new ToggleEvent();
         public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public bool isOn

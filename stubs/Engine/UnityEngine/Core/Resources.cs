@@ -5,7 +5,10 @@
 //   { "<prefab path>": { "<child path, \"\" = the root>": { "components": ["TypeName", ...], "tag": "Tag", "inactive": true } } }
 // e.g. { "Prefabs/List/Result": { "": { "components": ["ResultButton"] }, "Panel/Retry": { "components": ["RetryButton"], "inactive": true } } }
 // Type names are a Component type's full name or simple name (project types first). Child paths are made in file order;
-// missing steps are blank. "tag" and "inactive" are optional. An unlisted path gives a blank template named after its
+// missing steps are blank. "tag" and "inactive" are optional. An Inspector call on an event of the node's component is
+// "<Type>.<event>": "Component.Method" (a component on the node), or { "call": "Component.Method", "arg": "fixed argument",
+// "target": "<path of the component's object, \"\" = the root>" }, or a list of these; with no "arg", a method that
+// takes one gets the event's argument. e.g. "Next": { "Button.onClick": { "call": "Pager.Move", "arg": "1", "target": "" } } An unlisted path gives a blank template named after its
 // last part; both are inactive templates (never awakened) that get the blank rule, as do their Instantiate copies.
 using System;
 using System.Collections.Generic;
@@ -102,10 +105,11 @@ namespace UnityEngine
             string key = "prefab:" + path;
             if (cache.TryGetValue(key, out var cached)) return (GameObject)cached;
             var go = new GameObject(Path.GetFileName(path), true, true);
+            GameObject At(string p) { return p == "" ? go : go.transform.Find(p).gameObject; }
             foreach (var spec in Listed(path))
                 foreach (var child in spec.EnumerateObject())
                 {
-                    var node = child.Name == "" ? go : go.transform.Find(child.Name).gameObject;
+                    var node = At(child.Name);
                     if (child.Value.TryGetProperty("components", out var comps))
                         foreach (var c in comps.EnumerateArray())
                         {
@@ -116,6 +120,31 @@ namespace UnityEngine
                     if (child.Value.TryGetProperty("tag", out var tag)) node.tag = tag.GetString();
                     if (child.Value.TryGetProperty("inactive", out var off) && off.GetBoolean()) node.SetActive(false);
                 }
+            // The Inspector calls, once every listed component is there.
+            foreach (var spec in Listed(path))
+                foreach (var child in spec.EnumerateObject())
+                    foreach (var ev in child.Value.EnumerateObject().Where(p => p.Name.Contains('.')))
+                        foreach (var call in ev.Value.ValueKind == JsonValueKind.Array ? ev.Value.EnumerateArray().ToArray() : new[] { ev.Value })
+                        {
+                            int dot = ev.Name.LastIndexOf('.');
+                            var owner = At(child.Name).GetComponent(FindType(ev.Name.Substring(0, dot)));
+                            var unityEvent = (Events.UnityEventBase)owner.GetType().GetProperty(ev.Name.Substring(dot + 1)).GetValue(owner);
+                            bool full = call.ValueKind == JsonValueKind.Object;
+                            string target = full ? call.GetProperty("call").GetString() : call.GetString();
+                            var on = At(full && call.TryGetProperty("target", out var t) ? t.GetString() : child.Name);
+                            int at = target.LastIndexOf('.');
+                            var comp = on.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == target.Substring(0, at) || c.GetType().FullName == target.Substring(0, at));
+                            if (comp == null) { Console.Error.WriteLine("prefabs.json: no " + target + " on " + on.name + " (" + path + ")"); continue; }
+                            string name = target.Substring(at + 1);
+                            object arg = null;
+                            if (full && call.TryGetProperty("arg", out var a))
+                            {
+                                var method = comp.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == 1);
+                                arg = Convert.ChangeType(a.ToString(), method.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+                            }
+                            bool dynamic = arg == null && !comp.GetType().GetMethods().Any(m => m.Name == name && m.GetParameters().Length == 0);
+                            unityEvent.AddPersistentCall(comp, name, arg, dynamic);
+                        }
             cache[key] = go;
             return go;
         }
