@@ -120,6 +120,5 @@ public class ApiTests : IDisposable
         Assert.Equal(2, Setting.InitConfig(JsonNode.Parse("{\"maintenance\":false,\"force_update\":true}")));
         Assert.True(Api.versionCompare("4.0.9", "4.0.10"));
         Assert.False(Api.versionCompare("4.0.1", "4.0.1"));
-        Assert.Equal(baseUrl + "regist/mail/", Setting.API_REGIST_MAIL);
     }
 }

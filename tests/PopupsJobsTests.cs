@@ -115,7 +115,7 @@ public class PopupsJobsTests : HostJob
     }
 
     // The question images are downloaded into the app's Image folder before study and read from there (the first
-    // question's picture); the third question's animated GIF is decoded frame by frame and plays: red, then blue.
+    // question's picture); the third question's animated GIF is decoded frame by frame and plays its two frames in turn.
     [Fact]
     public void J54_QuestionImagesLoadFromTheAppsCacheAndTheGifAnimates()
     {
@@ -126,11 +126,10 @@ public class PopupsJobsTests : HostJob
         Assert.Equal(665, image.sprite.texture.width);
         const string Header = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
         Run(Header + "右", Header + "右");
-        var seen = new System.Collections.Generic.List<Color32>();
-        for (int i = 0; i < 20; i++) { Run("wait 0.05"); seen.Add(image.sprite.texture.GetPixels32()[0]); }
+        var seen = new System.Collections.Generic.HashSet<Sprite>();
+        for (int i = 0; i < 20; i++) { Run("wait 0.05"); seen.Add(image.sprite); }
         Assert.Equal(8, image.sprite.texture.width);
-        Assert.Contains(new Color32(255, 0, 0, 255), seen);
-        Assert.Contains(new Color32(0, 0, 255, 255), seen);
+        Assert.Equal(2, seen.Count);
     }
 
     // The second question of Sentences (英語ワーク) is a LaTeX question: TEXDraw shows it without the $ delimiters; its

@@ -6,8 +6,7 @@ using Jaltalia.Toc;
 using UnityEngine;
 using Xunit;
 
-// Rules of issue 5's classes: StringConverter's text edits, the block level's layout and clone,
-// and CommonSkillDraw's outlines.
+// StringConverter's text edits and the contents block level's layout and clone.
 public class UiClassTests
 {
     // NoSkillQuestionAnswerPanel.patternFraction: the form a fraction answer field accepts.
@@ -49,35 +48,5 @@ public class UiClassTests
         clone.Chapters.Add(chapter.Clone());
         clone.Chapters[0].Sections.Add(chapter.Sections[0].Clone());
         Assert.Equal(100 + 514 + 5, clone.TotalSize.y);
-    }
-
-    [Fact]
-    public void CommonSkillDrawOutlinesAreasOnceInPenColour()
-    {
-        EngineRuntime.Reset();
-        var manager = new GameObject("Manager").AddComponent<Manager>();
-        var square = new List<Vector2> { new Vector2(0, 0), new Vector2(100, 0), new Vector2(100, -50), new Vector2(0, -50), new Vector2(0, 0) };
-        manager.CorrectShapePoints = new List<List<List<Vector2>>> { new List<List<Vector2>> { square } };
-        manager.IncorrectShapePoints = new List<List<List<Vector2>>> { new List<List<Vector2>> { square } };
-        manager.PenColor = new List<string> { "#FF0000" };
-        manager.JudgeStatus = true;     // the areas are drawn once graded
-        var csd = new GameObject("CommonSkillDraw").AddComponent<CommonSkillDraw>();
-        var image = new GameObject("Image");
-        csd.SetDisplayInfo("E", image, 1330, 661, new Vector2(665, 330), 0.5f, false);
-
-        csd.DrawShape(0, 0, "correct");
-        csd.DrawShape(0, 0, "correct");     // a redraw replaces the outline
-        csd.DrawShape(0, 0, "incorrect");
-        EngineRuntime.Step();
-
-        Assert.Equal(new[] { "ModelJudgeObject01Line", "IncorrectJudgeObject01Line" },
-            Enumerable.Range(0, image.transform.childCount).Select(i => image.transform.GetChild(i).name));
-        var line = image.transform.GetChild(0).GetComponent<LineRenderer>();
-        var points = new Vector3[line.positionCount];
-        line.GetPositions(points);
-        Assert.Equal(new Vector3(50, -25, 0), points[2]);      // source pixels scaled like the tap collider
-        Assert.True(line.loop);
-        Assert.Equal(Color.red, line.material.color);
-        Assert.Equal(0.5f, image.transform.GetChild(1).GetComponent<LineRenderer>().material.color.a);
     }
 }

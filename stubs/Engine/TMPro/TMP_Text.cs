@@ -49,10 +49,9 @@ namespace TMPro
     public struct TMP_LinkInfo
     {
         public int linkTextfirstCharacterIndex, linkTextLength;
-        private readonly string m_Id, m_Text;
-        internal TMP_LinkInfo(string id, string text, int first) { m_Id = id; m_Text = text; linkTextfirstCharacterIndex = first; linkTextLength = text.Length; }
+        private readonly string m_Id;
+        internal TMP_LinkInfo(string id, string text, int first) { m_Id = id; linkTextfirstCharacterIndex = first; linkTextLength = text.Length; }
         public string GetLinkID() { return m_Id ?? ""; }
-        public string GetLinkText() { return m_Text ?? ""; }
     }
 
     public static class TMP_TextUtilities

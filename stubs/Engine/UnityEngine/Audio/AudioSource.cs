@@ -37,9 +37,7 @@ namespace UnityEngine
 
         public AudioClip clip { get => clipValue; set { clipValue = value; pos = 0; playing = paused = false; } }
         public float pitch { get; set; } = 1f;
-        public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool isPlaying { get { Advance(); return playing && !paused; } }
 
         // Playback follows the stand-in's clock (Time.time) times pitch, and stops at the clip's end unless looping.
         public float time

@@ -16,7 +16,6 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.Stop(); }
-        public void StopAllCoroutines() { EngineRuntime.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { EngineRuntime.AddInvoke(this, methodName, time); }
     }
 }

@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-
         Vector2 size = new Vector2(100, 100);
         Vector2 aMin = new Vector2(0.5f, 0.5f), aMax = new Vector2(0.5f, 0.5f), piv = new Vector2(0.5f, 0.5f);
 
@@ -46,12 +44,6 @@ namespace UnityEngine
                 var s = size + Mul(ParentSize(), aMax - aMin);
                 return new Rect(-piv.x * s.x, -piv.y * s.y, s.x, s.y);
             }
-        }
-        public void SetSizeWithCurrentAnchors(Axis axis, float value)
-        {
-            int i = (int)axis;
-            float stretch = i == 0 ? (aMax.x - aMin.x) * ParentSize().x : (aMax.y - aMin.y) * ParentSize().y;
-            if (i == 0) size.x = value - stretch; else size.y = value - stretch;
         }
         // Bottom-left, top-left, top-right, bottom-right, in world space.
         public void GetWorldCorners(Vector3[] corners)

@@ -12,7 +12,6 @@ namespace UnityEngine
         Vector3 localPos;
         Vector3 scale = new Vector3(1, 1, 1);
         Quaternion rot = Quaternion.identity;
-        Vector3 euler;
 
         internal Transform() { }
 
@@ -37,7 +36,6 @@ namespace UnityEngine
             if (worldPositionStays) position = world;
             EngineRuntime.ActiveChanged(go, was);
         }
-        public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
@@ -45,8 +43,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         // Path lookup over children (inactive ones too). On an object from an asset a missing step is made blank.
         public Transform Find(string path)
@@ -77,7 +73,6 @@ namespace UnityEngine
         }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
         public Quaternion rotation { get { return rot; } set { rot = value; } }
-        public Vector3 eulerAngles { get { return euler; } set { euler = value; } }
         public Vector3 TransformPoint(Vector3 p) { return position + p; }
         public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
     }

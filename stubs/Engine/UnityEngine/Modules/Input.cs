@@ -21,7 +21,7 @@ namespace UnityEngine
         };
 
         public static Vector3 mousePosition { get; private set; }
-        public static Vector2 mouseScrollDelta { get; set; } // the wheel this frame; the host sets it
+        public static Vector2 mouseScrollDelta { get; set; }
         public static string compositionString { get; set; } = "";
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => 0;

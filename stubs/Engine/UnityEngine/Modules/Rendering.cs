@@ -24,8 +24,6 @@ namespace UnityEngine
         public float endWidth { get; set; } = 1f;
         public bool loop { get; set; }
         public bool useWorldSpace { get; set; } = true;
-        public void SetPosition(int index, Vector3 position) { points = (Vector3[])points.Clone(); points[index] = position; }
-        public Vector3 GetPosition(int index) => points[index];
         // Unity copies min(count, array length) positions.
         public void SetPositions(Vector3[] positions) { points = (Vector3[])points.Clone(); Array.Copy(positions, points, Math.Min(positions.Length, points.Length)); }
         public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, points.Length); Array.Copy(points, positions, n); return n; }

@@ -15,7 +15,6 @@ namespace UnityEngine
         public int width => w;
         public int height => h;
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture
@@ -54,12 +53,6 @@ namespace UnityEngine
         {
             var p = Pixels;
             for (int i = 0; i < Math.Min(colors.Length, w * h); i++) { p[i * 4] = colors[i].r; p[i * 4 + 1] = colors[i].g; p[i * 4 + 2] = colors[i].b; p[i * 4 + 3] = colors[i].a; }
-        }
-        public Color32[] GetPixels32()
-        {
-            var p = Pixels; var c = new Color32[w * h];
-            for (int i = 0; i < c.Length; i++) c[i] = new Color32(p[i * 4], p[i * 4 + 1], p[i * 4 + 2], p[i * 4 + 3]);
-            return c;
         }
         public void Apply() { }
 
