@@ -1,5 +1,5 @@
-// WelcomeScene's home part: the list tab, the detail page's parts and the Inspector's wiring of the contents prefabs
-// (WorkbookPanel, its block / chapter / section / term rows, the history rows) that the code instantiates.
+// WelcomeScene's home part: the list and portal tabs, the detail page's parts and the Inspector's wiring of the contents
+// prefabs (WorkbookPanel, its block / chapter / section / term rows, the history rows) that the code instantiates.
 using Jaltalia;
 using Jaltalia.Toc;
 using Shapes2D;
@@ -17,6 +17,10 @@ namespace Host
             // No tab selected in the scene, so that Tab.Start sets up the one it opens (J15).
             tabs.GetComponent<Tab>().selectedTab = -1;
             Button(tabs, "Index Tab", tabs.GetComponent<Tab>().PressList);
+            // The portal design's tabs and margin, hidden until Tab.ChangeTabUI shows them (J05).
+            Button(tabs, "DrillPlanet Tab", tabs.GetComponent<Tab>().PressDrillPlanet).gameObject.SetActive(false);
+            Button(tabs, "Logout Tab", tabs.GetComponent<Tab>().PressLogout).gameObject.SetActive(false);
+            Child(tabs, "MarginPanel").SetActive(false);
             Child(GameObject.Find("Base Canvas"), "InfomationPanel/Information Bar/TextCanvasTitle");
             // The consent popup's close button starts off; its toggle turns it on (J16).
             Child<Button>(GameObject.Find("CanvasLearningHistoryPopup"), "Panel/Button").interactable = false;

@@ -100,7 +100,7 @@ namespace Host
             list.panelTutorial = Hidden("CanvasTutorial", typeof(TutorialPopup));
             var popup = list.panelTutorial.GetComponent<TutorialPopup>();
             popup.buttonClose = Button(list.panelTutorial, "buttonClose", popup.Close).gameObject;
-            // The slides' prefab; its buttons call Tutorial.Next / Prev / CloseTutorial (the host's `call`).
+            // The slides' prefab (its buttonNext / buttonPrev call Tutorial.Next / Prev: the prefab listing).
             var slides = Resources.Load<GameObject>("Prefabs/Tutorial/TutorialContents");
             var tutorial = slides.GetComponent<Tutorial>();
             tutorial.imageCurrent = Child<Image>(slides, "imageCurrent");

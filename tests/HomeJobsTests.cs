@@ -201,9 +201,8 @@ public class HomeJobsTests : HostJob
         Run("click \"" + Toc + "/Header/Name\"");
         Assert.Contains("Name: \"書く・選ぶ・述べる\"\n                    AnsweredResultText: \"0%\"\n                    imageDownloadButton: button, image image_download",
             Run("show WorkbooksCanvas").Replace("\r", ""));
-        Assert.DoesNotContain("書く・選ぶ・述べる", Run("call \"" + Row + "\" TermButton.SelectTerm", "show DetailCanvas"));
-
-        Run("click \"" + Row + "\"");
+        // The tap starts the download instead of opening a row whose images are missing.
+        Assert.DoesNotContain("書く・選ぶ・述べる", Run("click \"" + Row + "\"", "show DetailCanvas"));
         const string done = "Name: \"書く・選ぶ・述べる\"\n                    AnsweredResultText: \"0%\"\n                    imageDownloadButton: button, image image_update";
         Until(() => Run("show WorkbooksCanvas").Replace("\r", "").Contains(done));
         foreach (var id in new[] { "m-q1", "m-footer1", "m-expl1" })
@@ -211,7 +210,7 @@ public class HomeJobsTests : HostJob
             Assert.True(File.Exists(Path.Combine(App, "Image", id + ".png")), id);
             Assert.True(File.Exists(Path.Combine(App, "ImageInfo", id + ".json")), id);
         }
-        Assert.Contains("第1節 書く・選ぶ　書く・選ぶ・述べる", Run("call \"" + Row + "\" TermButton.SelectTerm", "show DetailCanvas"));
+        Assert.Contains("第1節 書く・選ぶ　書く・選ぶ・述べる", Run("click \"" + Row + "\"", "show DetailCanvas"));
     }
 
     [Fact]
@@ -246,7 +245,7 @@ public class HomeJobsTests : HostJob
         OpenAgain(Drill, "c1", "s2", "t2");
         string chapter = Toc + "/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Header/ReviewButton";
         Assert.Contains("ReviewButton: button\n", Run("show \"" + chapter + "\"").Replace("\r", ""));
-        Run("call \"" + chapter + "\" ReviewButton.LoadScene");
+        Run("click \"" + chapter + "\"");
         Assert.Contains("textMessage: \"復習問題の中に画像がダウンロードされていないものがあります。", Run("show Canvas_CommonDialog"));
         Assert.Equal("WelcomeScene", Scene());
 

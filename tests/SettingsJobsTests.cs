@@ -78,8 +78,8 @@ public class SettingsJobsTests : HostJob
         screen = Run("click \"" + panel + "/Scroll View/Viewport/Content/GridLeft/TutorialListItem(Clone)/Button\"", "show CanvasTutorial");
         Assert.Contains("imageCurrent: image No1-1", screen);
         Assert.Contains("textTitle: \"ログイン\"", screen);
-        Assert.Contains("imageCurrent: image No1-2", Run("call \"CanvasTutorial/TutorialContents(Clone)\" Tutorial.Next", "wait 1", "show CanvasTutorial"));
-        Assert.Contains("imageCurrent: image No1-1", Run("call \"CanvasTutorial/TutorialContents(Clone)\" Tutorial.Prev", "wait 1", "show CanvasTutorial"));
+        Assert.Contains("imageCurrent: image No1-2", Run("click \"CanvasTutorial/TutorialContents(Clone)/buttonNext\"", "wait 1", "show CanvasTutorial"));
+        Assert.Contains("imageCurrent: image No1-1", Run("click \"CanvasTutorial/TutorialContents(Clone)/buttonPrev\"", "wait 1", "show CanvasTutorial"));
         Assert.Contains("no active object", Run("click CanvasTutorial/buttonClose", "show CanvasTutorial"));
     }
 
@@ -189,6 +189,10 @@ public class SettingsJobsTests : HostJob
         Assert.Contains("ProblemButton0: button (off)\n                  Text (TMP): \"7\"", screen);
         Assert.Contains("あと<b>12</b>", screen);
         Assert.Equal("map-master", PlayerPrefs.GetString("PREV_LIST_DISPLAY"));
+        // Its tab loop (each tab closes it) finds the portal design's tabs hidden: no dead buttons on the strip.
+        string tabs = Run("show \"Base Canvas/Tab Labels\"");
+        Assert.DoesNotContain("Logout Tab", tabs);
+        Assert.DoesNotContain("MarginPanel", tabs);
 
         screen = Run("click MapMasterCanvas/BackgroundPanel/ProblemPanel/BlockPanel/Viewport/Content/ChapterPanel1/ProblemGrid/ProblemButton0", "show DetailCanvas");
         Assert.Contains("マップ問題 4", screen);

@@ -31,7 +31,7 @@ public class SigninJobsTests : HostJob
     {
         Serve();
         Boot();
-        Run("call Login Login.loadSample");
+        Run("click canvasTrialLogin/buttonTrialLogin");
         Assert.True(File.Exists(Path.Combine(App, "List", "01.json")));
         Assert.True(File.Exists(Path.Combine(App, "EvaluationAxes", "sample-01.json")));
         Assert.Contains("\"sheets\"", File.ReadAllText(Path.Combine(App, "Sheets", "sheets.json")));
@@ -144,16 +144,17 @@ public class SigninJobsTests : HostJob
         var token = JsonUtility.FromJson<AccessToken>(PlayerPrefs.GetString("token"));
         PlayerPrefs.DeleteKey("token");
         Boot();
+        Setting.DEVELOPMENT_DSIGHN = "QUADEVO_LOWER"; // the portal's design (its page URL also names the portal's API host)
         string screen = Run("scene DrametiaTestScene", "type TokenInput " + token.access_token, "type UuidInput " + token.uuid,
             "type ExpiredAtInput " + Uri.EscapeDataString(token.expired_at), "click MoveLoginButton", "show");
         Assert.Equal("WelcomeScene", Scene());
         Assert.Contains("UserName: \"山田 太郎\"", screen);
         Assert.Equal(token.access_token, JsonUtility.FromJson<AccessToken>(PlayerPrefs.GetString("token")).access_token);
 
-        Setting.DEVELOPMENT_DSIGHN = "QUADEVO_LOWER"; // the portal's design (its page URL also names the portal's API host)
         Application.OpenedUrls.Clear();
-        Run("call \"Base Canvas/Tab Labels\" Tab.PressLogout");
-        Assert.Equal(new[] { "https://student.partner-portal.example/logout/index.html?token=" + token.access_token }, Application.OpenedUrls);
+        Run("click \"Base Canvas/Tab Labels/DrillPlanet Tab\"", "click \"Base Canvas/Tab Labels/Logout Tab\"");
+        Assert.Equal(new[] { "https://drill.partner-portal.example/?req=cbt",
+            "https://student.partner-portal.example/logout/index.html?token=" + token.access_token }, Application.OpenedUrls);
         Assert.False(PlayerPrefs.HasKey("token"));
     }
 

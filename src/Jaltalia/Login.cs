@@ -1314,6 +1314,9 @@ namespace Jaltalia
             {
                 loadingFinishDict["sheet"]["success"] = true;
                 loadingFinishDict["message"]["success"] = true;
+                loadingFinishDict["sheet_send"]["success"] = true;
+                loadingFinishDict["answer_send"]["success"] = true;
+                loadingFinishDict["message_send"]["success"] = true;
             }
             else
             {
