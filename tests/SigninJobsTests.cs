@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
 using Jaltalia;
 using UnityEngine;
 using Xunit;
@@ -41,27 +40,21 @@ public class SigninJobsTests : HostJob
     }
 
     [Fact]
-    public void J07_ExternalUserRegistersAfterTheFormsChecksAndServerRefusalsShowDialogs()
+    public void J06_J07_TheSignInWebViewOpensTheFilledRegistrationWhichChecksTheFormAndRegisters()
     {
         Serve();
         Boot();
-        // What the outside sign-in (not rebuilt) hands the registration screen.
-        RegistLink.uid_tmp = "apple-0001";
-        RegistLink.platform_tmp = "apple";
-        RegistLink.email_tmp = "taro@example.com";
-        Firebase.token = "id-token-0001";
-        Assert.Contains("textLoginId: \"taro@example.com\"", Run("scene RegistLinkScene", "show"));
-        string errors = Run("type canvasRegist/inputField_NameKana シロウ", "click canvasRegist/buttonRegist", "show");
+        string form = Run("scene WebViewScene", "show");
+        Assert.Equal("RegistLinkScene", Scene());
+        Assert.Contains("textLoginId: \"shiro@example.com\"", form);
+        Assert.Contains("inputField_Name: input \"鈴木 四郎\"", form);
+        string errors = Run("type canvasRegist/inputField_Name", "type canvasRegist/inputField_NameKana スズキ", "click canvasRegist/buttonRegist", "show");
         Assert.Contains("textRegistError4: \"※名前を入力してください。\"", errors);
         Assert.Contains("textRegistError6: \"※名前ふりがなは", errors);
 
-        Run("type canvasRegist/inputField_Name 四郎", "type canvasRegist/inputField_NameKana しろう", "click canvasRegist/buttonRegist");
-        Assert.Contains("すでに登録済のメールアドレスです。", Run("click canvasRegistConfirm/buttonConfirmRegist", "show"));
-        RegistLink.email_tmp = "shiro@example.com";
-        Run("click Canvas_CommonDialog/Panel_Common/button0", "scene RegistLinkScene", "type canvasRegist/inputField_Name 四郎",
-            "type canvasRegist/inputField_NameKana しろう", "type canvasRegist/inputField_GroupId NOPE", "click canvasRegist/buttonRegist");
+        Run("type canvasRegist/inputField_Name 鈴木 四郎", "type canvasRegist/inputField_NameKana すずき しろう",
+            "type canvasRegist/inputField_GroupId NOPE", "click canvasRegist/buttonRegist");
         Assert.Contains("入力されたグループIDが存在しません。", Run("click canvasRegistConfirm/buttonConfirmRegist", "show"));
-
         Run("click Canvas_CommonDialog/Panel_Common/button0", "click canvasRegistConfirm/buttonConfirmCancel",
             "type canvasRegist/inputField_GroupId SAKURA1", "click canvasRegist/buttonRegist", "click canvasRegistConfirm/buttonConfirmRegist");
         Assert.Contains("canvasSetGroupComplete", Run("show"));
@@ -69,6 +62,10 @@ public class SigninJobsTests : HostJob
         Assert.Contains("shiro@example.com", File.ReadAllText(Path.Combine(dir, "state", "state.json")));
         Run("click canvasSetGroupComplete/buttonComplete");
         Assert.Equal("LoginScene2", Scene());
+
+        // Signing in again leads to the registration again, which the server refuses for the registered address.
+        Run("scene WebViewScene", "type canvasRegist/inputField_NameKana すずき しろう", "click canvasRegist/buttonRegist");
+        Assert.Contains("すでに登録済のメールアドレスです。", Run("click canvasRegistConfirm/buttonConfirmRegist", "show"));
     }
 
     [Fact]
@@ -158,20 +155,6 @@ public class SigninJobsTests : HostJob
     }
 
     [Fact]
-    public void J06_TheSignInWebViewHandsThePagesPayloadToTheApp()
-    {
-        Serve();
-        Boot();
-        Run("scene WebViewScene");
-        Assert.StartsWith(server.Url + "auth/apple?r=", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Urls[0]);
-        string payload = Convert.ToBase64String(Encoding.UTF8.GetBytes("uid%3Dapple-0001%26email%3Dshiro%40example.com"));
-        string screen = Run("call WebViewObject WebViewObject.Deliver " + server.Url + "auth/apple3.html?p=" + payload, "show");
-        Assert.Equal("LoginScene2", Scene());
-        Assert.Equal("uid=apple-0001&email=shiro@example.com", Firebase.webViewDecoded);
-        Assert.DoesNotContain("inputFieldId", screen);
-    }
-
-    [Fact]
     public void J09_ThePagesUrlSwitchesTheDesignOfAPreview()
     {
         Serve();
@@ -209,7 +192,7 @@ public class SigninJobsTests : HostJob
     public override void Dispose()
     {
         Kari.email = null;
-        RegistLink.uid_tmp = RegistLink.platform_tmp = RegistLink.email_tmp = "";
+        RegistLink.uid_tmp = RegistLink.platform_tmp = RegistLink.email_tmp = RegistLink.name_tmp = "";
         Firebase.token = Firebase.webViewDecoded = null;
         Login.textLinkProcessCount = 0;
         Login.isExistTextLinkQuestion = false;

@@ -408,6 +408,7 @@ namespace Jaltalia
                 canvasSplash.SetActive(false);
                 canvasLogin.SetActive(false);
                 webViewLogin = false;
+                Firebase.OpenRegistration();
                 return;
             }
             reloadButtonFlg = false;

@@ -73,6 +73,16 @@ namespace Server
             return new JsonObject { ["access_token"] = token, ["uuid"] = S(user["uuid"]), ["expired_at"] = expires };
         }
 
+        // ID tokens of the sign-in page (auth/apple), each with the uid it signed in.
+        public string IssueIdToken(string uid)
+        {
+            string token = Guid.NewGuid().ToString("N");
+            (st["idtokens"] ??= new JsonObject())[token] = uid;
+            return token;
+        }
+
+        public string IdTokenUid(string token) => token == null ? null : S(st["idtokens"]?[token]);
+
         public JsonObject Authenticate(string header)
         {
             if (header == null || !header.StartsWith("Bearer ")) return null;

@@ -1,19 +1,22 @@
-// Stands in for the unity-webview plug-in's WebViewObject: renders nothing, prints and records the URLs it is sent to.
+// Stands in for the unity-webview plug-in's WebViewObject: renders nothing; it prints and records the URLs it is sent to,
+// loads each (following the page's redirects) and hands the loaded callback the address the view ends at.
 using System;
 using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
 {
     public delegate void Callback(string msg);
 
-    Callback cb, ld;
+    static readonly HttpClient client = new HttpClient();
+    Callback ld;
     public readonly List<string> Urls = new List<string>();
 
     public void Init(Callback cb = null, bool transparent = false, string ua = "", Callback err = null, Callback httpErr = null,
         Callback ld = null, bool enableWKWebView = false, int wkContentMode = 0, Callback started = null, Callback hooked = null)
     {
-        this.cb = cb;
         this.ld = ld;
     }
 
@@ -25,6 +28,13 @@ public class WebViewObject : MonoBehaviour
     {
         Console.WriteLine("WebView: " + url);
         Urls.Add(url);
+        EngineRuntime.Track(Task.Run(async () =>
+        {
+            string at;
+            try { using (var reply = await client.GetAsync(url)) at = reply.RequestMessage.RequestUri.AbsoluteUri; }
+            catch (HttpRequestException) { return; } // no page: nothing loaded
+            EngineRuntime.Post(() => { if (this != null) ld?.Invoke(at); });
+        }));
     }
 
     public bool CanGoBack() => Urls.Count > 1;
@@ -33,11 +43,4 @@ public class WebViewObject : MonoBehaviour
     public bool CanGoForward() => false;
 
     public void GoForward() { }
-
-    // Host-facing: what the sign-in page would send back (a message or the URL it finished loading).
-    public void Deliver(string message)
-    {
-        cb?.Invoke(message);
-        ld?.Invoke(message);
-    }
 }
