@@ -61,7 +61,7 @@ public class SigninJobsTests : HostJob
         Assert.Equal(1, PlayerPrefs.GetInt("external_user"));
         Assert.Contains("shiro@example.com", File.ReadAllText(Path.Combine(dir, "state", "state.json")));
         Run("click canvasSetGroupComplete/buttonComplete");
-        Assert.Equal("LoginScene2", Scene());
+        Assert.Equal("WelcomeScene", Scene());
 
         // Signing in again leads to the registration again, which the server refuses for the registered address.
         Run("scene WebViewScene", "type canvasRegist/inputField_NameKana すずき しろう", "click canvasRegist/buttonRegist");

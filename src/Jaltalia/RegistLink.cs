@@ -334,6 +334,9 @@ public class RegistLink : MonoBehaviour
             token.expired_at = expired_at;
             
             token.save();
+            // The registered user stays signed in on this device, as after a login: another user's cache goes.
+            if (PlayerPrefs.GetString("uuid", "") != uuid) CacheControl.Clear(true, true, false);
+            PlayerPrefs.SetString("uuid", uuid);
 
             // 外部利用者の新規登録時は1を保存
             PlayerPrefs.SetInt("external_user", 1);
