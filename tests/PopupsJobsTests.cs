@@ -3,16 +3,19 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The StudyScene pop-up, media, handwriting, LaTeX, preview and logging jobs J51–J56, J61, J62 on the host's path.
+// The StudyScene pop-up, media, handwriting, LaTeX, preview and logging jobs J51–J56, J61, J62 (and the study header's
+// tutorial list, J31) on the host's path.
 public class PopupsJobsTests : HostJob
 {
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
-    const string Player = "AudioCanvas/AudioContainer/AudioPanel(Clone)/AudioPlayer";
+    const string Player = "AudioCanvas/AudioContainer/AudioPanel(Clone)/AudioPlayer/";
+    const string Move = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
 
-    // Signs in as taro and starts a term of なんでもドリル 1.
-    string Study(string block, string chapter, string section, string term, string workbook = Drill)
+    // Signs in as taro and starts a term of なんでもドリル 1 (its questions edited by edit).
+    string Study(string block, string chapter, string section, string term, string workbook = Drill, System.Action<System.Text.Json.Nodes.JsonNode> edit = null)
     {
-        Serve();
+        if (edit == null) Serve();
+        else ServeEdited("workbooks/" + Drill + ".json", s => { var w = System.Text.Json.Nodes.JsonNode.Parse(s); edit(w); return w.ToJsonString(); });
         Boot();
         LogIn("taro@example.com", "taro-pass1");
         StartTerm(workbook, block, chapter, section, term);
@@ -22,31 +25,40 @@ public class PopupsJobsTests : HostJob
     // The player's position in seconds, from its time text "m:ss / 0:12" on the screen.
     static int Position(string screen)
     {
-        var m = System.Text.RegularExpressions.Regex.Match(screen, "audioTimeDisplay: \"(\\d+):(\\d\\d) / 0:12\"");
+        var m = System.Text.RegularExpressions.Regex.Match(screen, "AudioTimeDisplay: \"(\\d+):(\\d\\d) / 0:12\"");
         Assert.True(m.Success, screen);
         return int.Parse(m.Groups[1].Value) * 60 + int.Parse(m.Groups[2].Value);
     }
 
     // The first question of 書く・選ぶ・述べる has the server's 12-second listening file. Each command lets some frames
-    // run after it, so positions are checked within a second.
+    // run after it, so positions are checked within a second. Leaving the question takes the player away with it; coming
+    // back brings a new one from the start.
     [Fact]
     public void J53_TheAudioPlayerPlaysPausesSeeksRepeatsAndChangesSpeed()
     {
         Assert.Equal(0, Position(Study("b1", "c1", "s1", "t1")));
-        int played = Position(Run("click playButton", "wait 2", "show"));
+        int played = Position(Run("click " + Player + "Panel/PlayButton", "wait 2", "show"));
         Assert.InRange(played, 2, 3);
-        Assert.InRange(Position(Run("click pauseButton", "wait 2", "show")), played, played + 1);
-        // Dragging the knob: it pauses while held and plays from where it is let go.
-        Run("pointer seekBar down 0,0", "call seekBar Slider.set_value 1", "pointer seekBar up 0,0");
+        Assert.InRange(Position(Run("click " + Player + "Panel/PauseButton", "wait 2", "show")), played, played + 1);
+        // Dragging the knob from the bar's left end to a quarter along (its rect is 100 wide about its position): it
+        // pauses while held and plays from 0:03 when let go.
+        const string Bar = Player + "Panel/SeekBar";
+        var at = GameObject.Find(Bar).transform.position;
+        int x = (int)at.x - 50, y = (int)at.y;
+        string from = System.FormattableString.Invariant($"{x},{y}"), to = System.FormattableString.Invariant($"{x + 25},{y}");
+        Run("pointer " + Bar + " down " + from, "drag " + Bar + " " + from + " " + to, "pointer " + Bar + " up " + to);
         int seeked = Position(Run("show"));
-        Assert.InRange(seeked, 1, 2);
-        Run("call " + Player + " AudioPlayer.ControlSpeed double");
-        int fast = Position(Run("show"));
+        Assert.InRange(seeked, 3, 4);
+        int fast = Position(Run("click " + Player + "Panel/Speed/Double", "show"));
         Assert.InRange(Position(Run("wait 2", "show")) - fast, 4, 7);
         string end = Run("wait 5", "show");
         Assert.Equal(12, Position(end));
-        Assert.Contains("replayButton: button", end);
-        Assert.InRange(Position(Run("call " + Player + " AudioPlayer.ControlSpeed constant", "click replayButton", "wait 1", "show")), 1, 2);
+        Assert.Contains("ReplayButton: button", end);
+        Assert.InRange(Position(Run("click " + Player + "Panel/Speed/Constant", "click " + Player + "Panel/ReplayButton", "wait 1", "show")), 1, 2);
+
+        Assert.DoesNotContain("AudioTimeDisplay", Run(Move + "右", "wait 1", "show"));
+        Assert.Equal(0, Position(Run(Move + "左", "wait 1", "show")));
+        Assert.InRange(Position(Run("click " + Player + "Panel/PlayButton", "wait 1", "show")), 1, 2);
     }
 
     // A file that holds text some seconds after the job (the logger posts and writes off the frame loop), the app running.
@@ -100,18 +112,21 @@ public class PopupsJobsTests : HostJob
         Assert.Contains("\"りんごの色は どれ？\"", screen);
     }
 
-    // After grading, the explanation button of the select question 色 opens the yellow pop-up with its explanation.
+    // After grading, the explanation button of the select question 色 opens the yellow pop-up with its explanation; its
+    // close button puts it away. The header's tutorial button opens the tutorial list over the question (J31).
     [Fact]
     public void J51_TheExplanationPopupShowsTheQuestionsExplanationAfterGrading()
     {
         Study("b1", "c1", "s1", "t1");
-        const string Header = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
-        Run(Header + "右", Header + "右", "click HeaderCanvas/Header/GradeButtonPanel/GradeButton", "click Canvas_CommonDialog/Panel_Common/button1", "wait 3");
+        Assert.Contains("Text: \"問題を解く\"", Run("click HeaderCanvas/Header/TutorialButton", "wait 1", "show TutorialCanvas"));
+        Assert.DoesNotContain("TutorialListPanel", Run("click TutorialCanvas/TutorialListPanel/CloseButton", "show"));
+        Run(Move + "右", Move + "右", "click HeaderCanvas/Header/GradeButtonPanel/GradeButton", "click Canvas_CommonDialog/Panel_Common/button1", "wait 3");
         Run("call HeaderCanvas/Header/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber2 QuestionMenuButton.PushMenuPanel 2");
         Assert.DoesNotContain("YellowPopUpPanel", Run("show"));
         string popup = Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/DescriptionButton", "show ExpAndLinkPopupCanvas");
         Assert.Contains("Title: \"解説\"", popup);
         Assert.Contains("\"解説: 色\"", popup);
+        Assert.DoesNotContain("YellowPopUpPanel", Run("click ExpAndLinkPopupCanvas/YellowPopUpPanel/TitlePanel/CloseButton", "show"));
     }
 
     // The question images are downloaded into the app's Image folder before study and read from there (the first
@@ -124,8 +139,7 @@ public class PopupsJobsTests : HostJob
         Assert.True(File.Exists(Path.Combine(App, "Image", "m-gif1.gif")));
         var image = GameObject.Find("ContentCanvas/QuestionPanel/QuestionInfo/Content/QuestionImagePanel/QuestionImage").GetComponent<Image>();
         Assert.Equal(665, image.sprite.texture.width);
-        const string Header = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
-        Run(Header + "右", Header + "右");
+        Run(Move + "右", Move + "右");
         var seen = new System.Collections.Generic.List<Color32>();
         for (int i = 0; i < 20; i++) { Run("wait 0.05"); seen.Add(image.sprite.texture.GetPixels32()[0]); }
         Assert.Equal(8, image.sprite.texture.width);
@@ -139,42 +153,86 @@ public class PopupsJobsTests : HostJob
     public void J56_ALatexQuestionShowsThroughTexDrawAndItsFormulaIsAnswered()
     {
         Study("b1", "c1", "0", "t2", "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02");
-        string screen = Run("call HeaderCanvas/Header QuestionMoveButton.OnClick 右", "wait 1", "show");
+        string screen = Run(Move + "右", "wait 1", "show");
         Assert.Contains("QuestionLaTex: \"\\frac{1}{2} + \\frac{1}{2} を式で書きましょう。\"", screen);
         Run("call \"NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content/AnswerField0-0/Scroll View/Viewport/Content/TexDraw\" TEXDraw.set_text \\frac{1}{2}+\\frac{1}{2}=1", "wait 0.5");
         Assert.Contains("\"essay_user_answer\": \"\\\\frac{1}{2}+\\\\frac{1}{2}=1\"", PlayerPrefs.GetString("AnswerSaveData"));
     }
 
     // The first question's footer image 資料 shows as a thumbnail in the footer; clicking it opens the footer image modal
-    // with the picture.
+    // with the picture, which zooms by a click and moves by a drag, and the modal's close button puts it away. With more
+    // than four images and a contact column, the strip's arrows step through them.
     [Fact]
     public void J52_TheFooterImageShowsAndOpensInTheModal()
     {
-        Study("b1", "c1", "s1", "t1");
+        Study("b1", "c1", "s1", "t1", edit: w =>
+        {
+            var q = w["blocks"][0]["chapters"][0]["sections"][0]["terms"][0]["questions"][0];
+            for (int i = 2; i <= 5; i++) q["footer_images"].AsArray().Add(new System.Text.Json.Nodes.JsonObject { ["id"] = "m-footer1", ["title"] = "資料" + i });
+            q["message"]["content"] = "お知らせ";
+        });
         const string Thumb = "FooterCanvas/Footer/FooterImagePanel/Viewport/Content/FooterImage(Clone)";
+        const string Figure = "FooterPopupCanvas/SkillFooterImageModal/MovingPanel/MaskPanel/FooterImagePanel/FooterImage1";
         string footer = Run("show FooterCanvas");
         Assert.Contains("Caption: \"資料\"", footer);
+        Assert.Contains("PrevImageButton: button (off)", footer);
+        Assert.Contains("PrevImageButton: button\n", Run("click FooterCanvas/Footer/NextImageButton", "show FooterCanvas").Replace("\r", ""));
+        Assert.Contains("PrevImageButton: button (off)", Run("click FooterCanvas/Footer/PrevImageButton", "show FooterCanvas"));
         Assert.Equal(64, GameObject.Find(Thumb + "/Thumbnail").GetComponent<Image>().sprite.texture.width);
         Assert.DoesNotContain("FooterImage1", Run("show FooterPopupCanvas"));
-        Assert.Contains("FooterImage1: image", Run("click " + Thumb + "/Thumbnail", "wait 1", "show FooterPopupCanvas"));
-        Assert.Equal(64, GameObject.Find("FooterPopupCanvas/SkillFooterImageModal/MovingPanel/MaskPanel/FooterImagePanel/FooterImage1").GetComponent<Image>().sprite.texture.width);
+        Assert.Contains("FooterImage1: button, image", Run("click " + Thumb + "/Thumbnail", "wait 1", "show FooterPopupCanvas"));
+        var figure = GameObject.Find(Figure).transform;
+        Assert.Equal(64, figure.GetComponent<Image>().sprite.texture.width);
+        Run("click " + Figure);
+        Assert.Equal(2.5f, figure.localScale.x);
+        var before = figure.localPosition;
+        Run("drag " + Figure + " 0,0 10,5 20,10");
+        Assert.Equal(before + new Vector3(600, 300, 0), figure.localPosition);
+        Assert.DoesNotContain("FooterImage1", Run("click FooterPopupCanvas/SkillFooterImageModal/CloseButton", "show"));
     }
 
-    // The tap question's picture (t2's second question) zooms with the scale buttons and goes back to its size on reset.
+    // The tap question's picture (t2's second question) zooms with the scale buttons and goes back to its size on reset;
+    // its window's mode toggles are one group (描画モード on until 拡大モード is chosen).
     [Fact]
     public void J52_TheSkillImageZoomsAndResets()
     {
         Study("b1", "c1", "s2", "t2");
-        const string Tap = "SkillImageCanvas/Screen/SingleTapImagePanel";
-        Run("call HeaderCanvas/Header QuestionMoveButton.OnClick 右", "wait 0.5");
-        var panel = GameObject.Find(Tap).transform;
+        const string Header = "SkillImageScaleHeaderCanvas/HeaderBg/";
+        string modes = Run(Move + "右", "wait 0.5", "show SkillImageScaleHeaderCanvas");
+        Assert.Contains("ScaleToggle: [ ]", modes);
+        Assert.Contains("DrawToggle: [x]", modes);
+        modes = Run("click " + Header + "ScaleToggle", "show SkillImageScaleHeaderCanvas");
+        Assert.Contains("ScaleToggle: [x]", modes);
+        Assert.Contains("DrawToggle: [ ]", modes);
+        var panel = GameObject.Find("SkillImageCanvas/Screen/SingleTapImagePanel").transform;
         Assert.Equal(1f, panel.localScale.x);
-        Run("call " + Tap + " SkillImageScaleHandler.ControlScale positive");
+        Run("click " + Header + "positive");
         Assert.Equal(1.5f, panel.localScale.x, 3);
-        Run("call " + Tap + " SkillImageScaleHandler.ControlScale negative");
-        Run("call " + Tap + " SkillImageScaleHandler.ControlScale positive", "call " + Tap + " SkillImageScaleHandler.ControlScale positive");
+        Run("click " + Header + "negative", "click " + Header + "positive", "click " + Header + "positive");
         Assert.Equal(2f, panel.localScale.x, 3);
-        Run("call " + Tap + " SkillImageScaleHandler.ReturnDefault");
+        Run("click " + Header + "ScaleResetButton");
         Assert.Equal(1f, panel.localScale.x, 3);
+    }
+
+    // The picture card of the drag-and-drop question (t3's first question, third card) opens its figure in the footer
+    // image modal by its loupe, and the figure zooms by a click. The contact column opens from the drag-and-drop footer
+    // and, on the connect-line question after it, from the skill footer.
+    [Fact]
+    public void J52_ADragCardsLoupeOpensItsFigureAndTheSkillFootersOpenTheContactColumn()
+    {
+        Study("b1", "c2", "0", "t3", edit: w =>
+        {
+            foreach (var q in w["blocks"][0]["chapters"][1]["sections"][0]["terms"][0]["questions"].AsArray()) q["message"]["content"] = "お知らせ";
+        });
+        const string Figure = "FooterPopupCanvas/SkillFooterImageModal/MovingPanel/MaskPanel/FooterImagePanel/FooterImage3";
+        Assert.Contains("FooterImage3: button, image", Run("click DNDCanvas/DragDropScreen/Footer/DragDropFooter/ScrollPanel/Content/DragPanel3/Image/Loupe",
+            "wait 1", "show FooterPopupCanvas"));
+        Run("click " + Figure);
+        Assert.Equal(2.5f, GameObject.Find(Figure).transform.localScale.x);
+        Run("click FooterPopupCanvas/SkillFooterImageModal/CloseButton");
+        const string Contact = "ContactPopupCanvas/ContactColumnPopupPanel";
+        Assert.Contains("\"お知らせ\"", Run("click DNDCanvas/DragDropScreen/Footer/ContactColumnPopupButton", "show " + Contact));
+        Run("click " + Contact + "/TitlePanel/CloseButton", Move + "右", "wait 1");
+        Assert.Contains("\"お知らせ\"", Run("click PencilFooterCanvas/PencilFooter/ContactColumnPopupButton", "show " + Contact));
     }
 }

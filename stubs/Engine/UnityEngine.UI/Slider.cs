@@ -1,10 +1,12 @@
-// Stands in for Unity UI's Slider and Scrollbar: values clamped to their range, Slider.onValueChanged fired on change.
+// Stands in for Unity UI's Slider and Scrollbar: values clamped to their range, Slider.onValueChanged fired on change; a
+// Slider (left to right) takes its value from where a pointer presses or drags on its rect.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Slider : Selectable
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
@@ -23,6 +25,19 @@ namespace UnityEngine.UI
                 m_Value = v;
                 m_OnValueChanged.Invoke(v);
             }
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData) { UpdateDrag(eventData); }
+        public virtual void OnDrag(PointerEventData eventData) { UpdateDrag(eventData); }
+
+        // The pointer's place across the rect (screen = world here) is the value's place across the range.
+        private void UpdateDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !interactable) return;
+            var rect = ((RectTransform)transform).rect;
+            if (rect.width <= 0) return;
+            float x = eventData.position.x - transform.position.x - rect.xMin;
+            value = m_MinValue + Math.Max(0f, Math.Min(x / rect.width, 1f)) * (m_MaxValue - m_MinValue);
         }
     }
 
