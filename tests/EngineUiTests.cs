@@ -23,7 +23,8 @@ public class EngineUiTests
         a.ActivateInputField();
         a.text = "id";
         a.text = "id";                      // unchanged: no event
-        b.ActivateInputField();             // takes the focus from a: a ends its edit
+        b.ActivateInputField();             // takes the focus from a on the next frame: a ends its edit
+        EngineRuntime.Step();
         b.characterLimit = 3;
         b.text = "secret";
         Assert.False(a.isFocused);
@@ -34,6 +35,7 @@ public class EngineUiTests
         b.interactable = false;
         b.DeactivateInputField();
         b.ActivateInputField();             // a field that is not interactable takes no focus
+        EngineRuntime.Step();
         Assert.False(b.isFocused);
     }
 

@@ -19,10 +19,9 @@ public class GradingJobsTests : HostJob
     const string Right = "call " + Header + " QuestionMoveButton.OnClick 右", Left = "call " + Header + " QuestionMoveButton.OnClick 左";
 
     // Logs taro in and opens the term from the detail page.
-    void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", bool group = false, System.Func<string, string> edit = null)
+    void Study(string chapter = "c1", string section = "s1", string term = "t1", string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", bool group = false, System.Func<string, string> edit = null)
     {
-        if (memo) ServeEdited("5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02", "\"has_memo\": false", "\"has_memo\": true");
-        else if (group) ServeEdited(workbook, "\"question_groups\": []", "\"question_groups\": [{\"id\": \"q-a1\", \"question_group\": [{\"id\": \"q-a1\"}, {\"id\": \"q-c1\"}]}]");
+        if (group) ServeEdited(workbook, "\"question_groups\": []", "\"question_groups\": [{\"id\": \"q-a1\", \"question_group\": [{\"id\": \"q-a1\"}, {\"id\": \"q-c1\"}]}]");
         else if (edit != null) ServeEdited("workbooks/" + workbook + ".json", edit);
         else Serve();
         Boot();
@@ -47,8 +46,7 @@ public class GradingJobsTests : HostJob
         return Run("show");
     }
 
-    // The server with the first `from` in a workbook's file replaced (英語ワーク with a memo pad; term t1's questions 1 and 3
-    // in one review group).
+    // The server with the first `from` in a workbook's file replaced (term t1's questions 1 and 3 in one review group).
     void ServeEdited(string workbook, string from, string to)
     {
         ServeEdited("workbooks/" + workbook + ".json", s => { int i = s.IndexOf(from); return s.Substring(0, i) + to + s.Substring(i + from.Length); });
@@ -79,7 +77,6 @@ public class GradingJobsTests : HostJob
         Assert.Contains("JudgeIcon2: image icon_batu", screen);
         Assert.Contains("ModelAnswerImage: image icon_correct", screen);
         Assert.DoesNotContain("GradeButton:", screen);
-        Assert.DoesNotContain("MemoDisplayButton", screen);
     }
 
     [Fact]
@@ -130,7 +127,8 @@ public class GradingJobsTests : HostJob
     [Fact]
     public void J49_AWorkbookWithAMemoPadShowsTheMemoButton()
     {
-        Study(section: "0", memo: true, workbook: "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02");
+        // なんでもドリル 1 has a memo pad and the group's original questions (merged into its list at login).
+        Study();
         Assert.Contains("MemoDisplayButton", Run("show"));
         string pad = Run("click MemoDisplayButtonCanvas/MemoDisplayButton", "show MemoCanvas");
         Assert.Contains("MemoPanel", pad);
@@ -148,6 +146,13 @@ public class GradingJobsTests : HostJob
         Assert.Equal(0, Lines());
         Run("click MemoCanvas/MemoPanel/CloseButton");
         Assert.Equal(0, memo[0].Values.Sum(line => line.Count));
+
+        // 英語ワーク has none.
+        Run("click " + Header + "/ExitPageButton", "click " + Yes, "wait 2");
+        StartTerm("5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02", "b1", "c1", "0", "t1");
+        string words = Run("show");
+        Assert.Contains("QuestionTermTitle: \"Words\"", words);
+        Assert.DoesNotContain("MemoDisplayButton", words);
     }
 
     [Fact]

@@ -56,11 +56,13 @@ public class HomeMsgJobsTests : HostJob
         Assert.DoesNotContain("UnreadCircle", Run("show " + Tabs + "Messages Tab\""));
         Assert.Contains("\"opened\":true", File.ReadAllText(Path.Combine(App, "Message", "msg-0001.json")));
 
-        // taro answers from another device; the next start fetches it into the same thread.
+        // taro answers from another device, with the model answer and his own as the app's first message sends them (in one
+        // second); pressing the tab again fetches them into the same thread at once, his text the topic's preview.
+        string M(int type, string body) => "{\"question_id\":\"q-c1\",\"is_original_question\":false,\"message_type\":" + type + ",\"body\":\"" + body + "\"}";
         Assert.Contains("\"code\":1", Ask(HttpMethod.Post, "messages",
-            "{\"messages\":[{\"question_id\":\"q-c1\",\"is_original_question\":false,\"message_type\":0,\"body\":\"夏が好きです。\"}]}").Replace(" ", ""));
-        Boot();
-        screen = Run("click " + Tabs + "Messages Tab\"", "show MessageCanvas");
+            "{\"messages\":[" + M(0, "夏が好きです。") + "," + M(1, "正解: 春。") + "," + M(2, "解答: 夏。") + "]}").Replace(" ", ""));
+        screen = Run("click " + Tabs + "Top Tab\"", "click " + Tabs + "Messages Tab\"", "show MessageCanvas");
+        Assert.Contains("書く・選ぶ・述べる\\n夏が好きです。", screen);
         Assert.Contains("TeacherMessage(Clone)", screen);
         Assert.Contains("UserMessage(Clone)", screen);
         Assert.Contains("Message: \"夏が好きです。\"", screen);
@@ -68,7 +70,7 @@ public class HomeMsgJobsTests : HostJob
     }
 
     [Fact]
-    public void J27_TheDashboardStartsHomeworkAsHomeworkAndItsReloadSyncsAgain()
+    public void J27_TheDashboardListsHomeworkOpensNoExpiredWorkbookAndItsReloadSyncsAgain()
     {
         Serve();
         Boot();
@@ -85,9 +87,11 @@ public class HomeMsgJobsTests : HostJob
         Assert.Contains("夏が好きです。", Run("click " + Tabs + "Messages Tab\"", "show MessageCanvas"));
         Run("click " + Tabs + "Top Tab\"");
 
-        screen = Run("click TopCanvas/TopPanel/Homework/Content/hw-0002", "show DetailCanvas");
-        Assert.Contains("ならべる・つなぐ", screen);
-        Run("click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"", "wait 2");
+        // A row of a workbook without an unexpired licence opens nothing, as the bookshelf shows nothing (J17).
+        Assert.DoesNotContain("ならべる・つなぐ", Run("click TopCanvas/TopPanel/Homework/Content/hw-0002", "show DetailCanvas"));
+        // Behind the check, as the row does it: prev_homework 1 and its term.
+        PlayerPrefs.SetInt("prev_homework", 1);
+        StartTerm("5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", "b1", "c2", "0", "t3");
         Assert.Equal("StudyScene", Scene());
         var save = JsonUtility.FromJson<SaveData>(PlayerPrefs.GetString("AnswerSaveData"));
         Assert.Equal("qb-0003", save.question_bundle_id);

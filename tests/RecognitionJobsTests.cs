@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -22,12 +23,12 @@ public class RecognitionJobsTests : HostJob
         Assert.Equal("StudyScene", Scene());
     }
 
-    // One straight stroke down the pad's writing box (the server's stand-in reads it as "1").
-    static void Stroke()
+    // One straight stroke in the pad's writing box, down unless told otherwise (the server's stand-in reads it as "1").
+    static void Stroke(int x0 = 100, int y0 = -50, int x1 = 100, int y1 = -250)
     {
         const string square = Pad + "WhiteBoard/WritingSpace/square0";
-        Run("pointer " + square + " down 100,-50", "drag " + square + " 100,-50 100,-100 101,-150 100,-200 100,-250",
-            "pointer " + square + " up 100,-250");
+        string points = string.Join(" ", Enumerable.Range(0, 5).Select(i => (x0 + (x1 - x0) * i / 4) + "," + (y0 + (y1 - y0) * i / 4)));
+        Run("pointer " + square + " down " + x0 + "," + y0, "drag " + square + " " + points, "pointer " + square + " up " + x1 + "," + y1);
     }
 
     [Fact]
@@ -43,6 +44,14 @@ public class RecognitionJobsTests : HostJob
         Assert.DoesNotContain("TextRecognizePanel", screen);
         Assert.Contains("TexDraw: \"1\"", Run("show " + Field));
         Assert.Equal("1", JsonUtility.FromJson<SaveData>(PlayerPrefs.GetString("AnswerSaveData")).data[0].user_answers[0].word_user_answer);
+        // The essay's Japanese pad puts each character after the last: 一 then 十.
+        Run("call HeaderCanvas/Header QuestionMoveButton.OnClick 右", "call HeaderCanvas/Header QuestionMoveButton.OnClick 右",
+            "click NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content/AnswerField0-0");
+        Stroke(50, -150, 350, -150);
+        Run("click " + Pad + "Recognize", "wait 1");
+        Stroke(200, -50, 200, -300);
+        Stroke(50, -150, 350, -150);
+        Assert.Contains("input \"一十\"", Run("click " + Pad + "Recognize", "wait 1", "show " + Pad + "Panel"));
 
         // A token the server no longer takes: the session-expired dialog, then the login screen without the token.
         var token = JsonUtility.FromJson<Jaltalia.AccessToken>(PlayerPrefs.GetString("token"));

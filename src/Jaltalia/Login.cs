@@ -1486,15 +1486,16 @@ namespace Jaltalia
                     }
 
                     // Writes the list file by hand using the fields kept from the base workbook
-                    // response. Each value goes between quotes exactly as stored, and this file
-                    // replaces the one written in OnReadWorkBookSuccess.
+                    // response. Each value but has_memo (a bool: its JSON literal) goes between
+                    // quotes exactly as stored, and this file replaces the one written in
+                    // OnReadWorkBookSuccess.
                     StringBuilder result = new StringBuilder();
                     result.Append("{\"created_at\":").Append("\"").Append(created_at).Append("\",")
                             .Append("\"updated_at\":").Append("\"").Append(updated_at).Append("\",")
                             .Append("\"workbook_name\":").Append("\"").Append(workbook_name).Append("\",")
                             .Append("\"workbook_sort_order\":").Append("\"").Append(workbook_sort_order).Append("\",")
                             .Append("\"answer_input_method\":").Append("\"").Append(answer_input_method).Append("\",")
-                            .Append("\"has_memo\":").Append("\"").Append(has_memo).Append("\",")
+                            .Append("\"has_memo\":").Append(has_memo.ToLower()).Append(",")
                             .Append("\"workbook_id\":").Append("\"").Append(current_workbook_id).Append("\",")
                             .Append("\"blocks\":[").Append(blocksText + "]}");
                     System.IO.File.WriteAllText(Application.persistentDataPath + "/List/" + current_workbook_id + ".json", result.ToString());

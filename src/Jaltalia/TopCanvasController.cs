@@ -55,10 +55,14 @@ namespace Jaltalia
 
         /// <summary>
         /// Opens the term's detail in the list tab, as a term row does. prev_homework is 1 for a
-        /// homework item, so SaveSetting marks the answers as homework.
+        /// homework item, so SaveSetting marks the answers as homework. A workbook opens only as
+        /// the bookshelf shows it (GenerateBookShelf): with a licence file that is not expired.
         /// </summary>
         private void OpenTerm(string workbookId, string blockId, string chapterId, string sectionId, string termId, int prevHomework)
         {
+            if (!Directory.GetFiles(Application.persistentDataPath + "/Licenses/", "*.json", SearchOption.AllDirectories)
+                .Select(p => JsonUtility.FromJson<LicenseListData>(File.ReadAllText(p)))
+                .Any(l => l.workbook_id == workbookId && DateTime.Compare(DateTime.Parse(l.expired_at), DateTime.Now) >= 0)) return;
             WorkbooksManager manager = FindObjectOfType<WorkbooksManager>();
             // The workbook id first: its setter resets the lower ids.
             manager.CurrentWorkBookId = workbookId;

@@ -1,5 +1,6 @@
 // Stands in for TextMesh Pro's TMP_InputField: text (setter applies characterLimit, fires onValueChanged and updates the label),
-// focus (activating fires onSelect, deactivating onEndEdit then onDeselect), caret/selection indices set by pointer press/drag.
+// focus (activating fires onSelect on the next frame, a pointer press at once; deactivating onEndEdit then onDeselect),
+// caret/selection indices set by pointer press/drag.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -20,7 +21,7 @@ namespace TMPro
         private Color m_CaretColor = new Color(0.2f, 0.2f, 0.2f, 1f), m_SelectionColor = new Color(0.66f, 0.8f, 1f, 0.75f);
         private TMP_Text m_TextComponent;
         private Graphic m_Placeholder;
-        [NonSerialized] private bool m_Focused;
+        [NonSerialized] private bool m_Focused, m_ShouldActivateNextUpdate;
         private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private SubmitEvent m_OnEndEdit = new SubmitEvent();
         private SelectionEvent m_OnSelect = new SelectionEvent(), m_OnDeselect = new SelectionEvent();
@@ -68,7 +69,13 @@ namespace TMPro
         }
         private TMP_Text Child(string path) { var t = transform.Find(path); return t == null ? null : t.GetComponent<TextMeshProUGUI>(); }
 
+        // As TextMesh Pro, the field is selected on the next frame (its LateUpdate); a press selects it at once.
         public void ActivateInputField()
+        {
+            if (IsActive() && interactable) m_ShouldActivateNextUpdate = true;
+        }
+
+        private void SelectNow()
         {
             if (!IsActive() || !interactable || m_Focused) return;
             TakeFocus();
@@ -89,12 +96,17 @@ namespace TMPro
 
         public void MoveTextEnd(bool shift) { m_Focus = m_Text.Length; if (!shift) m_Anchor = m_Focus; }
         public void ForceLabelUpdate() { var label = textComponent; if (label != null) label.text = m_Text; }
-        protected virtual void LateUpdate() { }
+        protected virtual void LateUpdate()
+        {
+            if (!m_ShouldActivateNextUpdate) return;
+            m_ShouldActivateNextUpdate = false;
+            SelectNow();
+        }
 
         // The host's pointer input: a press focuses the field and puts the caret under the pointer, a drag extends the selection.
         public virtual void OnPointerDown(PointerEventData eventData)
         {
-            ActivateInputField();
+            SelectNow();
             int i = CaretAt(eventData);
             if (m_Focused && i >= 0) caretPosition = i;
         }
