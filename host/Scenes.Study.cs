@@ -1,5 +1,6 @@
 // StudyScene's start-up and answering part: the roots the answering code finds by name, and the Inspector's wiring of
-// the study prefabs' fields (Resources/prefabs.study.json lists their components) that the code relies on.
+// the study prefabs' fields (Resources/prefabs.study.json and prefabs.mixed.json list their components) that the code
+// relies on.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -21,6 +22,9 @@ namespace Host
             Wire("NoSkillAnswerCanvas", "CommonAnswerPanel", "NoSkillQuestionAnswerPanel", "answerMenuPanel", "AnswerMenuPanel");
             Wire("DNDCanvas", "DragDropScreen/Footer/DragDropFooter/PrevDragImageButton", "DragDropFooterButton", "scrollRect",
                 "DragDropScreen/Footer/DragDropFooter/ScrollPanel");
+            // The mixed drag and drop's footer (Resources/prefabs.mixed.json).
+            Wire("DNDFooterCanvas", "MultiDragDropFooter/DragDropFooter/PrevDragImageButton", "DragDropFooterButton", "scrollRect",
+                "MultiDragDropFooter/DragDropFooter/ScrollPanel");
         }
 
         // A prefab's serialized field as the Inspector sets it: the component at path gets the object (or its component of

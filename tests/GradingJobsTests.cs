@@ -16,12 +16,13 @@ public class GradingJobsTests : HostJob
     const string Result = Header + "/GradeButtonPanel/GradeResultButton";
     const string Content = "NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content";
     const string Yes = "Canvas_CommonDialog/Panel_Common/button1";
-    const string Right = "call " + Header + " QuestionMoveButton.OnClick 右", Left = "call " + Header + " QuestionMoveButton.OnClick 左";
+    const string Right = "click " + Header + "/NextQuestionButton", Left = "click " + Header + "/PrevQuestionButton";
+    const string Menu = "click " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber";
 
     // Logs taro in and opens the term from the detail page.
     void Study(string chapter = "c1", string section = "s1", string term = "t1", bool memo = false, string workbook = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", bool group = false, System.Func<string, string> edit = null)
     {
-        if (memo) ServeEdited("5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02", "\"has_memo\": false", "\"has_memo\": true");
+        if (memo) ServeEdited("workbooks/5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02.json", s => s.Replace("\"has_memo\": false", "\"has_memo\": true"));
         else if (group) ServeEdited(workbook, "\"question_groups\": []", "\"question_groups\": [{\"id\": \"q-a1\", \"question_group\": [{\"id\": \"q-a1\"}, {\"id\": \"q-c1\"}]}]");
         else if (edit != null) ServeEdited("workbooks/" + workbook + ".json", edit);
         else Serve();
@@ -42,8 +43,7 @@ public class GradingJobsTests : HostJob
     // Self-grades the essay of question 3 as correct and opens the result screen (which sends the answer).
     string Finish()
     {
-        Run("call " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber3 QuestionMenuButton.PushMenuPanel 3",
-            "click " + Content + "/SelfGradePanel1/Correct", "click " + Result, "wait 1");
+        Run(Menu + 3, "click " + Content + "/SelfGradePanel1/Correct", "click " + Result, "wait 1");
         return Run("show");
     }
 
@@ -80,6 +80,7 @@ public class GradingJobsTests : HostJob
         Assert.Contains("ModelAnswerImage: image icon_correct", screen);
         Assert.DoesNotContain("GradeButton:", screen);
         Assert.DoesNotContain("MemoDisplayButton", screen);
+        Assert.DoesNotContain("MessageInput", screen);
     }
 
     [Fact]
@@ -89,7 +90,7 @@ public class GradingJobsTests : HostJob
         string screen = AnswerAndGrade();
         Assert.Contains("WordModelAnswerTexDraw: \"4\"", screen);
         Assert.Contains("GradeResultButton: button (off)", screen);
-        screen = Run("call " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber3 QuestionMenuButton.PushMenuPanel 3", "show");
+        screen = Run(Menu + 3, "show");
         Assert.Contains("Text_TMP: \"正解：春。花が咲くから。\"", screen);
         screen = Run("click " + Content + "/SelfGradePanel1/Correct", "show");
         Assert.Contains("Icon: image maru_active", screen);
@@ -132,8 +133,9 @@ public class GradingJobsTests : HostJob
     {
         Study(section: "0", memo: true, workbook: "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02");
         Assert.Contains("MemoDisplayButton", Run("show"));
-        string pad = Run("click MemoDisplayButtonCanvas/MemoDisplayButton", "show MemoCanvas");
-        Assert.Contains("MemoPanel", pad);
+        string pad = Run("click MemoDisplayButtonCanvas/MemoDisplayButton", "show");
+        Assert.Contains("QuestionRuby: \"「りんご」を英語で書きましょう。\"", pad);
+        Assert.DoesNotContain("\ndisplayButtonText", pad.Replace("\r", ""));
         const string square = "MemoCanvas/MemoPanel/TextRecognizePanel/WritingSpace/square0";
         Run("pointer " + square + " down 100,100", "drag " + square + " 100,100 140,100 180,120 220,160", "pointer " + square + " up 220,160");
         int drawn = Lines();
@@ -175,7 +177,7 @@ public class GradingJobsTests : HostJob
         Assert.True(PlayerPrefs.HasKey("AnswerSaveData"));
         Run("click \"DetailCanvas/DetailBackgroundPanel/DetailPanel/DetailLayoutPanel/DetailHeader/StartButton\"", "wait 2");
         for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
-        string screen = Run("call " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber1 QuestionMenuButton.PushMenuPanel 1", "show");
+        string screen = Run(Menu + 1, "show");
         Assert.Contains("TexDraw: \"4\"", screen);
     }
 
@@ -218,6 +220,8 @@ public class GradingJobsTests : HostJob
         Study();
         AnswerAndGrade();
         Assert.Contains("MessageInput: input \"\"", Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/MessageButton", "show MessageCanvas"));
+        // An empty message: the send button is off (MessageInputField) and takes no tap.
+        Assert.DoesNotContain("textMessage", Run("click MessageCanvas/MessagePanel/SendButton", "show Canvas_CommonDialog"));
         Run("type MessageCanvas/MessagePanel/MessageInput 4 で合っていますか", "click MessageCanvas/MessagePanel/SendButton");
         Assert.Contains("textMessage: \"メッセージを送信しました。\"", Run("show Canvas_CommonDialog"));
         var token = JsonUtility.FromJson<AccessToken>(PlayerPrefs.GetString("token"));
@@ -267,22 +271,20 @@ public class GradingJobsTests : HostJob
 
     // Term t2's question 3 is a free line from (1441,-969) to (2361,-969) (see StudyJobsTests.J41) with one pen.
     [Fact]
-    public void J48_PenColourUndoRedoAndResetOfAFreeLine()
+    public void J48_UndoRedoAndResetOfAFreeLine()
     {
         Study(section: "s2", term: "t2");
         Run(Right, Right, "wait 1");
-        Run("call " + Pen + "PencilPanels/PencilPanel1 ChangePencilColor.OnClick 1");
-        Assert.Contains("\"select_pencil_color\": 1", Third());
         // Unity's input module sends the pointer-up before the end of a drag, which then saves the stroke once.
-        Run("call " + Pen + "PencilPanels/PencilPanel1 ChangePencilColor.OnClick 0", "pointer " + Line + " down 1441,-969",
+        Run("pointer " + Line + " down 1441,-969",
             "drag " + Line + " 1441,-969 1641,-969 1841,-969 2041,-969 2241,-969 2361,-969");
         Assert.Contains("\"answer_result\": true", Third());
-        const string undo = "call " + Pen + "UndoButton RedoUndoButton.OnClick UndoButton";
+        const string undo = "click " + Pen + "UndoButton";
         Run(undo);
         Assert.Contains("\"answer_result\": false", Third());
-        Run("call " + Pen + "RedoButton RedoUndoButton.OnClick RedoButton");
+        Run("click " + Pen + "RedoButton");
         Assert.Contains("\"answer_result\": true", Third());
-        Run("call " + Pen + "FreeLineDefaultBackButton FreelineDefaultButton.OnClick");
+        Run("click " + Pen + "FreeLineDefaultBackButton");
         Assert.Contains("\"answer_result\": false", Third());
         Run(undo);
         Assert.Contains("\"answer_result\": true", Third());
@@ -315,7 +317,7 @@ public class GradingJobsTests : HostJob
         Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1641,-969 1841,-969 2041,-969 2241,-969 2361,-969");
         Assert.DoesNotContain("LineRendererObject", Drawn());
         Run("click " + Grade, "click " + Yes, "wait 1");
-        string screen = Run("call " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber3 QuestionMenuButton.PushMenuPanel 3", "wait 0.1", "show");
+        string screen = Run(Menu + 3, "wait 0.1", "show");
         // The model line (one object a segment) and the outline of the area to avoid (CommonSkillDraw), beside the user's line.
         Assert.Contains("LineRendererObject01,", Drawn());
         Assert.Contains("IncorrectJudgeObject01Line", Drawn());
@@ -328,7 +330,7 @@ public class GradingJobsTests : HostJob
     string GradeAndShow(int n)
     {
         Run(Right, Right, Left, Left, "click " + Grade, "click " + Yes, "wait 1");
-        return Run("call " + Header + "/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber" + n + " QuestionMenuButton.PushMenuPanel " + n, "wait 0.1", "show");
+        return Run(Menu + n, "wait 0.1", "show");
     }
 
     // Term t2's question 2: a tap on the right circle (see StudyJobsTests.J42). After grading the pens and the reset are
@@ -348,21 +350,35 @@ public class GradingJobsTests : HostJob
         Assert.DoesNotContain("TapResetButton", screen);
         Assert.False(GameObject.Find("PencilFooterCanvas/PencilFooter").transform.Find("PencilPanels").gameObject.activeSelf);
         Assert.Equal("LineObject0,ModelJudgeObject01Line,ModelJudgeObject01,IncorrectJudgeObject01Line,IncorrectJudgeObject01", Drawn());
+        // J57: the skill answer's 解き直し flags the question for review, as the other answers' does.
+        string Flag() => Regex.Match(PlayerPrefs.GetString("AnswerSaveData"), "\"q-e1\"[^}]*?\"review_flag\": (\\w+)").Groups[1].Value;
+        Assert.Equal("false", Flag());
+        Run("click SkillQuestionPanelCanvas/SkillQuestionPanel/DescAndMessagePanel/ReviewButton");
+        Assert.Equal("true", Flag());
     }
 
-    // Term t3's question 1: 西 on the area of 東. After grading the footer's button opens the model answer in a modal.
+    // Term t3's question 1: 西 on the area of 東; question 3 (GC): 東 on its area beside an essay. After grading the footer's
+    // button opens the model answer in a modal, the mixed question's from its own footer.
     [Fact]
     public void J46_TheDragAndDropModelAnswerOpensInAModal()
     {
         Study(chapter: "c2", section: "0", term: "t3");
-        const string dnd = "DNDCanvas/DragDropScreen/";
-        Run("drag " + dnd + "Footer/DragDropFooter/ScrollPanel/Content/DragPanel2 100,100 200,200 --to " + dnd + "DropAnswerImagePanel/DropAnswerImage/DropPanel1");
+        const string dnd = "DNDCanvas/DragDropScreen/", gc = "DNDFooterCanvas/MultiDragDropFooter/";
+        Run("drag " + dnd + "Footer/DragDropFooter/ScrollPanel/Content/DragPanel2 100,100 200,200 --to " + dnd + "DropAnswerImagePanel/DropAnswerImage/DropPanel1",
+            Menu + 3, "drag " + gc + "DragDropFooter/ScrollPanel/Content/DragPanel1 100,100 200,200 --to ContentCanvas/QuestionPanel/QuestionInfo/SkillContent/DragDropPanel/DropAnswerImagePanel/DropAnswerImage/DropPanel1",
+            "type " + Content + "/AnswerField1-0 太陽は東から昇るから。", Menu + 1);
         Assert.DoesNotContain("ModelAnswerModalButton", Run("show"));
         GradeAndShow(1);
         string modal = Run("click " + dnd + "Footer/ModelAnswerModalButton", "show ModelAnswerModalCanvas(Clone)").Replace("\r", "");
         Assert.Contains("DropPanel1\n          DragPanel1\n            Text: \"東\"", modal);
         Assert.Contains("DropPanel2\n          DragPanel2\n            Text: \"西\"", modal);
         Assert.DoesNotContain("ModelAnswerModalCanvas", Run("click ModelAnswerModalCanvas(Clone)/ModelAnswerModal/CloseButton", "show"));
+        // The first modal stays, put away, beside the one the mixed question's button makes.
+        modal = Run(Menu + 3, "click " + gc + "ModelAnswerModalButton", "show").Replace("\r", "");
+        Assert.Contains("DropPanel2\n          DragPanel2\n            Text: \"西\"", modal);
+        string screen = Run("click " + Content + "/SelfGradePanel1/Correct", "show");
+        Assert.Contains("JudgeIcon3: image icon_batu", screen);
+        Assert.Contains("GradeResultButton: button\n", screen.Replace("\r", ""));
     }
 
     // Term t3's question 2 served with its pairs straight down (りんご–黄色, バナナ–赤): a crossing pair gets ceil(distance)×8
@@ -387,11 +403,11 @@ public class GradingJobsTests : HostJob
         Study(section: "s2", term: "t2", edit: s => s.Replace("\"F\",\n             \"judge_type\": \"auto", "\"F\",\n             \"judge_type\": \"manual"));
         Run(Right, Right, "wait 1", "pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1841,-969 2361,-969", Left, Left);
         string screen = GradeAndShow(3);
-        Assert.Contains("Correct: image skillSelfGradeCorrect", screen);
+        Assert.Contains("Correct: button, image skillSelfGradeCorrect", screen);
         Assert.DoesNotContain("SkillModelAnswerImage", screen);
         Assert.DoesNotContain("採 点 結 果", Run("click " + Result, "wait 1", "show"));
-        screen = Run("call " + Pen + "ScrollGradePanel/ScrollPanel/Content/SkillSelfGradePanel1/Correct SkillSelfGradeButton.SelfGrading 0", "show");
-        Assert.Contains("Correct: image skillCorrect", screen);
+        screen = Run("click " + Pen + "ScrollGradePanel/ScrollPanel/Content/SkillSelfGradePanel1/Correct", "show");
+        Assert.Contains("Correct: button, image skillCorrect", screen);
         Assert.Contains("JudgeIcon3: image icon_maru", screen);
         Assert.Contains("Title: \"採 点 結 果\"", Run("click " + Result, "wait 1", "show"));
     }

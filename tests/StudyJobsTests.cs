@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The StudyScene jobs J37–J44 (start-up, moving between questions, answering each type, with J48's undo/redo) on the host's path.
+// The StudyScene jobs J37–J44 (start-up, moving between questions, answering each type and the mixed ones, with J48's pens,
+// undo/redo and resets) on the host's path.
 public class StudyJobsTests : HostJob
 {
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
@@ -24,9 +25,9 @@ public class StudyJobsTests : HostJob
     static UserAnswers Answer(int question, int field = 0) { return Saved().data[question].user_answers[field]; }
 
     const string Answers = "NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content/";
-    const string Move = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
-    const string Undo = "call PencilFooterCanvas/PencilFooter/UndoButton RedoUndoButton.OnClick UndoButton";
-    const string Redo = "call PencilFooterCanvas/PencilFooter/RedoButton RedoUndoButton.OnClick RedoButton";
+    const string Next = "click HeaderCanvas/Header/NextQuestionButton", Prev = "click HeaderCanvas/Header/PrevQuestionButton";
+    const string Menu = "click HeaderCanvas/Header/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber";
+    const string Pen = "click PencilFooterCanvas/PencilFooter/", Undo = Pen + "UndoButton", Redo = Pen + "RedoButton";
 
     [Fact]
     public void J37_StudySceneStartsShowsTheFirstQuestionAndCountsTheAnswerTime()
@@ -50,18 +51,18 @@ public class StudyJobsTests : HostJob
     {
         Study("b1", "c1", "s1", "t1");
         Run("type " + Answers + "AnswerFieldPanel0-1/Container/AnswerField 4");
-        string screen = Run(Move + "右", "show");
+        string screen = Run(Next, "show");
         Assert.Contains("QuestionRuby: \"りんごの色は どれ？\"", screen);
         Assert.DoesNotContain("AnswerFieldPanel0-1/", screen);
         Run("click " + Answers + "AnswerFieldPanel0-1-1/AnswerField0-1-1");
-        screen = Run("call HeaderCanvas/Header/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber3 QuestionMenuButton.PushMenuPanel 3", "show");
+        screen = Run(Menu + 3, "show");
         Assert.Contains("QuestionRuby: \"好きな季節と その理由を 書きましょう。\"", screen);
         Assert.Contains("NextQuestionButton: button (off)", screen);
         Assert.Equal(3, Saved().last_question_number);
-        screen = Run(Move + "左", "show");
+        screen = Run(Prev, "show");
         Assert.Contains("QuestionRuby: \"りんごの色は どれ？\"", screen);
         Assert.Equal(new[] { "赤" }, Answer(1).select_user_answer);
-        screen = Run(Move + "左", "show NoSkillAnswerCanvas");
+        screen = Run(Prev, "show NoSkillAnswerCanvas");
         Assert.Contains("TexDraw: \"4\"", screen);
         Assert.Equal("4", Answer(0).word_user_answer);
     }
@@ -81,16 +82,16 @@ public class StudyJobsTests : HostJob
         Assert.Equal("", Answer(0).word_user_answer);
         Assert.False(Saved().data[0].user_answer_status);
         // select (B): a wrong choice, then the right one replaces it (one choice allowed)
-        Run(Move + "右", "click " + Answers + "AnswerFieldPanel0-1-2/AnswerField0-1-2");
+        Run(Next, "click " + Answers + "AnswerFieldPanel0-1-2/AnswerField0-1-2");
         Assert.False(Answer(1).answer_result);
         Run("click " + Answers + "AnswerFieldPanel0-1-1/AnswerField0-1-1");
         Assert.True(Answer(1).answer_result);
         Assert.Equal(new[] { "赤" }, Answer(1).select_user_answer);
         // essay (C): the count follows the text; over the limit, leaving the question warns
-        string screen = Run(Move + "右", "type " + Answers + "AnswerField0-0 春。花が咲くから。", "show NoSkillAnswerCanvas");
+        string screen = Run(Next, "type " + Answers + "AnswerField0-0 春。花が咲くから。", "show NoSkillAnswerCanvas");
         Assert.Contains("EssayCharacterLengthText0-0: \"文字カウント :\u30009/200文字\"", screen);
         Assert.Equal("春。花が咲くから。", Answer(2).essay_user_answer);
-        screen = Run("type " + Answers + "AnswerField0-0 " + new string('あ', 201), Move + "左", "show");
+        screen = Run("type " + Answers + "AnswerField0-0 " + new string('あ', 201), Prev, "show");
         Assert.Contains("文字カウント :\u3000201/200文字", screen);
         Assert.Contains("textMessage: \"入力可能な最大文字数を超えている解答欄があります。\"", screen);
         Assert.Contains("QuestionRuby: \"好きな季節と その理由を 書きましょう。\"", screen);
@@ -114,7 +115,7 @@ public class StudyJobsTests : HostJob
         Assert.True(Answer(0, 2).answer_result);
     }
 
-    const string Dnd = "DNDCanvas/DragDropScreen/";
+    const string Dnd = "DNDCanvas/DragDropScreen/", Skill = "ContentCanvas/QuestionPanel/QuestionInfo/SkillContent/";
     const string Cards = Dnd + "Footer/DragDropFooter/ScrollPanel/Content/";
     const string Areas = Dnd + "DropAnswerImagePanel/DropAnswerImage/";
 
@@ -142,10 +143,20 @@ public class StudyJobsTests : HostJob
         screen = Run("show " + Areas.TrimEnd('/'));
         Assert.Contains("DropPanel1\n    DragPanel1\n      Text: \"東\"", screen.Replace("\r", ""));
         // undo takes 西 off its area again, redo puts it back (J48: the buttons sit in the footer)
-        Run("call " + Dnd + "Footer/UndoButton RedoUndoButton.OnClick UndoButton");
+        Run("click " + Dnd + "Footer/UndoButton");
         Assert.False(Answer(0, 1).answer_result);
-        Run("call " + Dnd + "Footer/RedoButton RedoUndoButton.OnClick RedoButton");
+        Run("click " + Dnd + "Footer/RedoButton");
         Assert.True(Answer(0, 1).answer_result);
+        // question 3 (GC) holds a drag and drop beside an essay: its cards sit in the footer canvas, its areas in the question
+        const string gc = "DNDFooterCanvas/MultiDragDropFooter/", areas = Skill + "DragDropPanel/DropAnswerImagePanel/DropAnswerImage/";
+        Run(Menu + 3, "drag " + gc + "DragDropFooter/ScrollPanel/Content/DragPanel1 100,100 200,200 --to " + areas + "DropPanel1",
+            "drag " + gc + "DragDropFooter/ScrollPanel/Content/DragPanel2 100,100 200,200 --to " + areas + "DropPanel2",
+            "type " + Answers + "AnswerField1-0 太陽は東から昇るから。");
+        Assert.True(Answer(2, 0).answer_result);
+        Assert.True(Answer(2, 1).answer_result);
+        Assert.Equal("太陽は東から昇るから。", Answer(2, 2).essay_user_answer);
+        Run("click " + gc + "UndoButton");
+        Assert.False(Answer(2, 1).answer_result);
     }
 
     // The free line's image is shown at twice its size around (1241,-639): the model line (100,165)-(560,165) is at
@@ -156,16 +167,16 @@ public class StudyJobsTests : HostJob
     public void J41_AFreeLineIsJudgedAgainstTheModelLineAndTheAreasAndResets()
     {
         Study("b1", "c1", "s2", "t2");
-        Run(Move + "右", Move + "右", "wait 1");
+        Run(Next, Next, "wait 1");
         // a tap without a drag leaves a dot, not a line
         Run("pointer " + Line + " down 1441,-969", "pointer " + Line + " up 1441,-969");
         Assert.False(Answer(2).answer_result);
         Assert.True(Saved().data[2].user_answer_status);
-        Run("call PencilFooterCanvas/PencilFooter/FreeLineDefaultBackButton FreelineDefaultButton.OnClick");
+        Run(Pen + "FreeLineDefaultBackButton");
         Assert.False(Saved().data[2].user_answer_status);
         Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1481,-969 1521,-969 1561,-969 1601,-969 1641,-969 1681,-969 1721,-969 1761,-969 1801,-969 1841,-969 1881,-969 1921,-969 1961,-969 2001,-969 2041,-969 2081,-969 2121,-969 2161,-969 2201,-969 2241,-969 2281,-969 2321,-969 2361,-969");
         Assert.True(Answer(2).answer_result);
-        Run("call PencilFooterCanvas/PencilFooter/FreeLineDefaultBackButton FreelineDefaultButton.OnClick");
+        Run(Pen + "FreeLineDefaultBackButton");
         Assert.False(Answer(2).answer_result);
         Run("pointer " + Line + " down 1441,-969", "drag " + Line + " 1441,-969 1481,-969 1521,-969 1561,-969 1601,-969 1641,-969 1681,-969 1721,-969 1761,-739 1801,-739 1841,-739 1881,-739 1921,-739 1961,-969 2001,-969 2041,-969 2081,-969 2121,-969 2161,-969 2201,-969 2241,-969 2281,-969 2321,-969 2361,-969");
         Assert.False(Answer(2).answer_result);
@@ -180,19 +191,19 @@ public class StudyJobsTests : HostJob
     public void J42_TapsAreJudgedByCollisionsWithTheAreasWhenLeavingTheQuestionAndReset()
     {
         Study("b1", "c1", "s2", "t2");
-        Run(Move + "右", "pointer " + Tap + " down 1841,-909", "pointer " + Tap + " up 1841,-909");
+        Run(Next, "pointer " + Tap + " down 1841,-909", "pointer " + Tap + " up 1841,-909");
         // one tap allowed: a second one is not taken
         Run("pointer " + Tap + " down 1401,-779", "pointer " + Tap + " up 1401,-779");
         Assert.Single(Answer(1).tap_position_x);
-        Run(Move + "右");
+        Run(Next);
         Assert.True(Answer(1).answer_result);
-        Run(Move + "左", "click PencilFooterCanvas/PencilFooter/TapResetButton");
+        Run(Prev, "click PencilFooterCanvas/PencilFooter/TapResetButton");
         Assert.Empty(Answer(1).tap_position_x);
-        Run("pointer " + Tap + " down 1401,-779", "pointer " + Tap + " up 1401,-779", Move + "右");
+        Run("pointer " + Tap + " down 1401,-779", "pointer " + Tap + " up 1401,-779", Next);
         Assert.False(Answer(1).answer_result);
         Assert.Single(Answer(1).tap_position_x);
         // undo takes the tap back (J48)
-        Run(Move + "左", Undo, Move + "右");
+        Run(Prev, Undo, Next);
         Assert.Empty(Answer(1).tap_position_x);
     }
 
@@ -215,7 +226,7 @@ public class StudyJobsTests : HostJob
         Assert.Equal("吾輩は<mark=#FF1DCEaa>猫</mark>である。名前はまだ無い。", Answer(0).user_marker_text);
         Mark(2, 4);   // overlaps 猫: refused
         Assert.Equal("吾輩は<mark=#FF1DCEaa>猫</mark>である。名前はまだ無い。", Answer(0).user_marker_text);
-        Run("call PencilFooterCanvas/PencilFooter/MarkerResetButton MarkerResetButton.OnClick");
+        Run(Pen + "MarkerResetButton");
         Assert.Equal("吾輩は猫である。名前はまだ無い。", Answer(0).user_marker_text);
         Mark(0, 2);   // 吾輩
         Assert.True(Answer(0).answer_result);
@@ -234,11 +245,11 @@ public class StudyJobsTests : HostJob
     {
         Study("b1", "c2", "0", "t3");
         // りんご–黄色, バナナ–赤: wrong
-        Run(Move + "右", "click " + Rows + "ConnectLineTopRow/ConnectLineButton1", "click " + Rows + "ConnectLineBottomRow/ConnectLineButton1",
+        Run(Next, "click " + Rows + "ConnectLineTopRow/ConnectLineButton1", "click " + Rows + "ConnectLineBottomRow/ConnectLineButton1",
             "click " + Rows + "ConnectLineTopRow/ConnectLineButton2", "click " + Rows + "ConnectLineBottomRow/ConnectLineButton2");
         Assert.False(Answer(1).answer_result);
         Assert.Equal(new[] { 1, 2 }, Answer(1).connect_line_user_answer_bottom);
-        Run("call CombiCanvas/ConnectLineScreen/ConnectLineDefaultButton ConnectLineDefaultButton.OnClick");
+        Run("click CombiCanvas/ConnectLineScreen/ConnectLineDefaultButton");
         Assert.Equal(new[] { 0, 0 }, Answer(1).connect_line_user_answer_bottom);
         // りんご–赤, then バナナ to 赤 too: 赤 has one line, which moves to バナナ
         Run("click " + Rows + "ConnectLineTopRow/ConnectLineButton1", "click " + Rows + "ConnectLineBottomRow/ConnectLineButton2",
@@ -255,5 +266,37 @@ public class StudyJobsTests : HostJob
         Assert.Equal(new[] { 2, 0 }, Object.FindObjectOfType<Manager>().ConnectLineUserAnswersBottomRow);
         Run(Redo);
         Assert.Equal(new[] { 2, 1 }, Object.FindObjectOfType<Manager>().ConnectLineUserAnswersBottomRow);
+    }
+
+    // Term t6 (qb-0006): a marker (DC), a tap with two pens (EC) and a free line (FC), each with an essay below. The marker's
+    // field lies 2.5 left of the single one's; the tap image is shown 1.714 times its size around (583,-632), the line's 1.654
+    // times around (580,-577.3): the first pen's circle is at (1097,-863), the second's rectangle at (720,-752), the model
+    // line from (746,-850) to (1506,-850).
+    [Fact]
+    public void J41_J43_MixedSkillAndEssayQuestionsAreAnsweredSavedAndGraded()
+    {
+        Study("b1", "c2", "0", "t6");
+        const string marker = Skill + "MarkerPanel/MarkerInputField", tap = "SkillImageCanvas/Screen/MultiTapImagePanel";
+        const string line = "SkillImageCanvas/Screen/MultiFreelineImagePanel", essay = "type " + Answers + "AnswerField1-0 ";
+        Run("pointer " + marker + " down -52,0", "drag " + marker + " -52,0 -40,0", "pointer " + marker + " up -40,0", essay + "「は」の前にあるから。");
+        // the tap's second pen is chosen by its panel (J48)
+        Run(Next, "pointer " + tap + " down 1097,-863", "pointer " + tap + " up 1097,-863", Pen + "PencilPanels/PencilPanel2",
+            "pointer " + tap + " down 720,-752", "pointer " + tap + " up 720,-752", essay + "形が ちがうから。", Next, "wait 1");
+        Run("pointer " + line + " down 746,-850", "drag " + line + " 746,-850 936,-850 1126,-850 1316,-850 1506,-850", essay + "まっすぐ。");
+        Assert.Equal("<mark=#FF1DCEaa>吾輩</mark>は猫である。名前はまだ無い。", Answer(0).user_marker_text);
+        Assert.Equal(1, Saved().data[1].select_pencil_color);
+        Assert.True(Answer(1, 1).answer_result);
+        Assert.Equal("形が ちがうから。", Answer(1, 2).essay_user_answer);
+        for (int q = 0; q < 3; q++) Assert.True(Answer(q).answer_result);
+        // grading shows each model answer; the essays are self-graded, then the result opens
+        string screen = Run("click HeaderCanvas/Header/GradeButtonPanel/GradeButton", "click Canvas_CommonDialog/Panel_Common/button1", "wait 1", "show");
+        Assert.Contains("MarkerAnswerField: input \"<color=#2878DC><b><mark=#FF1DCEaa>吾輩", screen);
+        for (int q = 1; q <= 3; q++)
+        {
+            screen = Run(Menu + q, "wait 0.1", "click " + Answers + "SelfGradePanel1/Correct", "show");
+            Assert.Contains("JudgeIcon" + q + ": image icon_maru", screen);
+        }
+        Assert.Contains("SkillModelAnswerImage(Clone): image skillCorrect", screen);
+        Assert.Contains("JudgementResultTotal: \"正解率  100%\"", Run("click HeaderCanvas/Header/GradeButtonPanel/GradeResultButton", "wait 1", "show"));
     }
 }
