@@ -132,7 +132,7 @@ public class GradingJobsTests : HostJob
         Study();
         Assert.Contains("MemoDisplayButton", Run("show"));
         string pad = Run("click MemoDisplayButtonCanvas/MemoDisplayButton", "show");
-        Assert.Contains("QuestionRuby: \"「りんご」を英語で書きましょう。\"", pad);
+        Assert.Contains("QuestionRuby: \"2 + 2 は いくつ？\"", pad);
         Assert.DoesNotContain("\ndisplayButtonText", pad.Replace("\r", ""));
         const string square = "MemoCanvas/MemoPanel/TextRecognizePanel/WritingSpace/square0";
         Run("pointer " + square + " down 100,100", "drag " + square + " 100,100 140,100 180,120 220,160", "pointer " + square + " up 220,160");
