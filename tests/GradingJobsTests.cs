@@ -162,7 +162,7 @@ public class GradingJobsTests : HostJob
     {
         Study();
         AnswerAndGrade();
-        Finish();
+        Assert.DoesNotContain("RetryButton", Finish());   // only the map master's result screen has one
         Run("click GradeResultCanvas/NextQuestionButton", "wait 2");
         for (int i = 0; i < 100 && Scene() != "StudyScene"; i++) { System.Threading.Thread.Sleep(100); Run("wait 0.1"); }
         Assert.Equal("StudyScene", Scene());

@@ -106,7 +106,7 @@ public class HomeMsgJobsTests : HostJob
         LogIn("taro@example.com", "taro-pass1");
         Login.textLinkProcessCount = 0;
         Boot("jaltalia://open?workbook_id=5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01&block_id=b1&chapter_id=c1&section_id=s1&term_id=t1");
-        string screen = Run("call \"WorkbooksCanvas/WorkbookPanel(Clone)/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Header/SheetButton\" SheetButton.OpenSheetModal",
+        string screen = Run("click \"WorkbooksCanvas/WorkbookPanel(Clone)/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Header/SheetButton\"",
             "wait 1", "show SheetCanvas");
         Assert.Contains("SheetSectionName: \"第1章 見通し振り返りシート\"", screen);
         Assert.Contains("Heading: \"できるようになりたいこと\"", screen);
@@ -118,7 +118,7 @@ public class HomeMsgJobsTests : HostJob
 
         // No server: the sheet stays queued for the next start.
         Run("click Canvas_CommonDialog/Panel_Common/button0",
-            "call \"WorkbooksCanvas/WorkbookPanel(Clone)/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Header/SheetButton\" SheetButton.OpenSheetModal");
+            "click \"WorkbooksCanvas/WorkbookPanel(Clone)/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Header/SheetButton\"");
         Api.api_server = "http://127.0.0.1:9/";   // nothing listens there
         try
         {

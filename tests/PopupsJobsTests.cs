@@ -9,13 +9,13 @@ public class PopupsJobsTests : HostJob
 {
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
     const string Player = "AudioCanvas/AudioContainer/AudioPanel(Clone)/AudioPlayer/";
-    const string Move = "call HeaderCanvas/Header QuestionMoveButton.OnClick ";
+    const string Right = "click HeaderCanvas/Header/NextQuestionButton", Left = "click HeaderCanvas/Header/PrevQuestionButton";
 
-    // Signs in as taro and starts a term of なんでもドリル 1 (its questions edited by edit).
+    // Signs in as taro and starts a term of なんでもドリル 1 or another workbook (its file edited by edit).
     string Study(string block, string chapter, string section, string term, string workbook = Drill, System.Action<System.Text.Json.Nodes.JsonNode> edit = null)
     {
         if (edit == null) Serve();
-        else ServeEdited("workbooks/" + Drill + ".json", s => { var w = System.Text.Json.Nodes.JsonNode.Parse(s); edit(w); return w.ToJsonString(); });
+        else ServeEdited("workbooks/" + workbook + ".json", s => { var w = System.Text.Json.Nodes.JsonNode.Parse(s); edit(w); return w.ToJsonString(); });
         Boot();
         LogIn("taro@example.com", "taro-pass1");
         StartTerm(workbook, block, chapter, section, term);
@@ -56,8 +56,8 @@ public class PopupsJobsTests : HostJob
         Assert.Contains("ReplayButton: button", end);
         Assert.InRange(Position(Run("click " + Player + "Panel/Speed/Constant", "click " + Player + "Panel/ReplayButton", "wait 1", "show")), 1, 2);
 
-        Assert.DoesNotContain("AudioTimeDisplay", Run(Move + "右", "wait 1", "show"));
-        Assert.Equal(0, Position(Run(Move + "左", "wait 1", "show")));
+        Assert.DoesNotContain("AudioTimeDisplay", Run(Right, "wait 1", "show"));
+        Assert.Equal(0, Position(Run(Left, "wait 1", "show")));
         Assert.InRange(Position(Run("click " + Player + "Panel/PlayButton", "wait 1", "show")), 1, 2);
     }
 
@@ -120,8 +120,8 @@ public class PopupsJobsTests : HostJob
         Study("b1", "c1", "s1", "t1");
         Assert.Contains("Text: \"問題を解く\"", Run("click HeaderCanvas/Header/TutorialButton", "wait 1", "show TutorialCanvas"));
         Assert.DoesNotContain("TutorialListPanel", Run("click TutorialCanvas/TutorialListPanel/CloseButton", "show"));
-        Run(Move + "右", Move + "右", "click HeaderCanvas/Header/GradeButtonPanel/GradeButton", "click Canvas_CommonDialog/Panel_Common/button1", "wait 3");
-        Run("call HeaderCanvas/Header/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber2 QuestionMenuButton.PushMenuPanel 2");
+        Run(Right, Right, "click HeaderCanvas/Header/GradeButtonPanel/GradeButton", "click Canvas_CommonDialog/Panel_Common/button1", "wait 3");
+        Run("click HeaderCanvas/Header/QuestionSelectMenu/QuestionNumberPanel/QuestionNumber2");
         Assert.DoesNotContain("YellowPopUpPanel", Run("show"));
         string popup = Run("click NoSkillAnswerCanvas/AnswerMenuPanel/DescAndMessagePanel/DescriptionButton", "show ExpAndLinkPopupCanvas");
         Assert.Contains("Title: \"解説\"", popup);
@@ -139,23 +139,27 @@ public class PopupsJobsTests : HostJob
         Assert.True(File.Exists(Path.Combine(App, "Image", "m-gif1.gif")));
         var image = GameObject.Find("ContentCanvas/QuestionPanel/QuestionInfo/Content/QuestionImagePanel/QuestionImage").GetComponent<Image>();
         Assert.Equal(665, image.sprite.texture.width);
-        Run(Move + "右", Move + "右");
+        Run(Right, Right);
         var seen = new System.Collections.Generic.HashSet<Sprite>();
         for (int i = 0; i < 20; i++) { Run("wait 0.05"); seen.Add(image.sprite); }
         Assert.Equal(8, image.sprite.texture.width);
         Assert.Equal(2, seen.Count);
     }
 
-    // The second question of Sentences (英語ワーク) is a LaTeX question: TEXDraw shows it without the $ delimiters; its
-    // math essay field is answered through its TEXDraw (as the handwriting pad fills it) and the answer is recorded.
+    // The second question of Sentences (英語ワーク, answered by handwriting) is a LaTeX question: TEXDraw shows it without
+    // the $ delimiters; its math essay field is answered through the handwriting pad (a stroke down reads "1") and the
+    // answer is recorded.
     [Fact]
     public void J56_ALatexQuestionShowsThroughTexDrawAndItsFormulaIsAnswered()
     {
-        Study("b1", "c1", "0", "t2", "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02");
-        string screen = Run(Move + "右", "wait 1", "show");
+        Study("b1", "c1", "0", "t2", "5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02", w => w["answer_input_method"] = "handwriting");
+        string screen = Run(Right, "wait 1", "show");
         Assert.Contains("QuestionLaTex: \"\\frac{1}{2} + \\frac{1}{2} を式で書きましょう。\"", screen);
-        Run("call \"NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content/AnswerField0-0/Scroll View/Viewport/Content/TexDraw\" TEXDraw.set_text \\frac{1}{2}+\\frac{1}{2}=1", "wait 0.5");
-        Assert.Contains("\"essay_user_answer\": \"\\\\frac{1}{2}+\\\\frac{1}{2}=1\"", PlayerPrefs.GetString("AnswerSaveData"));
+        const string pad = "TextRecognizeCanvas(Clone)/TextRecognizePanel/", square = pad + "WhiteBoard/WritingSpace/square0";
+        Run("click NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content/AnswerField0-0", "pointer " + square + " down 100,-50",
+            "drag " + square + " 100,-50 100,-150 100,-250", "pointer " + square + " up 100,-250", "click " + pad + "Recognize", "wait 1",
+            "click " + pad + "Panel/ReflectAnswerFieldButton", "wait 0.5");
+        Assert.Contains("\"essay_user_answer\": \"1\"", PlayerPrefs.GetString("AnswerSaveData"));
     }
 
     // The first question's footer image 資料 shows as a thumbnail in the footer; clicking it opens the footer image modal
@@ -197,7 +201,7 @@ public class PopupsJobsTests : HostJob
     {
         Study("b1", "c1", "s2", "t2");
         const string Header = "SkillImageScaleHeaderCanvas/HeaderBg/";
-        string modes = Run(Move + "右", "wait 0.5", "show SkillImageScaleHeaderCanvas");
+        string modes = Run(Right, "wait 0.5", "show SkillImageScaleHeaderCanvas");
         Assert.Contains("ScaleToggle: [ ]", modes);
         Assert.Contains("DrawToggle: [x]", modes);
         modes = Run("click " + Header + "ScaleToggle", "show SkillImageScaleHeaderCanvas");
@@ -231,7 +235,7 @@ public class PopupsJobsTests : HostJob
         Run("click FooterPopupCanvas/SkillFooterImageModal/CloseButton");
         const string Contact = "ContactPopupCanvas/ContactColumnPopupPanel";
         Assert.Contains("\"お知らせ\"", Run("click DNDCanvas/DragDropScreen/Footer/ContactColumnPopupButton", "show " + Contact));
-        Run("click " + Contact + "/TitlePanel/CloseButton", Move + "右", "wait 1");
+        Run("click " + Contact + "/TitlePanel/CloseButton", Right, "wait 1");
         Assert.Contains("\"お知らせ\"", Run("click PencilFooterCanvas/PencilFooter/ContactColumnPopupButton", "show " + Contact));
     }
 }

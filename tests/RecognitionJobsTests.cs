@@ -45,7 +45,7 @@ public class RecognitionJobsTests : HostJob
         Assert.Contains("TexDraw: \"1\"", Run("show " + Field));
         Assert.Equal("1", JsonUtility.FromJson<SaveData>(PlayerPrefs.GetString("AnswerSaveData")).data[0].user_answers[0].word_user_answer);
         // The essay's Japanese pad puts each character after the last: 一 then 十.
-        Run("call HeaderCanvas/Header QuestionMoveButton.OnClick 右", "call HeaderCanvas/Header QuestionMoveButton.OnClick 右",
+        Run("click HeaderCanvas/Header/NextQuestionButton", "click HeaderCanvas/Header/NextQuestionButton",
             "click NoSkillAnswerCanvas/CommonAnswerPanel/ViewPort/Content/AnswerField0-0");
         Stroke(50, -150, 350, -150);
         Run("click " + Pad + "Recognize", "wait 1");

@@ -38,6 +38,7 @@ namespace UnityEngine
         {
             var dst = new GameObject(src.name, true, src.fromAsset) { tag = src.tag };
             dst.activeSelfFlag = src.activeSelfFlag;
+            dst.absent = src.absent;
             map[src] = dst;
             foreach (var c in src.components)
             {

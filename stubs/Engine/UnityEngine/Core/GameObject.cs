@@ -10,6 +10,7 @@ namespace UnityEngine
         [NonSerialized] internal bool activeSelfFlag = true;
         [NonSerialized] internal bool fromAsset;   // made by a scene builder / prefab / Resources.Load: the blank rule applies
         [NonSerialized] internal bool template;    // an asset: not in a scene, never awakened
+        [NonSerialized] internal HashSet<string> absent; // children a prefab doesn't hold: no blank for them
         [NonSerialized] internal string sceneName; // meaningful on roots
         [NonSerialized] string tagValue = "Untagged";
         [NonSerialized] readonly RectTransform rectTransform;

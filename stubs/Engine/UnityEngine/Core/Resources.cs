@@ -5,11 +5,13 @@
 //   { "<prefab path>": { "<child path, \"\" = the root>": { "components": ["TypeName", ...], "tag": "Tag", "inactive": true } } }
 // e.g. { "Prefabs/List/Result": { "": { "components": ["ResultButton"] }, "Panel/Retry": { "components": ["RetryButton"], "inactive": true } } }
 // Type names are a Component type's full name or simple name (project types first). Child paths are made in file order;
-// missing steps are blank. "tag" and "inactive" are optional. An Inspector call on an event of the node's component is
+// missing steps are blank; a child path given null is one the prefab doesn't hold (Find gives null, not a blank).
+// "tag" and "inactive" are optional. An Inspector call on an event of the node's component is
 // "<Type>.<event>": "Component.Method" (a component on the node), or { "call": "Component.Method", "arg": "fixed argument",
 // "target": "<path of the component's object, \"\" = the root>" }, or a list of these; with no "arg", a method that
-// takes one gets the event's argument. e.g. "Next": { "Button.onClick": { "call": "Pager.Move", "arg": "1", "target": "" } } An unlisted path gives a blank template named after its
-// last part; both are inactive templates (never awakened) that get the blank rule, as do their Instantiate copies.
+// takes one gets the event's argument. e.g. "Next": { "Button.onClick": { "call": "Pager.Move", "arg": "1", "target": "" } }
+// An unlisted path gives a blank template named after its last part; both are inactive templates (never awakened)
+// that get the blank rule, as do their Instantiate copies.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -109,6 +111,13 @@ namespace UnityEngine
             foreach (var spec in Listed(path))
                 foreach (var child in spec.EnumerateObject())
                 {
+                    if (child.Value.ValueKind == JsonValueKind.Null)
+                    {
+                        int slash = child.Name.LastIndexOf('/');
+                        var parent = At(slash < 0 ? "" : child.Name.Substring(0, slash));
+                        (parent.absent ??= new HashSet<string>()).Add(child.Name.Substring(slash + 1));
+                        continue;
+                    }
                     var node = At(child.Name);
                     if (child.Value.TryGetProperty("components", out var comps))
                         foreach (var c in comps.EnumerateArray())
@@ -122,7 +131,7 @@ namespace UnityEngine
                 }
             // The Inspector calls, once every listed component is there.
             foreach (var spec in Listed(path))
-                foreach (var child in spec.EnumerateObject())
+                foreach (var child in spec.EnumerateObject().Where(c => c.Value.ValueKind == JsonValueKind.Object))
                     foreach (var ev in child.Value.EnumerateObject().Where(p => p.Name.Contains('.')))
                         foreach (var call in ev.Value.ValueKind == JsonValueKind.Array ? ev.Value.EnumerateArray().ToArray() : new[] { ev.Value })
                         {

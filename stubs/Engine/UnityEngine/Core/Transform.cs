@@ -55,7 +55,7 @@ namespace UnityEngine
                 foreach (var c in t.children) if (c.go.name == part) { next = c; break; }
                 if (next == null)
                 {
-                    if (!t.go.fromAsset || t.go.destroyed) return null;
+                    if (!t.go.fromAsset || t.go.destroyed || t.go.absent != null && t.go.absent.Contains(part)) return null;
                     next = new GameObject(part, t.go.template, true).transform;
                     next.SetParent(t, false);
                 }
