@@ -73,10 +73,29 @@ namespace Host
             return word;
         }
 
+        // PATH as GameObject.Find; a step "Name#N" is the N-th active object of that name there (the rows that the app
+        // copies from one prefab share a name).
         static GameObject Find(string path)
         {
             path = path.Trim('"');
-            return GameObject.Find(path) ?? throw new CommandError("no active object " + path);
+            var hit = path.Contains('#') ? Walk(null, path.Split('/'), 0) : GameObject.Find(path);
+            return hit ?? throw new CommandError("no active object " + path);
+        }
+
+        static GameObject Walk(GameObject at, string[] steps, int i)
+        {
+            if (i == steps.Length) return at;
+            int hash = steps[i].LastIndexOf('#');
+            string name = hash < 0 ? steps[i] : steps[i].Substring(0, hash);
+            var same = (at == null ? Roots() : at.transform.Cast<Transform>().Select(t => t.gameObject))
+                .Where(go => go != null && go.activeInHierarchy && go.name == name).ToList();
+            if (hash >= 0) same = same.Skip(int.Parse(steps[i].Substring(hash + 1)) - 1).Take(1).ToList();
+            return same.Select(go => Walk(go, steps, i + 1)).FirstOrDefault(go => go != null);
+        }
+
+        static IEnumerable<GameObject> Roots()
+        {
+            return SceneManager.GetActiveScene().GetRootGameObjects().Concat(SceneManager.GetSceneByName("DontDestroyOnLoad").GetRootGameObjects());
         }
 
         static Vector2 Point(string xy)
@@ -168,8 +187,7 @@ namespace Host
         // buttons) or hold such.
         static void Show(string path, TextWriter output)
         {
-            var roots = path != "" ? new[] { Find(path) }
-                : SceneManager.GetActiveScene().GetRootGameObjects().Concat(SceneManager.GetSceneByName("DontDestroyOnLoad").GetRootGameObjects());
+            var roots = path != "" ? new[] { Find(path) } : Roots();
             output.WriteLine("[" + SceneManager.GetActiveScene().name + "]");
             var sb = new StringBuilder();
             foreach (var go in roots) Print(go, 0, sb);

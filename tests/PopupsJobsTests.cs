@@ -192,6 +192,10 @@ public class PopupsJobsTests : HostJob
         Run("drag " + Figure + " 0,0 10,5 20,10");
         Assert.Equal(before + new Vector3(600, 300, 0), figure.localPosition);
         Assert.DoesNotContain("FooterImage1", Run("click FooterPopupCanvas/SkillFooterImageModal/CloseButton", "show"));
+        // Each thumbnail opens its own figure, which zooms as the first.
+        Assert.Contains("FooterImage3: button, image", Run("click " + Thumb + "#3/Thumbnail", "wait 1", "show FooterPopupCanvas"));
+        Run("click " + Figure.Replace("FooterImage1", "FooterImage3"));
+        Assert.Equal(2.5f, GameObject.Find(Figure.Replace("FooterImage1", "FooterImage3")).transform.localScale.x);
     }
 
     // The tap question's picture (t2's second question) zooms with the scale buttons and goes back to its size on reset;
