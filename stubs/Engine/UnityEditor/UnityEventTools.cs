@@ -11,21 +11,6 @@ namespace UnityEditor.Events
             unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, null, false);
         }
 
-        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call)
-        {
-            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, null, true);
-        }
-
-        public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument)
-        {
-            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument, false);
-        }
-
-        public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument)
-        {
-            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument, false);
-        }
-
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call)
         {
             unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, null, false);
