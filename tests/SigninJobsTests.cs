@@ -36,7 +36,15 @@ public class SigninJobsTests : HostJob
         Assert.Contains("\"sheets\"", File.ReadAllText(Path.Combine(App, "Sheets", "sheets.json")));
         Assert.Contains("2024-03-31", File.ReadAllText(Path.Combine(App, "Licenses", "sample-01.json")));
         Assert.Equal("TRIAL_VERSION_4_0_1", PlayerPrefs.GetString("CurrentTRIALVersion"));
-        Assert.Contains("UnavailableText: \"現在、利用できる教材はありません。\"", Run("scene WelcomeScene", "show"));
+        Assert.Equal(1, PlayerPrefs.GetInt("sampleDownloadFlg"));
+        Assert.Equal("WelcomeScene", Scene());
+        string home = Run("show");
+        Assert.Contains("UnavailableText: \"現在、利用できる教材はありません。\"", home);
+        Assert.DoesNotContain("CanvasLearningHistoryPopup/Panel", home);
+        Assert.False(PlayerPrefs.HasKey("since")); // a message fetch sets it first
+        Run("click \"Base Canvas/Tab Labels/Preferences Tab\"", "click CanvasSetting/Button8");
+        Boot();
+        Assert.Contains("inputFieldId: input \"\"", Run("show canvasLogin"));
     }
 
     [Fact]

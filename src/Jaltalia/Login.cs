@@ -2347,6 +2347,7 @@ namespace Jaltalia
             }
 
             loadSampleLicenses();
+            PlayerPrefs.SetInt("sampleDownloadFlg", 1);
         }
 
         private void SaveSampleFiles(string id, string saveImagePath, string saveImageInfoPath)
