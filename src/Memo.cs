@@ -214,7 +214,7 @@ public class Memo : MonoBehaviour {
         if(!string.IsNullOrEmpty(defaultImageId) && manager.AllImageUrls.ContainsKey(defaultImageId) && !string.IsNullOrEmpty(manager.AllImageUrls[defaultImageId])){
           questionImagePanel.SetActive(true);
           questionImage.Init();
-          questionImage.Add(manager.AllImageUrls[defaultImageId]);
+          questionImage.Add(Jaltalia.JaltaliaPath.ImagePath() + manager.AllImageUrls[defaultImageId]);
           questionImage.Active(true);
           questionImage.Loading();
         }else{
@@ -225,7 +225,7 @@ public class Memo : MonoBehaviour {
         if(!string.IsNullOrEmpty(defaultImageId) && manager.AllImageUrls.ContainsKey(defaultImageId) && !string.IsNullOrEmpty(manager.AllImageUrls[defaultImageId])){
           questionImagePanel.SetActive(true);
           questionImage.Init();
-          questionImage.Add(manager.AllImageUrls[defaultImageId]);
+          questionImage.Add(Jaltalia.JaltaliaPath.ImagePath() + manager.AllImageUrls[defaultImageId]);
           questionImage.Active(true);
           questionImage.Loading();
         }
@@ -242,7 +242,7 @@ public class Memo : MonoBehaviour {
         if(!string.IsNullOrEmpty(defaultImageId) && manager.AllImageUrls.ContainsKey(defaultImageId) && !string.IsNullOrEmpty(manager.AllImageUrls[defaultImageId])){
           dropImagePanel.SetActive(true);
           dropImage.Init();
-          dropImage.Add(manager.AllImageUrls[defaultImageId]);
+          dropImage.Add(Jaltalia.JaltaliaPath.ImagePath() + manager.AllImageUrls[defaultImageId]);
           dropImage.Active(true);
           dropImage.Loading();
           // This must run before the drop panels are created, because it sets compPercentage,

@@ -149,6 +149,12 @@ public class GradingJobsTests : HostJob
         Run("click MemoCanvas/MemoPanel/CloseButton");
         Assert.Equal(0, memo[0].Values.Sum(line => line.Count));
 
+        // a tap question's memo shows its figure (term t2, question 2)
+        Run("click " + Header + "/ExitPageButton", "click " + Yes, "wait 2");
+        StartTerm("5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01", "b1", "c1", "s2", "t2");
+        Run(Right, "wait 1", "click MemoDisplayButtonCanvas/MemoDisplayButton", "wait 1");
+        Assert.Equal(665, GameObject.Find("MemoCanvas/MemoPanel/QuestionPanel/QuestionImagePanel/QuestionImage").GetComponent<UnityEngine.UI.Image>().sprite.texture.width);
+
         // 英語ワーク has none.
         Run("click " + Header + "/ExitPageButton", "click " + Yes, "wait 2");
         StartTerm("5d7e2a10-0002-4c8e-9a61-3f0b6c1d2e02", "b1", "c1", "0", "t1");

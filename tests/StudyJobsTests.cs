@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -123,6 +124,13 @@ public class StudyJobsTests : HostJob
     public void J40_DragAndDropPutsCardsOnAreasJudgesEachAreaAndResets()
     {
         Study("b1", "c2", "0", "t3");
+        // the strip holds more cards (4 words, a figure) than it shows: its arrows move it and turn off at its ends
+        const string strip = Dnd + "Footer/DragDropFooter";
+        Assert.Contains("PrevDragImageButton: button (off)", Run("show " + strip));
+        for (int i = 0; i < 10; i++) Run("click " + strip + "/NextDragImageButton");
+        string arrows = Run("show " + strip);
+        Assert.Contains("NextDragImageButton: button (off)", arrows);
+        Assert.DoesNotContain("PrevDragImageButton: button (off)", arrows);
         // wrong: 西 on the area of 東
         Run("drag " + Cards + "DragPanel2 100,100 200,200 --to " + Areas + "DropPanel1");
         Assert.False(Answer(0, 0).answer_result);
@@ -202,8 +210,13 @@ public class StudyJobsTests : HostJob
         Run("pointer " + Tap + " down 1401,-779", "pointer " + Tap + " up 1401,-779", Next);
         Assert.False(Answer(1).answer_result);
         Assert.Single(Answer(1).tap_position_x);
-        // undo takes the tap back (J48)
-        Run(Prev, Undo, Next);
+        // undo takes the tap and its circle back, redo draws it again (J48)
+        int Circles() => GameObject.Find(Tap + "/Image").transform.Cast<Transform>().Count(c => c.name.StartsWith("LineObject"));
+        Run(Prev, Undo);
+        Assert.Equal(0, Circles());
+        Run(Redo);
+        Assert.Equal(1, Circles());
+        Run(Undo, Next);
         Assert.Empty(Answer(1).tap_position_x);
     }
 

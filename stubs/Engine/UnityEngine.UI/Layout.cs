@@ -1,4 +1,5 @@
-// Stands in for Unity UI's layout components, RectOffset, LayoutRebuilder and LayoutUtility: settings kept, no layout is run.
+// Stands in for Unity UI's layout components, RectOffset, LayoutRebuilder and LayoutUtility: settings kept, no layout is run
+// but a ContentSizeFitter's fit of a horizontal strip.
 using System;
 using UnityEngine.EventSystems;
 
@@ -36,6 +37,22 @@ namespace UnityEngine.UI
         private int m_ConstraintCount = 2;
         public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
         public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = value; } }
+    }
+
+    // Fits its rect's width to its HorizontalLayoutGroup's active children (padding, their widths, spacing) after each
+    // frame's updates, as Unity's layout pass does before drawing (a horizontal fit to the preferred size).
+    public class ContentSizeFitter : UIBehaviour
+    {
+        void LateUpdate()
+        {
+            var group = GetComponent<HorizontalLayoutGroup>();
+            float width = group.padding.left + group.padding.right;
+            int n = 0;
+            foreach (Transform child in transform)
+                if (child.gameObject.activeSelf) { width += ((RectTransform)child).sizeDelta.x; n++; }
+            var rect = (RectTransform)transform;
+            rect.sizeDelta = new Vector2(width + group.spacing * Math.Max(0, n - 1), rect.sizeDelta.y);
+        }
     }
 
     public class LayoutElement : UIBehaviour

@@ -6,7 +6,7 @@
 // e.g. { "Prefabs/List/Result": { "": { "components": ["ResultButton"] }, "Panel/Retry": { "components": ["RetryButton"], "inactive": true } } }
 // Type names are a Component type's full name or simple name (project types first). Child paths are made in file order;
 // missing steps are blank; a child path given null is one the prefab doesn't hold (Find gives null, not a blank).
-// "tag" and "inactive" are optional. An Inspector call on an event of the node's component is
+// "tag", "inactive" and "size" ([width, height]: the RectTransform's sizeDelta) are optional. An Inspector call on an event of the node's component is
 // "<Type>.<event>": "Component.Method" (a component on the node), or { "call": "Component.Method", "arg": "fixed argument",
 // "target": "<path of the component's object, \"\" = the root>" }, or a list of these; with no "arg", a method that
 // takes one gets the event's argument. e.g. "Next": { "Button.onClick": { "call": "Pager.Move", "arg": "1", "target": "" } }
@@ -127,6 +127,7 @@ namespace UnityEngine
                             else Console.Error.WriteLine("prefabs.json: no component type " + c.GetString() + " (" + path + ")");
                         }
                     if (child.Value.TryGetProperty("tag", out var tag)) node.tag = tag.GetString();
+                    if (child.Value.TryGetProperty("size", out var size)) ((RectTransform)node.transform).sizeDelta = new Vector2(size[0].GetSingle(), size[1].GetSingle());
                     if (child.Value.TryGetProperty("inactive", out var off) && off.GetBoolean()) node.SetActive(false);
                 }
             // The Inspector calls, once every listed component is there.
