@@ -109,6 +109,8 @@ public class HomeJobsTests : HostJob
             Assert.True(DateTime.Parse(JsonUtility.FromJson<LicenseListData>(File.ReadAllText(f)).expired_at) < DateTime.Now, f);
         Assert.Contains("UnavailableText: \"現在、利用できる教材はありません。\"", screen);
         Assert.DoesNotContain("TeachingMaterialRegionPanelPrefab", screen);
+        // The shelf's rows would go under its content object, which GenerateBookShelf finds by GameObject.Find.
+        Assert.DoesNotContain("no active object", Run("show \"BookShelfCanvas/TeachingMaterialScreenPanel/Scroll View/Viewport/Content\""));
     }
 
     [Fact]

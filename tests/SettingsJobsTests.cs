@@ -193,6 +193,12 @@ public class SettingsJobsTests : HostJob
         string tabs = Run("show \"Base Canvas/Tab Labels\"");
         Assert.DoesNotContain("Logout Tab", tabs);
         Assert.DoesNotContain("MarginPanel", tabs);
+        // The introduction pop-up: お話 opens on the stories' frame (their contents), 次へ turns the story and how-to-play pages.
+        const string Intro = "MapMasterIntroductionPopupCanvas(Clone)/PopupPanel/";
+        Assert.Contains("To1: button", Run("click " + Intro + "storiesTab", "show " + Intro + "TableOfContents"));
+        Assert.Contains("\"1／14\"", Run("click " + Intro + "nextButton", "show " + Intro + "PageNumber"));
+        Assert.Contains("\"2／14\"", Run("click " + Intro + "nextButton", "show " + Intro + "PageNumber"));
+        Assert.Contains("\"2／2\"", Run("click " + Intro + "howToPlayTab", "click " + Intro + "nextButton", "show " + Intro + "PageNumber"));
 
         screen = Run("click MapMasterCanvas/BackgroundPanel/ProblemPanel/BlockPanel/Viewport/Content/ChapterPanel1/ProblemGrid/ProblemButton0", "show DetailCanvas");
         Assert.Contains("マップ問題 4", screen);
