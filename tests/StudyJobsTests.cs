@@ -230,12 +230,14 @@ public class StudyJobsTests : HostJob
         Assert.Equal("吾輩は猫である。名前はまだ無い。", Answer(0).user_marker_text);
         Mark(0, 2);   // 吾輩
         Assert.True(Answer(0).answer_result);
-        Assert.Contains("MarkerInputField: input \"<mark=#FF1DCEaa>吾輩</mark>は猫である。", Run("show MarkerCanvas"));
-        // undo and redo the mark (J48)
+        Mark(8, 10);  // 名前, a second span in the same visit, dragged over the characters shown
+        Assert.Equal("<mark=#FF1DCEaa>吾輩</mark>は猫である。<mark=#FF1DCEaa>名前</mark>はまだ無い。", Answer(0).user_marker_text);
+        // undo takes back the second mark only, redo marks it again (J48)
         Run(Undo);
-        Assert.Equal("吾輩は猫である。名前はまだ無い。", Answer(0).user_marker_text);
+        Assert.Equal("<mark=#FF1DCEaa>吾輩</mark>は猫である。名前はまだ無い。", Answer(0).user_marker_text);
+        Assert.Contains("MarkerInputField: input \"<mark=#FF1DCEaa>吾輩</mark>は猫である。名前", Run("show MarkerCanvas"));
         Run(Redo);
-        Assert.True(Answer(0).answer_result);
+        Assert.Contains("<mark=#FF1DCEaa>名前</mark>", Answer(0).user_marker_text);
     }
 
     const string Rows = "CombiCanvas/ConnectLineScreen/ConnectLineRow/";
@@ -269,16 +271,20 @@ public class StudyJobsTests : HostJob
     }
 
     // Term t6 (qb-0006): a marker (DC), a tap with two pens (EC) and a free line (FC), each with an essay below. The marker's
-    // field lies 2.5 left of the single one's; the tap image is shown 1.714 times its size around (583,-632), the line's 1.654
-    // times around (580,-577.3): the first pen's circle is at (1097,-863), the second's rectangle at (720,-752), the model
-    // line from (746,-850) to (1506,-850).
+    // field is 1023 wide around x -2.5 (63.94 a character); the tap image is shown 1.714 times its size around (583,-632),
+    // the line's 1.654 times around (580,-577.3): the first pen's circle is at (1097,-863), the second's rectangle at
+    // (720,-752), the model line from (746,-850) to (1506,-850).
     [Fact]
     public void J41_J43_MixedSkillAndEssayQuestionsAreAnsweredSavedAndGraded()
     {
         Study("b1", "c2", "0", "t6");
         const string marker = Skill + "MarkerPanel/MarkerInputField", tap = "SkillImageCanvas/Screen/MultiTapImagePanel";
         const string line = "SkillImageCanvas/Screen/MultiFreelineImagePanel", essay = "type " + Answers + "AnswerField1-0 ";
-        Run("pointer " + marker + " down -52,0", "drag " + marker + " -52,0 -40,0", "pointer " + marker + " up -40,0", essay + "「は」の前にあるから。");
+        // 吾輩, then 名前 as a second span (taken, then undone)
+        Run("pointer " + marker + " down -513,0", "drag " + marker + " -513,0 -386,0", "pointer " + marker + " up -386,0");
+        Run("pointer " + marker + " down -1,0", "drag " + marker + " -1,0 125,0", "pointer " + marker + " up 125,0");
+        Assert.Equal("<mark=#FF1DCEaa>吾輩</mark>は猫である。<mark=#FF1DCEaa>名前</mark>はまだ無い。", Answer(0).user_marker_text);
+        Run(Undo, essay + "「は」の前にあるから。");
         // the tap's second pen is chosen by its panel (J48)
         Run(Next, "pointer " + tap + " down 1097,-863", "pointer " + tap + " up 1097,-863", Pen + "PencilPanels/PencilPanel2",
             "pointer " + tap + " down 720,-752", "pointer " + tap + " up 720,-752", essay + "形が ちがうから。", Next, "wait 1");

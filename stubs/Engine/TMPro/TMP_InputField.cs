@@ -1,6 +1,7 @@
 // Stands in for TextMesh Pro's TMP_InputField: text (setter applies characterLimit, fires onValueChanged and updates the label),
 // focus (activating fires onSelect on the next frame, a pointer press at once; deactivating onEndEdit then onDeselect),
-// caret/selection indices set by pointer press/drag.
+// caret/selection indices set by pointer press/drag (counting visible characters: rich-text tags skipped, as TextMesh Pro's
+// default), the text area and caret stretched over the field.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -69,6 +70,14 @@ namespace TMPro
         }
         private TMP_Text Child(string path) { var t = transform.Find(path); return t == null ? null : t.GetComponent<TextMeshProUGUI>(); }
 
+        // As TextMesh Pro makes them: "Text Area" and its "Text" stretch over the field, and the caret it adds beside the text
+        // ("<field name> Input Caret") is placed as the text.
+        protected virtual void Awake()
+        {
+            foreach (var path in new[] { "Text Area", "Text Area/Text", "Text Area/" + name + " Input Caret" })
+                if (transform.Find(path) is RectTransform rt) { rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.sizeDelta = Vector2.zero; }
+        }
+
         // As TextMesh Pro, the field is selected on the next frame (its LateUpdate); a press selects it at once.
         public void ActivateInputField()
         {
@@ -122,7 +131,7 @@ namespace TMPro
             Component area = textComponent != null ? (Component)textComponent : this;
             var canvas = textComponent != null ? textComponent.canvas : null;
             var cam = canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
-            return TextLayout.CharIndexAt(area, m_Text, eventData.position, cam, true);
+            return TextLayout.CharIndexAt(area, TextLayout.Visible(m_Text, true), eventData.position, cam, true);
         }
     }
 }
