@@ -40,7 +40,7 @@ public class SigninJobsTests : HostJob
         Assert.Equal("WelcomeScene", Scene());
         string home = Run("show");
         Assert.Contains("UnavailableText: \"現在、利用できる教材はありません。\"", home);
-        Assert.DoesNotContain("CanvasLearningHistoryPopup/Panel", home);
+        Assert.DoesNotContain("CanvasLearningHistoryPopup", home);
         Assert.False(PlayerPrefs.HasKey("since")); // a message fetch sets it first
         Run("click \"Base Canvas/Tab Labels/Preferences Tab\"", "click CanvasSetting/Button8");
         Boot();
