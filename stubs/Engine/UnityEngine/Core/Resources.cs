@@ -6,10 +6,11 @@
 // e.g. { "Prefabs/List/Result": { "": { "components": ["ResultButton"] }, "Panel/Retry": { "components": ["RetryButton"], "inactive": true } } }
 // Type names are a Component type's full name or simple name (project types first). Child paths are made in file order;
 // missing steps are blank; a child path given null is one the prefab doesn't hold (Find gives null, not a blank).
-// "tag", "inactive" and "size" ([width, height]: the RectTransform's sizeDelta) are optional. An Inspector call on an event of the node's component is
-// "<Type>.<event>": "Component.Method" (a component on the node), or { "call": "Component.Method", "arg": "fixed argument",
-// "target": "<path of the component's object, \"\" = the root>" }, or a list of these; with no "arg", a method that
-// takes one gets the event's argument. e.g. "Next": { "Button.onClick": { "call": "Pager.Move", "arg": "1", "target": "" } }
+// "tag", "inactive" and "size" ([width, height]: the RectTransform's sizeDelta) are optional. An Inspector call on an
+// event of the node's component is "<Type>.<event>": "Component.Method" (a component on the node), or { "call":
+// "Component.Method", "arg": "fixed argument", "target": "<path of the component's object, \"\" = the root>" }, or a
+// list of these; with no "arg", a method that takes one gets the event's argument.
+// e.g. "Next": { "Button.onClick": { "call": "Pager.Move", "arg": "1", "target": "" } }
 // An unlisted path gives a blank template named after its last part; both are inactive templates (never awakened)
 // that get the blank rule, as do their Instantiate copies.
 using System;
