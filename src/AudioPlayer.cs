@@ -89,7 +89,7 @@ public class AudioPlayer : MonoBehaviour
     /// </summary>
     private void OnHidden()
     {
-        if (Setting.WEBGL_MOBILE_PLATFORM)
+        if (Setting.WEBGL_MOBILE_PLATFORM && IsAudioClipExist())
         {
             this.Pause();
         }
@@ -281,6 +281,11 @@ public class AudioPlayer : MonoBehaviour
 
     public void OnPointerUpSlider()
     {
+        // 視聴者制限で再生できないときの処理
+        if (this.c.JudgeSkipEvent())
+        {
+            return;
+        }
         Play();
     }
 
