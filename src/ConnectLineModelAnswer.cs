@@ -111,6 +111,10 @@ public class ConnectLineModelAnswer : MonoBehaviour
     {
         for (int i = 0; i < manager.ConnectLineCombinationNum; i++)
         {
+            if (topRowButton[i] == null || bottomRowButton[i] == null)
+            {
+                continue;
+            }
             topRowButton[i].transform.Find("ModelAnswerBottomObject").gameObject.SetActive(true);
             bottomRowButton[i].transform.Find("ModelAnswerTopObject").gameObject.SetActive(true);
         }
