@@ -697,6 +697,10 @@ public class DragDropAnswerPanel : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            isOnceCalled = false;
+        }
     }
     /// <summary>
     /// ドロップパネルの背景色を変える
