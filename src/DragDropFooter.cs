@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Positions and sizes the drag-and-drop footer strip, and shows its arrow buttons only when the
 /// cards are wider than the visible strip.
 /// </summary>
-public class DragDropFooter : MonoBehaviour
+public class DragDropFooter : MonoBehaviour, IDropHandler
 {
     private Manager manager;
     private GameObject prevButton;
@@ -88,11 +88,13 @@ public class DragDropFooter : MonoBehaviour
     private void DragPanelScrollDisplay()
     {
         float contentWidth = ContentWidthCalc();
-        // With footer images the strip is 542 wide, without them 728; arrows appear only when the
-        // cards overflow that width. 700 shows arrows in the first case but not the second.
+        // With footer images the strip is 542 wide (389 with a popup message), without them 728;
+        // arrows appear only when the cards overflow that width. 700 shows arrows in the first
+        // case but not the second.
         if (manager.FooterImageCount > 0)
         {
-            if (contentWidth <= 542)
+            float stripWidth = string.IsNullOrEmpty(manager.ContactColumnPopupMessage[manager.CurrentQuestionIndex - 1].content) ? 542f : 389f;
+            if (contentWidth <= stripWidth)
             {
                 prevButton.SetActive(false);
                 nextButton.SetActive(false);
