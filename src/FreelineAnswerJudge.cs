@@ -500,16 +500,15 @@ public class FreelineAnswerJudge : MonoBehaviour
                 Vector2 directEndToUser = userPoint - modelEndPoint; //終点からユーザーポイント方向べくとる
                 float computeFloat = 0f;
                 // The normal is built from the segment direction. A segment with y equal to 0
-                // leaves x at 0, so the normal is (0, dx). When y is below 0 the square of y is
-                // used instead of -y, which changes only its length, and the result is then
-                // normalized.
+                // leaves x at 0, so the normal is (0, dx). When y is below 0, -y is used as well,
+                // and the result is then normalized.
                 if (0f < directSS.y)
                 {
                     computeFloat = directSS.y * -1;
                 }
                 if (directSS.y < 0f)
                 {
-                    computeFloat = directSS.y * directSS.y;
+                    computeFloat = directSS.y * -1;
                 }
                 Vector3 directVector3 = new Vector3(computeFloat, directSS.x, 0f);
                 userPointToModelLine[j] = GetInnerProduct(directSS, directSUP, directEndToStart, directEndToUser, directVector3);
