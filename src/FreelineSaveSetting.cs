@@ -60,9 +60,8 @@ public class FreelineSaveSetting : MonoBehaviour
         for (int i = 0; i < llist.Length; i++)
         {
             Lines line = llist[i];
-            // Reads Manager's points for field i before the key check below, so a missing key
-            // throws here.
-            int count = manager.FreelineUserAnswerPoints[i].Count;
+            // Reads the point count for field i, or zero when Manager has no list for it.
+            int count = manager.FreelineUserAnswerPoints.ContainsKey(i) ? manager.FreelineUserAnswerPoints[i].Count : 0;
 
             // Each save rebuilds the points list, copying x and y so the stored answer does not
             // share Manager's vectors.
