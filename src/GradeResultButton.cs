@@ -59,6 +59,8 @@ public class GradeResultButton : MonoBehaviour
 
     private string answerUnsent;
 
+    private bool isSending;
+
     private Transform headerCanvas;
 
     void Awake()
@@ -101,11 +103,11 @@ public class GradeResultButton : MonoBehaviour
 
     void Update()
     {
-        // Enabled only once every page has been self-graded; this runs every frame, so it follows
-        // the list as it empties.
+        // Enabled only once every page has been self-graded and no send is under way; this runs
+        // every frame, so it follows the list as it empties.
         if (manager.UnscoredProblemNumberList.Count == 0)
         {
-            gradeResultButton.interactable = true;
+            gradeResultButton.interactable = !isSending;
             noActivePanel.SetActive(false);
 
         }
@@ -261,6 +263,7 @@ public class GradeResultButton : MonoBehaviour
     public void SendResultDataProcess()
     {
         // Disabled so a second tap can't send twice; only AfterRedoSendProcess re-enables it.
+        isSending = true;
         gameObject.GetComponent<Button>().interactable = false;
         // Local answer data is updated and saved before sending, so the send reads the updated
         // SendSaveData.
@@ -352,6 +355,7 @@ public class GradeResultButton : MonoBehaviour
 
     public void AfterRedoSendProcess()
     {
+        isSending = false;
         gameObject.GetComponent<Button>().interactable = true;
     }
 
