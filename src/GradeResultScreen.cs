@@ -101,24 +101,23 @@ public class GradeResultScreen : MonoBehaviour
                 var key = item.Key;
                 var answerType = item.Value;
 
-                // An "H" entry adds one item however many sub-entries it has. Update marks only
-                // the entry whose key is 0.
-                if (answerType == "H")
+                // Only the "H" entry whose key is 0 adds an item, one however many results it
+                // has, as Update marks only that entry.
+                if (answerType == "H" && key == 0)
                 {
                     problemTotal++;
                 }
                 else if (answerType == "C")
                 {
-                    // For "C" with NoJudgeFlags set, this adds one item, but Update still counts
-                    // every result in the list. The totals can differ unless that list holds
-                    // exactly one result.
+                    // For "C" with NoJudgeFlags set, this also counts every result in the list,
+                    // as Update does.
                     if (!manager.NoJudgeFlags[questionIndex])
                     {
                         problemTotal += manager.JudgementResultList[questionIndex][key].Count;
                     }
                     else
                     {
-                        problemTotal++;
+                        problemTotal += manager.JudgementResultList[questionIndex][key].Count;
                     }
                 }
                 else if (answerType == "G")
