@@ -5,6 +5,7 @@ using System.Text;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -47,6 +48,7 @@ public class ImageDownload : MonoBehaviour
     public static string loadingImageUri;
 
     private HTTPRequest httpRequest;
+    private SynchronizationContext mainThreadContext;
 
     public GameObject canvasError;
 
@@ -189,6 +191,10 @@ public class ImageDownload : MonoBehaviour
                         if (manager.waitingImageDownloadList.Count > 0 && transform.name == manager.waitingImageDownloadList[0])
                         {
                             LoadingProgress(isLoadingScene);
+                        }
+                        else
+                        {
+                            frameCount = 0;
                         }
                     }
                     else
@@ -567,6 +573,7 @@ public class ImageDownload : MonoBehaviour
     {
         currentLoadingImageInfo = loadingImageInfos[n];
         loadingImageUri = currentLoadingImageInfo.url;
+        mainThreadContext = SynchronizationContext.Current;
 
         // The task is not awaited. The finished stream is handed back through the static fields,
         // and errors are reported through WinImageDownloadFailed.
@@ -673,8 +680,8 @@ public class ImageDownload : MonoBehaviour
     // 1秒に1回チェックする
     void checkNetWorkError()
     {
-        // Runs once every 60 frames. frameCount is reset after each saved image in loadImage2, so
-        // the first frame after that checks again.
+        // Runs once every 60 frames. frameCount is reset after each saved image and while this
+        // button waits in the queue, so the first frame after that checks again.
         if (frameCount % 60 == 0)
         {
             // internet disable
@@ -789,8 +796,8 @@ public class ImageDownload : MonoBehaviour
         {
             try
             {
-                // Runs off the main thread. The Unity calls made from the failure path below run
-                // on that thread too.
+                // Runs off the main thread. The failure path below posts its Unity calls back to
+                // the main thread.
                 var response = await client.GetAsync(new Uri(loadingImageUri));
 
                 if ((int)response.StatusCode == 200)
@@ -802,9 +809,9 @@ public class ImageDownload : MonoBehaviour
                 }else{
                     if (string.IsNullOrEmpty(await response.Content.ReadAsStringAsync()))
                     {
-                        WinImageDownloadFailed((int)response.StatusCode, "空のレスポンステキスト");
+                        PostDownloadFailed((int)response.StatusCode, "空のレスポンステキスト");
                     }else{
-                        WinImageDownloadFailed((int)response.StatusCode, await response.Content.ReadAsStringAsync());
+                        PostDownloadFailed((int)response.StatusCode, await response.Content.ReadAsStringAsync());
                     }
                 }
 
@@ -812,16 +819,21 @@ public class ImageDownload : MonoBehaviour
             catch (WebException webex){
                 if (webex.Status == WebExceptionStatus.ProtocolError)
                 {
-                    WinImageDownloadFailed((int)((HttpWebResponse)webex.Response).StatusCode,((HttpWebResponse)webex.Response).StatusDescription.ToString());
+                    PostDownloadFailed((int)((HttpWebResponse)webex.Response).StatusCode,((HttpWebResponse)webex.Response).StatusDescription.ToString());
                 }else{
-                    WinImageDownloadFailed((int)webex.Status, webex.Message);
+                    PostDownloadFailed((int)webex.Status, webex.Message);
                 }
             }
             catch (Exception e){
                 // This code is used for any exception other than WebException.
-                WinImageDownloadFailed(444444, e.Message);
+                PostDownloadFailed(444444, e.Message);
             }
         }
+    }
+
+    private void PostDownloadFailed(int statusCode, string res)
+    {
+        mainThreadContext.Post(_ => WinImageDownloadFailed(statusCode, res), null);
     }
 
     public void WinImageDownloadFailed(int statusCode, string res)
@@ -870,6 +882,7 @@ public class ImageDownload : MonoBehaviour
                 loadingImageStream = null;
                 loadingImageUri = null;
                 loadingImageComplete += 1;
+                frameCount = 0;
 
             }catch{
                 imageDownloadFlg = false;
