@@ -25,6 +25,9 @@ namespace Jaltalia
         /// </summary>
         const float SPAN = 300;
 
+        // The since mark held before the latest request, put back if that request does not succeed.
+        string prevSince;
+
         void Start()
         {
             DontDestroyOnLoad(this.gameObject);
@@ -82,6 +85,7 @@ namespace Jaltalia
             //ここでPlaerPeafsの値を更新しないと、レスポンスが帰ってくるまで　
             //【since日付～レスポンス受信時】がお知らせの取得範囲になってしまうのでここではDateTime.Nowでセットしておく
             //ただしformatはGMTにする
+            prevSince = PlayerPrefs.HasKey("since") ? PlayerPrefs.GetString("since") : null;
             PlayerPrefs.SetString("since", System.DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"));
 
             AccessToken token = new AccessToken();
@@ -126,13 +130,29 @@ namespace Jaltalia
                 }
 
             }
+            else
+            {
+                RestoreSince();
+            }
 
             // Runs whatever the response code, so a non-1 code still leads on to the welcome
             // scene.
             ToWelcomeSceneMove();
         }
 
-        public void LoadMessageFail(string responseText) { ToWelcomeSceneMove(); }
+        public void LoadMessageFail(string responseText) { RestoreSince(); ToWelcomeSceneMove(); }
+
+        private void RestoreSince()
+        {
+            if (prevSince != null)
+            {
+                PlayerPrefs.SetString("since", prevSince);
+            }
+            else
+            {
+                PlayerPrefs.DeleteKey("since");
+            }
+        }
 
 		public void ToWelcomeSceneMove()
         {
