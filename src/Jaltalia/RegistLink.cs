@@ -373,7 +373,8 @@ public class RegistLink : MonoBehaviour
     //会員登録失敗時の動作
     public void OnRegistFailure(string resText)
     {
-        // The dialog canvas is not activated here.
+        // The dialog canvas is activated before the message is set.
+        canvasCommonDialog.SetActive(true);
         canvasCommonDialog.GetComponent<CommonDialog>().initialize("会員登録に失敗しました", "OK");
     }
 
