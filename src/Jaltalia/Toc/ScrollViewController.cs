@@ -239,6 +239,7 @@ namespace Jaltalia.Toc
             var partialBlockItems = new List<BlockItem>(1);
             partialBlockItems.Add(blockItem);
             content.sizeDelta = new Vector2(content.sizeDelta.x, GetTotalHeight(partialBlockItems));
+            coroutineQueue.Clear();
             currentIndex = 0;
             maxVisibleItemsCount = 1;
             // Scroll handling is turned off because only one block is laid out, so ScrollUp and
