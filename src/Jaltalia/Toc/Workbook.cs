@@ -196,6 +196,7 @@ namespace Jaltalia.Toc
                     MonitorScrollRect(leftListDialogScrollRect, leftListDialogDownArrow.gameObject);
                 });
             }
+            LayoutRebuilder.ForceRebuildLayoutImmediate(rightListDialogScrollRect.content);
             if (rightListDialogScrollRect.content.rect.height <= rightListDialogScrollRect.viewport.rect.height)
             {
                 rightListDialogDownArrow.gameObject.SetActive(false);
@@ -353,10 +354,10 @@ namespace Jaltalia.Toc
         /// </summary>
         private void SetListDialog()
         {
-            // The column split is computed on the block order as received, before the sort on the
-            // next line.
-            DialogLeftColumnCheck();
+            // The column split is computed on the block order after the sort on the previous
+            // line.
             WorkbookData.blocks.Sort();
+            DialogLeftColumnCheck();
             //Block用のデータ作成
             bool isExistsLeftMargin = true;
             foreach (var block in WorkbookData.blocks)
