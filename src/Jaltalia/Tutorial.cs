@@ -379,13 +379,15 @@ namespace Jaltalia {
                 drag_timer += 1;
                 // This compares against the start x on every fixed step for up to 60 steps. A drag
                 // more than 200 px to the right goes back, and more than 200 px to the left goes
-                // forward. A held drag keeps calling, and only the first call starts an animation.
+                // forward. One drag triggers at most one move.
                 if (drag_start_x - Input.mousePosition.x < -200f)
                 {
+                    drag_flag = false;
                     Prev();
                 }
                 if (drag_start_x - Input.mousePosition.x > 200f)
                 {
+                    drag_flag = false;
                     Next();
                 }
             }
