@@ -40,8 +40,8 @@ namespace Jaltalia
                             string str_published = i["published"].GetString ();
                             string str_publish_at = i["publish_at"].GetString ();
                             PublishInfo info = new PublishInfo ();
-                            // Only the exact string "true" counts as published.
-                            if (str_published == "true") {
+                            // Only the string "true", in any letter case, counts as published.
+                            if (string.Equals (str_published, "true", StringComparison.OrdinalIgnoreCase)) {
                                 info.published = true;
                             } else {
                                 info.published = false;
