@@ -47,6 +47,7 @@ public class LoadImageHandler : MonoBehaviour
 
         imageUrls = new List<string>();
         animatedImageList = new List<LoadImage>();
+        cacheStartIdx = 0;
 
         currentImage = GetComponent<Image>();
         // Clears the previous question's sprite before new loads begin.
@@ -108,6 +109,8 @@ public class LoadImageHandler : MonoBehaviour
         }
         // A missing file releases the load flag and hides this picture instead of stopping on it.
         isNextLoadFinished = true;
+        loadingImageComplete++;
+        manager.SumImageLoadComplete++;
         SetImage(null);
         Active(false);
     }
@@ -115,6 +118,7 @@ public class LoadImageHandler : MonoBehaviour
     private async void NextLoad(int n)
     {
         currentLoadUrl = imageUrls[n];
+        cacheStartIdx = animatedImageList.Count;
         if (IsCacheExist() == true)
         {
             LoadImageFromCache();
@@ -295,10 +299,13 @@ public class LoadImageHandler : MonoBehaviour
                 if (aspect != null)
                     aspect.aspectRatio = width / height;
                 isNextLoadFinished = true;
-                nowState = State.Ready;
+                if (loadingImageCnt >= imageUrls.Count - 1)
+                {
+                    nowState = State.Ready;
 
-                // Ready is set just above because Play returns early in any other state.
-                Play();
+                    // Ready is set just above because Play returns early in any other state.
+                    Play();
+                }
             }
         }
         else
@@ -322,9 +329,9 @@ public class LoadImageHandler : MonoBehaviour
         // unchanged.
         if (!controller.CATHE_IMAGES.ContainsKey(currentLoadUrl))
         {
-            // The list itself is stored, not a copy. Init assigns a new list rather than clearing
-            // this one, so the cached entry keeps its frames.
-            controller.CATHE_IMAGES.Add(currentLoadUrl, animatedImageList);
+            // A copy holding only this path's frames is stored, so frames added later for other
+            // paths stay out of the cached entry.
+            controller.CATHE_IMAGES.Add(currentLoadUrl, alist.GetRange(cacheStartIdx, alist.Count - cacheStartIdx));
         }
     }
     
@@ -431,6 +438,7 @@ public class LoadImageHandler : MonoBehaviour
     private List<LoadImage> animatedImageList;
     private float delayTime;
     private int textureIdx;
+    private int cacheStartIdx;
     private bool isOnceCalled;
     private int currentIndex;
 }
