@@ -30,6 +30,9 @@ public class MapMasterImageLoader : MonoBehaviour
 			uwr.SetRequestHeader("Expires", "0");
 
             yield return uwr.SendWebRequest();
+            // Skipped if the coroutine is stopped or the object is destroyed mid-request, so Pending
+            // then stays raised.
+            --Pending;
             // Frees the sprite from an earlier load before it is replaced. Sprites this loader did
             // not create are left alone while loadedFlag is false.
             Release();
@@ -41,9 +44,6 @@ public class MapMasterImageLoader : MonoBehaviour
             imageComponent.gameObject.SetActive(true);
             onSuccess?.Invoke();
         }
-        // Skipped if the coroutine is stopped or the object is destroyed mid-request, so Pending
-        // then stays raised.
-        --Pending;
     }
 
     private void OnDestroy()
