@@ -62,6 +62,7 @@ public class MapMasterIntroductionPopupCanvas : MonoBehaviour
     }
     private Canvas canvasWait = null;
     private Canvas mapMasterWaitingCanvas = null;
+    private int popupLoadCount;
 
 
     private void Start()
@@ -85,8 +86,8 @@ public class MapMasterIntroductionPopupCanvas : MonoBehaviour
         howToPlayTab.onClick.AddListener(() => { HowToPlayTabOnClick(); });
         storiesTab.onClick.AddListener(() => { StoriesTabOnClick(); });
         toTableOfContents.onClick.AddListener(() => { currentPage = 0; UpdateAll(); });
-        previousButton.onClick.AddListener(() => { --currentPage; UpdateAll(); });
-        nextButton.onClick.AddListener(() => { ++currentPage; UpdateAll(); });
+        previousButton.onClick.AddListener(() => { MovePage(-1); });
+        nextButton.onClick.AddListener(() => { MovePage(1); });
         toCertificateButton.onClick.AddListener(() => { ++currentPage; UpdateAll(); });
         toStoryButton.onClick.AddListener(() => { StoriesTabOnClick(); });
         foreach (var index in JumpIndexes)
@@ -95,6 +96,26 @@ public class MapMasterIntroductionPopupCanvas : MonoBehaviour
             jumpButtonsTransform.Find("To" + index).GetComponent<Button>().onClick.AddListener(() => { currentPage = index; UpdateAll(); });
         }
         toggle.onValueChanged.AddListener((bool isOn) => { StartWithIntroduction = !isOn; });
+    }
+
+    private void MovePage(int delta)
+    {
+        var firstPage = (selectedTab == LeftTab.Stories) ? 0 : 1;
+        var lastPage = (selectedTab == LeftTab.Stories) ? Mathf.Min(reachablePage, 14) : 2;
+        var page = currentPage + delta;
+        if (page < firstPage || lastPage < page)
+        {
+            return;
+        }
+        var loadCount = popupLoadCount;
+        var previousPage = currentPage;
+        currentPage = page;
+        UpdateAll();
+        if (popupLoadCount == loadCount)
+        {
+            // No image is registered for the page, so the shown page stays current.
+            currentPage = previousPage;
+        }
     }
 
     private void HowToPlayTabOnClick()
@@ -203,6 +224,7 @@ public class MapMasterIntroductionPopupCanvas : MonoBehaviour
         {
             canvasWait.enabled = true;
         }
+        ++popupLoadCount;
         StartCoroutine(imageLoader.Load(imagePaths[(type, subtype)], onSuccess));
     }
 
