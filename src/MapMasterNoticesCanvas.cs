@@ -154,7 +154,7 @@ public class MapMasterNoticesCanvas : MonoBehaviour
             var popupText = GetPopupText(superType, type, subtype);
             var imageTransform = InitializeOnePopup(index++, popupText);
             // Rank notices show a copy of the supplied grade object instead of a downloaded image.
-            if (type == "rank")
+            if (superType == "rank")
             {
                 var grade = Instantiate(gradeGameObject, imageTransform).GetComponent<RectTransform>();
                 grade.anchoredPosition = new Vector2(0, 0);
