@@ -311,6 +311,8 @@ public class MarkerController : MonoBehaviour
                 // Any overlap with an existing range cancels the new highlight, so stored ranges
                 // never overlap; touching ranges (end equals start) are allowed.
                 if(m.start_position < end_position && m.end_position > start_position) {
+                    this.isBeginDrag = false;
+                    inputField.selectionColor = markerTransparent;
 
                     ResetPos();                    
 
