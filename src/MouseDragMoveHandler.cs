@@ -18,6 +18,7 @@ public class MouseDragMoveHandler : MonoBehaviour, IPointerDownHandler, IPointer
     public bool restricted = true;
     private Bounds canvasBounds;
     public bool isMoving;
+    private bool skipDrag;
 
     private void Awake()
     {
@@ -62,7 +63,8 @@ public class MouseDragMoveHandler : MonoBehaviour, IPointerDownHandler, IPointer
     {
         // When a controller exists and JudgeSkipEvent returns true, the drag is not started and
         // the pivot is not moved.
-        if (this.c != null && c.JudgeSkipEvent())
+        this.skipDrag = this.c != null && c.JudgeSkipEvent();
+        if (this.skipDrag)
         {
             return;
         }
@@ -83,18 +85,30 @@ public class MouseDragMoveHandler : MonoBehaviour, IPointerDownHandler, IPointer
 
     public void OnBeginDrag(PointerEventData data)
     {
+        if (this.skipDrag)
+        {
+            return;
+        }
         this.isMoving = true;
         PosCalc(data);
     }
 
     public void OnDrag(PointerEventData data)
     {
+        if (this.skipDrag)
+        {
+            return;
+        }
         this.isMoving = true;
         PosCalc(data);
     }
 
     public void OnEndDrag(PointerEventData data)
     {
+        if (this.skipDrag)
+        {
+            return;
+        }
         this.isMoving = false;
         PosCalc(data);
     }
