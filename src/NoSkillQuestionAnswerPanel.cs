@@ -2842,6 +2842,7 @@ public class NoSkillQuestionAnswerPanel : MonoBehaviour
 
     private void CorrectGroupIndexCalc(int smallQIdx, int ansIdx)
     {
+        manager.WordCorrectGroupIndex[smallQIdx][ansIdx] = -1;
         for (int i = 0; i < manager.WordModelAnswers[smallQIdx][ansIdx].Length; i++)
         {
             if (manager.WordModelAnswers[smallQIdx][ansIdx][i].value.Equals(manager.WordUserAnswers[smallQIdx][ansIdx]) || manager.EachAnswerSpellingInconcistencies[smallQIdx][ansIdx][i].Contains(manager.WordUserAnswers[smallQIdx][ansIdx]))
