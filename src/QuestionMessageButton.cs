@@ -210,6 +210,10 @@ public class QuestionMessageButton : MonoBehaviour {
 
             string path = Application.persistentDataPath + "/MessageUnsent/";
             string fileName = path + guid_string + ".json";
+            if (!System.IO.Directory.Exists(path))
+            {
+                System.IO.Directory.CreateDirectory(path);
+            }
  
             System.IO.File.WriteAllText(fileName, requestBodyUnsent); 
             ca.initialize("メッセージの送信に失敗しました。\n未送信メッセージを送信するため、インターネットに接続し、問題一覧画面で更新ボタンを押してください", "OK", MessageClose, null, null, true, TextAnchor.MiddleCenter);
