@@ -237,6 +237,10 @@ public class QuizSetting : MonoBehaviour
             int qIdx = 0;
             foreach (Questions q in questions)
             {
+                if (qIdx >= manager.QuestionCount)
+                {
+                    break;
+                }
                 SetEvaluationAxesList(q, qIdx);
                 SetExplanationList(q, qIdx);
                 SetQuestionTypes(q, qIdx);
@@ -278,6 +282,10 @@ public class QuizSetting : MonoBehaviour
         int linkIdx = 0;
         foreach (Questions q in this.json.questions)
         {
+            if (linkIdx >= manager.DrillPlanetLinks.Length)
+            {
+                break;
+            }
             string link = q.external_link;
             manager.DrillPlanetLinks[linkIdx] = link;
             linkIdx++;
