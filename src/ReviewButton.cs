@@ -249,6 +249,11 @@ public class ReviewButton : MonoBehaviour
         // goes on and later routes through LoadingScene.
         if (isTermReviewButton == false && IsQuestionHavingImageDownloaded == true)
         {
+            if (ca == null)
+            {
+                commonDialog = GameObject.Find("Canvas_CommonDialog");
+                ca = commonDialog.GetComponent<CommonDialog>();
+            }
             ca.initialize("復習問題の中に画像がダウンロードされていないものがあります。\n" +
                           "問題一覧画面から画像のダウンロードを行ってください。", "OK", SceneReloadOpenListQuestion2);
             return;
