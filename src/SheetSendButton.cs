@@ -32,9 +32,9 @@ public class SheetSendButton : MonoBehaviour {
 		var formSettings = GameObject.Find("SheetCanvas").GetComponentsInChildren<FormSetting>().ToList();
 		// Teacher rows are left out, so only student fields map onto the answer lists.
 		formSettings.RemoveAll(x => x.Type == FormSetting.FormType.Teacher);
-        var targetsheet = s.sheets.sheets.Find(x => x.id == SheetId);
-        // The sheet is taken out of sheetsSO here and added back only after a successful send. On
-        // failure it stays only in sendSheetsSO.
+        var targetsheet = s.sheets.sheets.Find(x => x.id == SheetId) ?? sheetloader.sendSheetsSo.sheets.sheets.Find(x => x.id == SheetId);
+        // The sheet is taken out of sheetsSO here and added back once the server answers. On a
+        // network failure it stays only in sendSheetsSO.
         s.sheets.sheets.Remove(targetsheet);
         targetsheet.student_input.outlook_student_inputs = formSettings.Where(x=>x.Type == FormSetting.FormType.Outlook).Select(x => x.gameObject.GetComponent<TMP_InputField>().text).ToList();
         targetsheet.student_input.review_student_inputs = formSettings.Where(x=>x.Type == FormSetting.FormType.Review).Select(x => x.gameObject.GetComponent<TMP_InputField>().text).ToList();
@@ -100,10 +100,15 @@ public class SheetSendButton : MonoBehaviour {
 		}
 		else
 		{
-			// A rejected send throws away the queue. The sheet taken out in Send is not put back
-			// into sheetsSO.
+			// A rejected send throws away the queue. The queued sheets are put back
+			// into sheetsSO first.
+			var s = sheetloader.sheetsSO;
+			var ss = sheetloader.sendSheetsSo;
+			s.sheets.sheets.RemoveAll(x => ss.sheets.sheets.Exists(y => y.id == x.id));
+			s.sheets.sheets.AddRange(ss.sheets.sheets);
 			sheetloader.sendSheetsSo.sheets.sheets.Clear();
 			var loader = FindObjectOfType<LoadAndSaveSheets>();
+			loader.SaveToJson();
 			loader.SaveToJsonSendSheets();
 
 			ca.initialize(
