@@ -24,7 +24,7 @@ public class TMPInputFieldCustom : TMP_InputField
         if (Input.GetKeyDown (KeyCode.Tab) && compositionLength <= 0)
         {
             //This basically override the text highlighting and sets the pointer at the end of the input field text.
-            base.MoveTextEnd (true);
+            base.MoveTextEnd (false);
         }
     }
 }
