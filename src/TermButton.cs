@@ -426,6 +426,9 @@ public class TermButton : MonoBehaviour, IBookmarkToggleMessageTarget, ITermButt
             imageDownloadButton.GetComponent<Image>().sprite
                 = Resources.Load<Sprite>("Images/List/image_download");
 
+            fileExistFlg = false;
+            imageInfoExistFlg = false;
+
             // Until images exist, tapping the row starts the download, the same as tapping the
             // download icon.
             button.onClick.AddListener(OnClickImageDownloadButton);
