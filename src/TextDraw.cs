@@ -489,12 +489,12 @@ public class TextDraw : MonoBehaviour
             if (0 <= childIdx)
             {
                 Destroy(child.GetChild(childIdx).gameObject);
-                // childIdx is the stroke's position within one box, yet it is used as an index
-                // into the strokes of all boxes; RemoveAt is guarded only against going past the
-                // list end.
-                if(childIdx < data.strokes.Count)
+                // childIdx is the stroke's position within one box, so it is used as an index
+                // into the strokes of that box only.
+                Lines boxLine = data.strokes.Where(n => n.index == squareIdx).ElementAtOrDefault(childIdx);
+                if(boxLine != null)
                 {
-                    data.strokes.RemoveAt(childIdx);
+                    data.strokes.Remove(boxLine);
                 }
             }
         }
