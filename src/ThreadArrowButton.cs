@@ -100,7 +100,7 @@ public class ThreadArrowButton : MonoBehaviour
             }
             else if (Mathf.Sign(threadBodyPanelPosVec.y) == 1f)
             {
-                threadBodyPanelPosVec.y += threadBodyHeight;
+                threadBodyPanelPosVec.y += (threadQuestionHeight + threadModelAnswerHeight + this.margin + this.margin);
             }
 
             threadBodyPanelPos.anchoredPosition = threadBodyPanelPosVec;
