@@ -77,7 +77,7 @@ public class WorkbooksManager : MonoBehaviour
     private Canvas canvasWait;
     private Dictionary<string, Sprite> medalImages;
     private string medalImagesBasePath = "Images/List";
-    private Dictionary<string, Sprite> workbookImages;
+    private Dictionary<string, Sprite> workbookImages = new Dictionary<string, Sprite>();
 
     private BestScoreDataSO bestScoreDataSO;
     private ResultDataSO resultDataSO;
@@ -114,7 +114,6 @@ public class WorkbooksManager : MonoBehaviour
         {
             // 2重起動の場合は元々のbook_id情報などを持っているGameObjectはDestroy処理で除外する。
             Destroy(this.gameObject);
-            Instance = null;
             return;
         }
         //インスタンスの作成
@@ -465,20 +464,19 @@ public class WorkbooksManager : MonoBehaviour
     {
         Sprite s = null;
         var image = medalObj.GetComponent<Image>();
-        // Medal thresholds are applied to whole percentages. 100 or more gives the top medal, 80
-        // to 99 the second and 60 to 79 the third. A value that falls between the ranges, such as
-        // 79.5, misses all of them and falls through to the answered-rate checks below.
+        // Medal thresholds: 100 or more gives the top medal, 80 up to 100 the second and 60 up to
+        // 80 the third. Lower values fall through to the answered-rate checks below.
         if (100f <= correctPercentage)
         {
             s = (Setting.IsDrametia()) ? medalImages["crystal1"] : medalImages["gold"];
             image.enabled = true;
         }
-        else if (80f <= correctPercentage && correctPercentage <= 99f)
+        else if (80f <= correctPercentage && correctPercentage < 100f)
         {
             s = (Setting.IsDrametia()) ? medalImages["crystal2"] : medalImages["silver"];
             image.enabled = true;
         }
-        else if (60f <= correctPercentage && correctPercentage <= 79f)
+        else if (60f <= correctPercentage && correctPercentage < 80f)
         {
             s = (Setting.IsDrametia()) ? medalImages["crystal3"] : medalImages["copper"];
             image.enabled = true;
