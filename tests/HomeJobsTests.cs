@@ -132,6 +132,18 @@ public class HomeJobsTests : HostJob
     }
 
     [Fact]
+    public void J18_ABundlePublishedAsAJsonBooleanIsOpen()
+    {
+        ServeEdited("publish_settings.json", s => s.Replace("\"published\": \"true\"", "\"published\": true"));
+        Boot();
+        LogIn("taro@example.com", "taro-pass1");
+        OpenAgain(Drill, "c1", "s1", "t1");
+        string toc = Run("click \"" + Toc + "/Header/Name\"", "show WorkbooksCanvas").Replace("\r", "");
+        Assert.Contains("Term(Clone): button\n                    Name: \"書く・選ぶ・述べる\"", toc);
+        Assert.Contains("Term(Clone): button (off)\n                    Name: \"まとめ（未公開）\"", toc);
+    }
+
+    [Fact]
     public void J19_TheDetailPageMovesClosesAndShowsTheResultHistory()
     {
         Serve();
