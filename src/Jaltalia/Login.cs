@@ -47,6 +47,7 @@ namespace Jaltalia
         public GameObject buttonSetting;						/// 設定ボタン
         GameObject trialPanelWait;
         public AccessToken token;
+        private string prevSince;								/// The since mark before the latest message request, put back if it fails
         public int loadingWorkbookRequest = 0;					/// 教材の全DL数
         public int loadingWorkbookComplete = 0;					/// 教材のDL成功済数
         public int loadingOriginalWorkbookRequest = 0;			/// 独自教材の全DL数
@@ -1991,8 +1992,9 @@ namespace Jaltalia
             {
                 queries = new string[0];
             }
-            // The next "since" value is saved before this request is sent, so a failed request
-            // still moves the window forward for the next run.
+            // The next "since" value is saved before this request is sent; a failed request puts
+            // the previous one back.
+            prevSince = PlayerPrefs.HasKey("since") ? PlayerPrefs.GetString("since") : null;
             PlayerPrefs.SetString("since", System.DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"));
             Api.OnSuccess success = OnReadMessageSuccess;
             Api.OnFailure failure = OnReadMessageError;
@@ -2029,15 +2031,29 @@ namespace Jaltalia
             }
             else
             {
+                RestoreSince();
                 loadingFinishDict["message"]["failure"] = true;
             }
         }
 
         public void OnReadMessageError(string responseText)
         {
+            RestoreSince();
             /* 取得失敗したらそのままではなくて、可能なら再試行させたい。ここではまず失敗をプロパティに示しておいて、
                ローディング画面表示側で適切に再試行を促す */
             loadingFinishDict["message"]["failure"] = true;
+        }
+
+        private void RestoreSince()
+        {
+            if (prevSince != null)
+            {
+                PlayerPrefs.SetString("since", prevSince);
+            }
+            else
+            {
+                PlayerPrefs.DeleteKey("since");
+            }
         }
 
         private void ShowReadMessageErrorDialog()
