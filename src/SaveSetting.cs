@@ -378,7 +378,7 @@ public class SaveSetting : MonoBehaviour
     {
         if (manager.JudgeStatus)
         {
-            for (int i = 0; i < json.questions.Count; i++)
+            for (int i = 0; i < manager.QuestionCount; i++)
             {
                 int currentQuestionIndex = i;
                 int index = manager.SaveIndexes[currentQuestionIndex];
