@@ -425,4 +425,23 @@ public class GradingJobsTests : HostJob
 
     // The saved answer of question 3.
     static string Third() { string s = PlayerPrefs.GetString("AnswerSaveData"); return s.Substring(s.IndexOf("\"q-f1\"")); }
+    // Term t1 served with eight more copies of its first question: the first ten open and are graded, the last is left out.
+    [Fact]
+    public void J45_ABundleOfMoreThanTenQuestionsOpensItsFirstTenAndIsGraded()
+    {
+        Study(edit: s =>
+        {
+            var d = System.Text.Json.Nodes.JsonNode.Parse(s);
+            var questions = d["blocks"][0]["chapters"][0]["sections"][0]["terms"][0]["questions"].AsArray();
+            for (int n = 0; n < 8; n++) { var q = questions[0].DeepClone(); q["id"] = "q-copy" + n; questions.Add(q); }
+            return d.ToJsonString();
+        });
+        Assert.Contains("QuestionRuby: \"2 + 2 は いくつ？\"", Run("show"));
+        Run("type " + Content + "/AnswerFieldPanel0-1/Container/AnswerField 4");
+        for (int n = 0; n < 9; n++) Run(Right, "wait 0.1");
+        string screen = Run("click " + Grade, "show Canvas_CommonDialog", "click " + Yes, "wait 3", "show");
+        Assert.Contains("解答済み： 1 / 10問", screen);
+        Assert.Contains("JudgeIcon1: image icon_maru", screen);
+        Assert.Contains("JudgeIcon10: image icon_batu", screen);
+    }
 }
