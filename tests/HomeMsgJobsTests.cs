@@ -129,4 +129,22 @@ public class HomeMsgJobsTests : HostJob
         Assert.Contains("送信に失敗しました。インターネット接続を確認してください。", screen);
         Assert.Contains("書けるようになった", File.ReadAllText(Path.Combine(App, "Sheets", "unsendsheets.json")));
     }
+    // A sheet whose send found no server is opened again and sent once the server answers.
+    [Fact]
+    public void J28_ASheetLeftUnsentIsSentAgain()
+    {
+        Serve();
+        Boot();
+        LogIn("taro@example.com", "taro-pass1");
+        Login.textLinkProcessCount = 0;
+        Boot("jaltalia://open?workbook_id=5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01&block_id=b1&chapter_id=c1&section_id=s1&term_id=t1");
+        const string open = "click \"WorkbooksCanvas/WorkbookPanel(Clone)/Scroll View/Viewport/Content/Block(Clone)/Chapter(Clone)/Header/SheetButton\"";
+        Run(open, "wait 1", "type \"" + Sheet + "OutlookParts/Panel/Panel2/FormPairPanel(Clone)/Input\" 漢字を書けるようになりたい");
+        Api.api_server = "http://127.0.0.1:9/";   // nothing listens there
+        try { Run("click \"" + Sheet + "Panel/Button\""); }
+        finally { Api.SwitchToApiServer(); }
+        string screen = Run("click Canvas_CommonDialog/Panel_Common/button0", open, "wait 1", "click \"" + Sheet + "Panel/Button\"", "show Canvas_CommonDialog");
+        Assert.Contains("データを送信しました。", screen);
+        Assert.Contains("漢字を書けるようになりたい", Ask(HttpMethod.Get, "sheets"));
+    }
 }
