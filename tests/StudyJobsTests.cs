@@ -116,6 +116,17 @@ public class StudyJobsTests : HostJob
         Assert.True(Answer(0, 2).answer_result);
     }
 
+    // A word typed over with a wrong one no longer holds its place in the group: the other field may take it.
+    [Fact]
+    public void J39_AWordTypedOverInOneFieldCountsInTheOther()
+    {
+        Study("b1", "c2", "0", "t5");
+        Run("type " + Answers + "AnswerFieldPanel0-1/Container/AnswerField 大阪", "type " + Answers + "AnswerFieldPanel0-1/Container/AnswerField 名古屋",
+            "type " + Answers + "AnswerFieldPanel0-2/Container/AnswerField 大阪");
+        Assert.False(Answer(0, 0).answer_result);
+        Assert.True(Answer(0, 1).answer_result);
+    }
+
     const string Dnd = "DNDCanvas/DragDropScreen/", Skill = "ContentCanvas/QuestionPanel/QuestionInfo/SkillContent/";
     const string Cards = Dnd + "Footer/DragDropFooter/ScrollPanel/Content/";
     const string Areas = Dnd + "DropAnswerImagePanel/DropAnswerImage/";
