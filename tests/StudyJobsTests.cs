@@ -178,6 +178,28 @@ public class StudyJobsTests : HostJob
         Assert.False(Answer(2, 1).answer_result);
     }
 
+    // Question 1 served with a footer image, a message and only 東 and 西 (448 wide): the strip beside the message button
+    // is 389 wide, so its arrows show.
+    [Fact]
+    public void J40_TheStripBesideAMessageShowsItsArrowsForTwoWords()
+    {
+        ServeEdited("workbooks/" + Drill + ".json", s =>
+        {
+            var w = System.Text.Json.Nodes.JsonNode.Parse(s);
+            var q = w["blocks"][0]["chapters"][1]["sections"][0]["terms"].AsArray().First(t => (string)t["term_id"] == "t3")["questions"][0];
+            Assert.Equal("q-g1", (string)q["id"]);
+            q["footer_images"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"id\": \"m-footer1\", \"title\": \"資料\"}]");
+            q["message"]["content"] = "ヒント";
+            var panels = q["answer_fields"][0]["panels"].AsArray();
+            while (panels.Count > 2) panels.RemoveAt(2);
+            return w.ToJsonString();
+        });
+        Boot();
+        LogIn("taro@example.com", "taro-pass1");
+        StartTerm(Drill, "b1", "c2", "0", "t3");
+        Assert.Contains("NextDragImageButton: button", Run("wait 1", "show " + Dnd + "Footer/DragDropFooter"));
+    }
+
     // The free line's image is shown at twice its size around (1241,-639): the model line (100,165)-(560,165) is at
     // y -969 from x 1441 to 2361, the area it must not cross (250,20 100x60) is x 1741..1941, y -679..-799.
     const string Line = "SkillImageCanvas/Screen/SingleFreelineImagePanel";
