@@ -240,12 +240,13 @@ public class FreelineSaveSetting : MonoBehaviour
         }
 
         List<List<Vector2>> currentFreelineHistory = new List<List<Vector2>>();
-        // Snapshot of every field's points, copied so further drawing does not change the stored
-        // entry.
+        // Snapshot of every field's points (none for a field Manager has no list for), copied so
+        // further drawing does not change the stored entry.
         for (int i = 0; i < answerLength; i++)
         {
             currentFreelineHistory.Add(new List<Vector2>());
-            for (int j = 0; j < manager.FreelineUserAnswerPoints[i].Count; j++)
+            int count = manager.FreelineUserAnswerPoints.ContainsKey(i) ? manager.FreelineUserAnswerPoints[i].Count : 0;
+            for (int j = 0; j < count; j++)
             {
                 float x = manager.FreelineUserAnswerPoints[i][j].x;
                 float y = manager.FreelineUserAnswerPoints[i][j].y;
