@@ -286,6 +286,17 @@ public class StudyJobsTests : HostJob
         Assert.Contains("<mark=#FF1DCEaa>名前</mark>", Answer(0).user_marker_text);
     }
 
+    [Fact]
+    public void J43_APlainClickAfterARefusedOverlapMarksNothingAndMarkingGoesOn()
+    {
+        Study("b1", "c1", "s2", "t2");
+        Mark(3, 4);   // 猫
+        Mark(2, 4);   // overlaps 猫: refused
+        Run("pointer " + Marker + " down 0,0", "pointer " + Marker + " up 0,0");
+        Mark(8, 10);  // 名前
+        Assert.Equal("吾輩は<mark=#FF1DCEaa>猫</mark>である。<mark=#FF1DCEaa>名前</mark>はまだ無い。", Answer(0).user_marker_text);
+    }
+
     const string Rows = "CombiCanvas/ConnectLineScreen/ConnectLineRow/";
 
     [Fact]
