@@ -264,61 +264,59 @@ public class FreelineAnswerJudge : MonoBehaviour
             // A model answer counts as closed only when its first and last points are exactly
             // equal after scaling.
             bool isLoop = IsFreelineModelAnswerLoop(modelAnswerStartPoint, modelAnswerEndPoint);//模範解答のループ判定
-            int userAnswerPointsCountNum = freelineModelAnswerPointList.Count;//模範解答の点の数
+            int modelAnswerPointsCountNum = freelineModelAnswerPointList.Count;//模範解答の点の数
             int userLinesPointListCountNum = userLinesPointList.Count;//
             bool passFlag = false;//通過判定格納
             bool wadFlag = false;//重み付き判定格納
-            bool userLineDirectionFlag = false;//ユーザー線ループ判定
+            bool userLineLoopFlag = false;//ユーザー線ループ判定
             bool isInnerCorrectFlag = false;//正解領域判定
-            bool requirePointPassFlag = false;//通過判定格納
+            bool modelLinePassFlag = false;//通過判定格納
             bool startEndCalcFlag = false;//始点終点判定
 
-            passFlag = WeightedAverageJudge(userLinesPointListCountNum, userAnswerPointsCountNum, freelineModelAnswerPointList, userLinesPointList);//点の間引きと判定関数に送る処理
+            wadFlag = WeightedAverageJudge(userLinesPointListCountNum, modelAnswerPointsCountNum, freelineModelAnswerPointList, userLinesPointList);//点の間引きと判定関数に送る処理
 
             // For a closed model the user's start and end must lie within
             // userLineStartEndThreshold of each other. An open model skips this check.
             if (isLoop)
             {
-                userLineDirectionFlag = LoopUserLineStartEndDiffCheck(userLineStartPoint, userLineEndPoint);
+                userLineLoopFlag = LoopUserLineStartEndDiffCheck(userLineStartPoint, userLineEndPoint);
             }
             else
             {
-                userLineDirectionFlag = true;
+                userLineLoopFlag = true;
             }
             //正解領域判定
             if (correctShapePointList.Count > 0)
             {
                 isInnerCorrectFlag = IsUserLineSurroundedCorrectArea(userLinesPointList, correctShapePointList);
-                requirePointPassFlag = ModelLinePointPassingJudge(lineColor, userLinesPointList, freelineModelAnswerPointList, "correct_area");
+                modelLinePassFlag = ModelLinePointPassingJudge(lineColor, userLinesPointList, freelineModelAnswerPointList, "correct_area");
             }
             else if (correctShapePointList.Count == 0)
             {
                 isInnerCorrectFlag = true;
-                requirePointPassFlag = ModelLinePointPassingJudge(lineColor, userLinesPointList, freelineModelAnswerPointList, "model_line");
+                modelLinePassFlag = ModelLinePointPassingJudge(lineColor, userLinesPointList, freelineModelAnswerPointList, "model_line");
             }
-            // The passing-point result is stored in startEndCalcFlag and the direction result in
-            // wadFlag, so these names do not match what they hold.
             if (manager.IsPassingPointJudge[lineColor])
             {
-                startEndCalcFlag = RequirePointPassingJudge(lineColor, userLinesPointList, passPointList, "require_point");
+                passFlag = RequirePointPassingJudge(lineColor, userLinesPointList, passPointList, "require_point");
+            }
+            else
+            {
+                passFlag = true;
+            }
+            if (!manager.IgnoreLineDirectionFlag[lineColor])
+            {
+                startEndCalcFlag = StartEndJudgeProcess(lineColor, modelAnswerStartPoint, modelAnswerEndPoint, userLineStartPoint, userLineEndPoint);//模範解答とユーザー回答の始点終点に対する判定
             }
             else
             {
                 startEndCalcFlag = true;
             }
-            if (!manager.IgnoreLineDirectionFlag[lineColor])
-            {
-                wadFlag = StartEndJudgeProcess(lineColor, modelAnswerStartPoint, modelAnswerEndPoint, userLineStartPoint, userLineEndPoint);//模範解答とユーザー回答の始点終点に対する判定
-            }
-            else
-            {
-                wadFlag = true;
-            }
             // Every check must pass together. An incorrect area below can still overturn a true
             // verdict, so it is applied last.
             if (isInnerCorrectFlag)
             {
-                if (passFlag && userLineDirectionFlag && requirePointPassFlag && startEndCalcFlag && wadFlag)
+                if (wadFlag && userLineLoopFlag && modelLinePassFlag && passFlag && startEndCalcFlag)
                 {
                     manager.JudgementResultList[qIdx][0][lineColor] = true;
                 }
