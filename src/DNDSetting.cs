@@ -143,10 +143,9 @@ public class DNDSetting : MonoBehaviour
             }
 
             var imgUrl = manager.DefaultImageIds[qIdx];
-            // Index 0 holds width and index 1 height, despite the method's name order.
             float[] imgHeightAndwidtha = c.ImageHightAndWidth(imgUrl);
-            float imgWidth  = imgHeightAndwidtha[0];
-            float imgHeight = imgHeightAndwidtha[1];
+            float imgHeight = imgHeightAndwidtha[0];
+            float imgWidth  = imgHeightAndwidtha[1];
 
             // ドロップ領域で使うDropPanel用に、配置場所を保持しておく配列
             for (int j = 0; j < panelArea.Count; j++)
@@ -162,7 +161,7 @@ public class DNDSetting : MonoBehaviour
                 indexList.Sort(); // 昇順に並べる
                 manager.EachDropPanelIndexesList.Add(indexList);
 
-                var pos   = c.ConvertXYEditToApp(area.geom.left, area.geom.top, imgHeight, imgWidth, EditCanvasWidth2, EditCanvasHeight2); // クイズエディタからマネジブルアプリにおける座標へ変換
+                var pos   = c.ConvertXYEditToApp(area.geom.left, area.geom.top, imgWidth, imgHeight, EditCanvasWidth2, EditCanvasHeight2); // クイズエディタからマネジブルアプリにおける座標へ変換
                 float width, height; 
                 // A scale of 0 is treated as 1, keeping the panel's unscaled size; with width 100
                 // and scaleX 1.5 the editor width is 150.
@@ -182,8 +181,8 @@ public class DNDSetting : MonoBehaviour
                 {
                     height = 1;
                 }
-                manager.DropPanelWidth[j] = c.ConvertDistEditToApp( area.geom.width * width, imgHeight, imgWidth, EditCanvasWidth2, EditCanvasHeight2); // パネルの「横」をマネジブルアプリでの対応値へ入れ替える
-                manager.DropPanelHeight[j] = c.ConvertDistEditToApp(area.geom.height * height, imgHeight, imgWidth, EditCanvasWidth2, EditCanvasHeight2); // パネルの「縦」をマネジブルアプリでの対応値へ入れ替える
+                manager.DropPanelWidth[j] = c.ConvertDistEditToApp( area.geom.width * width, imgWidth, imgHeight, EditCanvasWidth2, EditCanvasHeight2); // パネルの「横」をマネジブルアプリでの対応値へ入れ替える
+                manager.DropPanelHeight[j] = c.ConvertDistEditToApp(area.geom.height * height, imgWidth, imgHeight, EditCanvasWidth2, EditCanvasHeight2); // パネルの「縦」をマネジブルアプリでの対応値へ入れ替える
 
                 // Edit positions give the top-left corner; adding half the size moves to the
                 // center, and y is negated because editor y grows downward.
@@ -198,7 +197,7 @@ public class DNDSetting : MonoBehaviour
             for (int j = 0; j < dummyPanelArea.Count; j++)
             {
                 var area = dummyPanelArea[j];
-                var pos  = c.ConvertXYEditToApp(area.geom.left, area.geom.top, imgHeight, imgWidth, EditCanvasWidth2, EditCanvasHeight2);
+                var pos  = c.ConvertXYEditToApp(area.geom.left, area.geom.top, imgWidth, imgHeight, EditCanvasWidth2, EditCanvasHeight2);
                
                 // Same scale fallback as the drop panels: a 0 scale means 1.
                 float dummyLeftX, dummyLeftY;
@@ -220,8 +219,8 @@ public class DNDSetting : MonoBehaviour
                     dummyLeftY = 1;
                 }
 
-                manager.DummyDropPanelWidth[j] = c.ConvertDistEditToApp(area.geom.width * dummyLeftX, imgHeight, imgWidth, EditCanvasWidth2, EditCanvasHeight2); // パネルの「横」をマネジブルアプリでの対応値へ入れ替える
-                manager.DummyDropPanelHeight[j] = c.ConvertDistEditToApp(area.geom.height * dummyLeftY, imgHeight, imgWidth, EditCanvasWidth2, EditCanvasHeight2); // パネルの「縦」をマネジブルアプリでの対応値へ入れ替える
+                manager.DummyDropPanelWidth[j] = c.ConvertDistEditToApp(area.geom.width * dummyLeftX, imgWidth, imgHeight, EditCanvasWidth2, EditCanvasHeight2); // パネルの「横」をマネジブルアプリでの対応値へ入れ替える
+                manager.DummyDropPanelHeight[j] = c.ConvertDistEditToApp(area.geom.height * dummyLeftY, imgWidth, imgHeight, EditCanvasWidth2, EditCanvasHeight2); // パネルの「縦」をマネジブルアプリでの対応値へ入れ替える
 
                 manager.DummyDropPanelTransformX[j] = pos.x + manager.DummyDropPanelWidth[j] / 2;  // x座標平面上の真ん中だから、パネルの横幅の半分を足してやる
                 manager.DummyDropPanelTransformY[j] = -pos.y + manager.DummyDropPanelHeight[j] / 2; 
