@@ -14,15 +14,15 @@ namespace Host
         static void WelcomeScene_Home()
         {
             var tabs = GameObject.Find("Base Canvas/Tab Labels");
-            // No tab selected in the scene, so that Tab.Start sets up the one it opens (J15).
+            // No tab selected in the scene, so that Tab.Start sets up the one it opens.
             tabs.GetComponent<Tab>().selectedTab = -1;
             Button(tabs, "Index Tab", tabs.GetComponent<Tab>().PressList);
-            // The portal design's tabs and margin, hidden until Tab.ChangeTabUI shows them (J05).
+            // The portal design's tabs and margin, hidden until Tab.ChangeTabUI shows them.
             Button(tabs, "DrillPlanet Tab", tabs.GetComponent<Tab>().PressDrillPlanet).gameObject.SetActive(false);
             Button(tabs, "Logout Tab", tabs.GetComponent<Tab>().PressLogout).gameObject.SetActive(false);
             Child(tabs, "MarginPanel").SetActive(false);
             Child(GameObject.Find("Base Canvas"), "InfomationPanel/Information Bar/TextCanvasTitle");
-            // The consent popup's close button starts off; its toggle turns it on (J16).
+            // The consent popup's close button starts off; its toggle turns it on.
             Child<Button>(GameObject.Find("CanvasLearningHistoryPopup"), "Panel/Button").interactable = false;
 
             // The detail page (DisplayDetail.Start finds these by path).

@@ -1,5 +1,5 @@
-// WelcomeScene's home-screen part: the dashboard with homework, last learned terms and the reload button (J27), the
-// announcements (J25), the message inbox (J26) and the outlook/reflection sheet (J28), with the Inspector's wiring of
+// WelcomeScene's home-screen part: the dashboard with homework, last learned terms and the reload button, the
+// announcements, the message inbox and the outlook/reflection sheet, with the Inspector's wiring of
 // their rows' prefabs.
 using Jaltalia;
 using Jaltalia.Messages;
@@ -19,7 +19,7 @@ namespace Host
             Button(tabs, "Messages Tab", tab.PressMessage);
             Button(tabs, "Notifications Tab", tab.PressAnnounce);
 
-            // The dashboard (J27): homework and last learned rows, the reload button, the announcements' badge.
+            // The dashboard: homework and last learned rows, the reload button, the announcements' badge.
             var top = GameObject.Find("TopCanvas");
             var dashboard = top.GetComponent<TopCanvasController>();
             dashboard.notificationsTabBudge = Child(tabs, "Notifications Tab/Budge");
@@ -32,7 +32,7 @@ namespace Host
             dashboard.lastLearnedPrefab = MsgRow("Prefabs/Top/LastLearnedItem", "Title");
             Button(top, "TopPanel/ReloadButton", dashboard.PressReloadButton);
 
-            // Announcements (J25): the list and the detail; a row's onClick is AnnounceTitle.Press.
+            // Announcements: the list and the detail; a row's onClick is AnnounceTitle.Press.
             var announce = GameObject.Find("CanvasAnnounce");
             var list = GameObject.Find("announce").GetComponent<AnnounceList>();
             list.canvasAnnounceList = Child(announce, "AnnouncePanel");
@@ -51,7 +51,7 @@ namespace Host
             title.imageCheck = Child(title.gameObject, "Image");
             title.imageNext = Child(title.gameObject, "Next");
 
-            // The inbox (J26): topics on the left (Tab clicks the first to show), the thread of one on the right.
+            // The inbox: topics on the left (Tab clicks the first to show), the thread of one on the right.
             var message = Root("MessageCanvas", typeof(MessageList));
             Set(tab, "canvasMessage", message);
             Set(tab, "canvasMessagePopup", Root("MessagePopupCanvas"));
@@ -84,7 +84,7 @@ namespace Host
             user.textMessage = Child<Text>(user.gameObject, "Message");
             user.textDate = Child<Text>(user.gameObject, "Date");
 
-            // The sheet (J28): its send and close buttons, and the rows SheetInitializer builds from SheetParts.
+            // The sheet: its send and close buttons, and the rows SheetInitializer builds from SheetParts.
             var sheet = GameObject.Find("SheetCanvas");
             var layout = Child(sheet, "SheetBackgroundPanel/SheetPanel/SheetLayoutPanel");
             var send = Child(layout, "SheetContent/Scroll View/Viewport/Content/Panel/Button").GetComponent<SheetSendButton>();

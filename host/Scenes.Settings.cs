@@ -43,7 +43,7 @@ namespace Host
             Button(settings.canvasCompany, "CloseButton", settings.canvasCompany.GetComponent<SettingCompanyControl>().Close);
             Button(settings.canvasNotice, "CloseButton", settings.closeNotice);
 
-            // Name editor (J29): edit, confirm, complete.
+            // Name editor: edit, confirm, complete.
             var rename = settings.canvasEdit.AddComponent<Rename>();
             rename.canvasEdit = settings.canvasEdit;
             rename.canvasConfirm = settings.canvasConfirm;
@@ -63,7 +63,7 @@ namespace Host
             Button(settings.canvasConfirm, "buttonModify", rename.ButtonModify);
             Button(settings.canvasComplete, "buttonClose", rename.ButtonReturn);
 
-            // Password editor (J30).
+            // Password editor.
             var input = settings.canvasChangePasswordInput;
             var password = input.AddComponent<PasswordEdit>();
             password.canvasChangePasswordInput = input;
@@ -81,7 +81,7 @@ namespace Host
             password.buttonReturn.AddComponent<ButtonState>();
             Button(settings.canvasChangePasswordComplete, "buttonClose", password.ChangePasswordReturnSetting);
 
-            // Tutorial list (J31): Button2 opens the panel that TutorialList.Close hides.
+            // Tutorial list: Button2 opens the panel that TutorialList.Close hides.
             var panel = settings.canvasTutorialList.transform.Find("TutorialListPanel").gameObject;
             settings.canvasTutorialList = panel;
             var help = Child(GameObject.Find("Base Canvas"), "InfomationPanel/Information Bar/Button", typeof(HelpButton));
@@ -110,7 +110,7 @@ namespace Host
             tutorial.buttonNext = Child(slides, "buttonNext");
             tutorial.prefabPosition = Resources.Load<GameObject>("Prefabs/Tutorial/Position");
 
-            // Group and licence management (J35): the prefab Button12 instantiates.
+            // Group and licence management: the prefab Button12 instantiates.
             var gl = Resources.Load<GameObject>("Prefabs/GroupLicense/GroupLicenseCanvas");
             GameObject modal = Child(gl, "Modal"), confirm = Child(gl, "ConfirmModal"), content = Child(gl, "GroupLicenseList/Viewport/Content");
             GameObject groups = Child(content, "GroupTable/Records"), licenses = Child(content, "LicenseTable/Records");
@@ -138,7 +138,7 @@ namespace Host
             MapMaster();
         }
 
-        // The map master's prefabs (J36): the Inspector's references inside each of them.
+        // The map master's prefabs: the Inspector's references inside each of them.
         static void MapMaster()
         {
             var mm = Resources.Load<GameObject>("Prefabs/MapMaster/MapMasterCanvas");

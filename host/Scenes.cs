@@ -62,7 +62,7 @@ namespace Host
             login.buttonLogin.AddComponent<ButtonState>();
             Button(login.canvasLogin, "buttonSignup", login.OnSignupButtonClick);
             Button(login.canvasLogin, "buttonForgot", login.PressForgot);
-            // The trial login: its button installs the sample, then enters the app (J04); loading hides it (OnLoadingCanvasSetting).
+            // The trial login: its button installs the sample, then enters the app; loading hides it (OnLoadingCanvasSetting).
             login.canvasTrialLogin = Root("canvasTrialLogin");
             OnClick(Button(login.canvasTrialLogin, "buttonTrialLogin", login.loadSample).gameObject, login.WelcomeScene);
         }

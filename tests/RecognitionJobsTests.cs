@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 14's handwriting recognition (J55) and the contact-column and link pop-ups (J51) on the host's path.
+// The handwriting recognition (J55) and the contact-column and link pop-ups (J51) on the host's path.
 public class RecognitionJobsTests : HostJob
 {
     const string Drill = "5d7e2a10-0001-4c8e-9a61-3f0b6c1d2e01";
