@@ -302,7 +302,7 @@ public class GradeResultButton : MonoBehaviour
     {
         // Only code 1 counts as success. 403002 shows a version-upgrade message without keeping
         // the answer, and any other code is handled like a network failure and stored for resend.
-        if (json["code"].GetInt() == 1)
+        if (json["code"].GetInt() == Codes.SUCCESS)
         {
             AfterSendSuccess();
         }

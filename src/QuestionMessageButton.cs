@@ -163,7 +163,7 @@ public class QuestionMessageButton : MonoBehaviour {
         // the reply arrives.
         var holdQuestionbundleIndex = manager.CurrentQuestionIndex - 1;
         
-        if (json["code"].GetInt() == 1)
+        if (json["code"].GetInt() == Codes.SUCCESS)
         {
             foreach (JsonNode obj in json["data"]["messages"])
             {

@@ -62,7 +62,7 @@ public class RegistGroup : MonoBehaviour
 
     public void OnConfirmGroupSuccess(JsonNode node, string resText = null)
     {
-        if (node["code"].GetInt() == 1)
+        if (node["code"].GetInt() == Codes.SUCCESS)
         {
             var data = MiniJSON.Json.Serialize(node["data"].obj);
             gll.GroupRegistConfirm(data, groupCode);
@@ -116,7 +116,7 @@ public class RegistGroup : MonoBehaviour
 
     public void OnRegistGroupSuccess(JsonNode node, string resText = null)
     {
-        if (node["code"].GetInt() == 1)
+        if (node["code"].GetInt() == Codes.SUCCESS)
         {
             c.UpdateFolder(node, "Groups");
             gll.SetGroupList();
@@ -174,7 +174,7 @@ public class RegistGroup : MonoBehaviour
 
     public void OnCancelApplySuccess(JsonNode node, string resText = null)
     {
-        if (node["code"].GetInt() == 1)
+        if (node["code"].GetInt() == Codes.SUCCESS)
         {
             c.UpdateFolder(node, "Groups");
             gll.SetGroupList();

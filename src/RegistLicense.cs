@@ -51,7 +51,7 @@ public class RegistLicense : MonoBehaviour
 
     public void OnAddLicenseSuccess(JsonNode node, string resText = null)
     {
-        if (node["code"].GetInt() == 1)
+        if (node["code"].GetInt() == Codes.SUCCESS)
         {
             // The local Licenses files are rewritten from the response before the list is rebuilt,
             // because SetLicenseList reads only those files.
@@ -106,7 +106,7 @@ public class RegistLicense : MonoBehaviour
 
     public void OnReleaseLicenseSuccess(JsonNode node, string resText = null)
     {
-        if (node["code"].GetInt() == 1)
+        if (node["code"].GetInt() == Codes.SUCCESS)
         {
             c.UpdateFolder(node, "Licenses");
             gll.SetLicenseList();

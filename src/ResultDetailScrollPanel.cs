@@ -112,7 +112,7 @@ public class ResultDetailScrollPanel : MonoBehaviour
         //文字列のリストをデフォルトコンストラクターで初期化
         var jsons = new List<string>();
 
-        if (node["code"].GetInt() == 1)
+        if (node["code"].GetInt() == Codes.SUCCESS)
         {
             foreach (var key in node["data"]["answers"])
             {

@@ -99,7 +99,7 @@ namespace Jaltalia
 
         public void LoadMessageSuccess(JsonNode node, string responseText = null)
         {
-            if (node["code"].GetInt() == 1)
+            if (node["code"].GetInt() == Codes.SUCCESS)
             {
                 string dir_path = JaltaliaPath.MessagePath();
 

@@ -222,8 +222,8 @@ namespace Jaltalia
         /// </summary>
         public void OnChangePasswordSuccess(JsonNode node, string resText = null){
             canvasWait.GetComponent<Canvas>().enabled = false;
-            int code = (int)node["code"].GetInt();
-            if (code == 1){
+            int code = node["code"].GetInt();
+            if (code == Codes.SUCCESS){
                 canvasChangePasswordInput.SetActive(false);
                 canvasChangePasswordComplete.SetActive(true);
                 canvasChangePasswordComplete.GetComponent<Canvas>().sortingOrder = 200;

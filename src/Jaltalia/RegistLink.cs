@@ -321,7 +321,7 @@ public class RegistLink : MonoBehaviour
     {
         // Code 1 stores the returned token and marks this device as an external user before
         // showing the completion canvas.
-        if (node["code"].GetInt() == 1)
+        if (node["code"].GetInt() == Codes.SUCCESS)
         {
             // トークン取得
             string access_token = node["data"]["token"]["access_token"].GetString();

@@ -182,7 +182,7 @@ namespace Jaltalia
 
         public void OnChangeNameComplete(JsonNode node, string resText = null){
             int code = node["code"].GetInt();
-            if (code == 1){
+            if (code == Codes.SUCCESS){
                 // The stored user is updated only after the server accepts, so local data matches
                 // the server.
                 User user = new User();

@@ -379,7 +379,7 @@ namespace Jaltalia {
         {
             // まだ削除処理がされていないかつ、
             // 個人ライセンス or 期限切れグループライセンス 保持状態だった
-            if (node["code"].GetInt() == 1)
+            if (node["code"].GetInt() == Codes.SUCCESS)
             {
                 ReturnToLoginSceneWithCacheClear();
             }

@@ -329,7 +329,7 @@ namespace Jaltalia.Regist
 			// Code 1 means success. 200001 means the address is already registered. 200002 means
 			// the class code was not found. Any other code falls back to the login scene after the
 			// dialog.
-			if (node["code"].GetInt() == 1)
+			if (node["code"].GetInt() == Codes.SUCCESS)
 			{
 				//トークン保存
 				string access_token = node["data"]["token"]["access_token"].GetString();
