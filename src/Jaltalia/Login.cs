@@ -720,7 +720,7 @@ namespace Jaltalia
             // Each stage that has succeeded adds 0.0625 (1/16) to the bar. For example, 8 finished
             // stages give 0.5, which SetLoadingWidth turns into a width of 740. There are 17 keys,
             // so counting every success gives 1.0625.
-            SetLoadingWidth(completeCount * 0.0625f);
+            SetLoadingWidth(completeCount * PROGRESS_ADD);
         }
 
         /// <summary>
