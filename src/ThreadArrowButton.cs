@@ -48,7 +48,6 @@ public class ThreadArrowButton : MonoBehaviour
         float threadTitleHeight = threadTitle.GetComponent<Text>().preferredHeight;
         float threadQuestionHeight = threadQuestion.GetComponent<Text>().preferredHeight;
         float threadModelAnswerHeight = threadModelAnswer.GetComponent<Text>().preferredHeight;
-        float threadBodyHeight = threadBodyPanel.transform.Find("ThreadBodyText").gameObject.GetComponent<Text>().preferredHeight;
         RectTransform topicRendererSize = topicRenderer.GetComponent<RectTransform>();
         RectTransform threadMenuSize = threadMenu.GetComponent<RectTransform>();
         RectTransform threadHeaderPanelSize = threadHeaderPanel.GetComponent<RectTransform>();
