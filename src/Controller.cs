@@ -59,7 +59,7 @@ public class Controller : MonoBehaviour
         //プレハブ生成
         GameObject createPrefabObj = null;
         // Resources.Load returns null for an unknown name, and the cast then fails in Instantiate.
-        createPrefabObj = (GameObject)Instantiate((GameObject)Resources.Load(prefabPath));
+        createPrefabObj = Instantiate((GameObject)Resources.Load(prefabPath));
         //親要素の設定
         if (parentTransform != null)
         {
@@ -322,13 +322,13 @@ public class Controller : MonoBehaviour
         //秒が60を超えた場合は、一分と換算し計算する
         if (second >= 60)
         {
-            minute = (int)(second/60);
-            second = (int)(second % 60);
+            minute = second/60;
+            second = second % 60;
             //時が60を超えた場合は、一時間と換算し計算する
             if (minute >= 60)
             {
-                hour = (int)(minute/60);
-                minute = (int)(minute % 60);
+                hour = minute/60;
+                minute = minute % 60;
             }
         }
         //時:分:秒　という形に変換する
@@ -1562,8 +1562,8 @@ public class Controller : MonoBehaviour
                 {
                     float f0 = (float)j / (float)m;
                     Vector2 mPt;
-                    mPt.x = pt0.x + f0 * ((float)pt1.x - pt0.x);
-                    mPt.y = pt0.y + f0 * ((float)pt1.y - pt0.y);
+                    mPt.x = pt0.x + f0 * (pt1.x - pt0.x);
+                    mPt.y = pt0.y + f0 * (pt1.y - pt0.y);
                     pt = ConvertPointEditToApp(mPt, width, height, editWidth, editHeight);
                     pt.y = pt.y * -1;
                     set.Add(pt);

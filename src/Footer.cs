@@ -81,7 +81,7 @@ public class Footer : MonoBehaviour
     private void FooterInitialize()
     {
         // CurrentQuestionIndexの初期値は１
-        int currentQuestionIndex = (int)manager.CurrentQuestionIndex - 1;
+        int currentQuestionIndex = manager.CurrentQuestionIndex - 1;
         holdQuestionNumber = manager.CurrentQuestionIndex;
 
         // holdFooterImageCount is written here but is not read anywhere in this class.

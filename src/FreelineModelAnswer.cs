@@ -281,7 +281,7 @@ public class FreelineModelAnswer : MonoBehaviour
 
                 // Each segment gets its own LineRenderer object, so an answer with N points
                 // creates N child objects under this one.
-                GameObject liner = Instantiate((GameObject)Resources.Load("Prefabs/Study/LineRendererObject")) as GameObject;  //Prefab読込
+                GameObject liner = Instantiate((GameObject)Resources.Load("Prefabs/Study/LineRendererObject"));  //Prefab読込
                 liner.name = "LineRendererObject" + answerIndex + 1;  //Prefab名変更
                 liner.transform.SetParent(this.gameObject.transform, false);  //親gameObjectを指定
                 LineRenderer line = liner.GetComponent<LineRenderer>();

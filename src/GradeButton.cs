@@ -87,7 +87,7 @@ public class GradeButton : MonoBehaviour
 
         gradeButton = gradeButtonPanel.transform.Find("GradeButton").gameObject;
         noActivePanel = gradeButton.transform.Find("NoActivePanel").gameObject;
-        gradeButtonText = (Text)gradeButton.transform.Find("Text").GetComponent<Text>();
+        gradeButtonText = gradeButton.transform.Find("Text").GetComponent<Text>();
         gradeButtonText.text = Jaltalia.SentenceController.sentence.GradeButtonText;
         gradeResultButton = gradeButtonPanel.transform.Find("GradeResultButton").gameObject;
 

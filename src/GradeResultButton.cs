@@ -85,7 +85,7 @@ public class GradeResultButton : MonoBehaviour
 
         backWelcomeSceneButton = gradeResultCanvas.transform.Find("BackWelcomeSceneButton").gameObject;
         nextQuestionButton = gradeResultCanvas.transform.Find("NextQuestionButton").gameObject;
-        nextQuestionButtonText = (Text)nextQuestionButton.transform.Find("Text").GetComponent<Text>();
+        nextQuestionButtonText = nextQuestionButton.transform.Find("Text").GetComponent<Text>();
 
         headerCanvas = GameObject.Find("HeaderCanvas").transform;
         prevButton = headerCanvas.Find("Header/PrevQuestionButton").gameObject;
@@ -95,7 +95,7 @@ public class GradeResultButton : MonoBehaviour
         exitPageButton = headerCanvas.Find("Header/ExitPageButton").gameObject;
 
         gradeResultButton = gradeButtonPanel.transform.Find("GradeResultButton").gameObject.GetComponent<Button>();
-        gradeResultButtonText = (Text)gradeResultButton.transform.Find("Text").GetComponent<Text>();
+        gradeResultButtonText = gradeResultButton.transform.Find("Text").GetComponent<Text>();
         gradeResultButtonText.text = Jaltalia.SentenceController.sentence.GradeResultButtonText;
         shape = gradeResultButton.GetComponent<Shapes2D.Shape>();
         noActivePanel = gradeResultButton.transform.Find("NoActivePanel").gameObject;

@@ -22,7 +22,7 @@ public class SkillFooterImage : MonoBehaviour
     public void OnClick(int number)
     {
         // All images are hidden first so that only the selected one is shown when the modal opens.
-        foreach (RectTransform childRect in skillFooterImageModal.transform.Find("MovingPanel/MaskPanel/FooterImagePanel").gameObject.GetComponent<RectTransform>() as RectTransform)
+        foreach (RectTransform childRect in skillFooterImageModal.transform.Find("MovingPanel/MaskPanel/FooterImagePanel").gameObject.GetComponent<RectTransform>())
         {
             childRect.gameObject.SetActive(false);
         }
