@@ -23,7 +23,7 @@ public class FlagButton : MonoBehaviour
         check = flagButton.transform.Find("Check").gameObject;
 
         // 色がない時はフラグボタンを白くしておく
-        ((Graphic)flagButton.GetComponentInChildren<Image>()).color = Color.white;
+        flagButton.GetComponentInChildren<Image>().color = Color.white;
 
         menuBar = GameObject.Find("QuestionSelectMenu");
 

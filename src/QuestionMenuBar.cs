@@ -194,7 +194,7 @@ public class QuestionMenuBar : MonoBehaviour
       for(int i = 0; i < manager.QuestionCount; i++)
       {
         //ボタンの色を設定
-        Selectable bt = questionButtons[i].GetComponent<Button>() as Selectable;
+        Selectable bt = questionButtons[i].GetComponent<Button>();
         ColorBlock cb = bt.colors;
         cb.normalColor = new Color32(255, 255, 255, 255);
         cb.highlightedColor = new Color32(245, 245, 245, 255);
@@ -267,7 +267,7 @@ public class QuestionMenuBar : MonoBehaviour
     //設問がない、未回答、文字色も灰色にして押せないようにする
     private void ChangeNoQuestionColor(int i)
     {
-      Selectable bt = questionButtons[i].GetComponent<Button>() as Selectable;
+      Selectable bt = questionButtons[i].GetComponent<Button>();
         ColorBlock cb = bt.colors;
         cb.normalColor = new Color32(255, 255, 255, 255);
         cb.highlightedColor = new Color32(245, 245, 245, 255);

@@ -134,8 +134,8 @@ public class ResultSendButton : MonoBehaviour
     public void OnClick()
     {
         // 次の問または一覧に戻るの解答状態におけるOnClick時の処理が完了するまでは両者ともに非アクティブにする
-        ((Selectable)nextQuestionButton).interactable = false;
-        ((Selectable)backWelcomeSceneButton).interactable = false;
+        nextQuestionButton.interactable = false;
+        backWelcomeSceneButton.interactable = false;
 
         ReleaseStudySceneDataDontDestroyOnLoad();
         NextReviewQuestionDisplayProcess();
