@@ -109,16 +109,9 @@ public class GradeResultScreen : MonoBehaviour
                 }
                 else if (answerType == "C")
                 {
-                    // For "C" with NoJudgeFlags set, this also counts every result in the list,
-                    // as Update does.
-                    if (!manager.NoJudgeFlags[questionIndex])
-                    {
-                        problemTotal += manager.JudgementResultList[questionIndex][key].Count;
-                    }
-                    else
-                    {
-                        problemTotal += manager.JudgementResultList[questionIndex][key].Count;
-                    }
+                    // "C" counts every result in the list, with NoJudgeFlags set or not, as Update
+                    // does.
+                    problemTotal += manager.JudgementResultList[questionIndex][key].Count;
                 }
                 else if (answerType == "G")
                 {
