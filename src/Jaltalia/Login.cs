@@ -2031,29 +2031,17 @@ namespace Jaltalia
             }
             else
             {
-                RestoreSince();
+                MessageGetMinutes.RestoreSince(prevSince);
                 loadingFinishDict["message"]["failure"] = true;
             }
         }
 
         public void OnReadMessageError(string responseText)
         {
-            RestoreSince();
+            MessageGetMinutes.RestoreSince(prevSince);
             /* 取得失敗したらそのままではなくて、可能なら再試行させたい。ここではまず失敗をプロパティに示しておいて、
                ローディング画面表示側で適切に再試行を促す */
             loadingFinishDict["message"]["failure"] = true;
-        }
-
-        private void RestoreSince()
-        {
-            if (prevSince != null)
-            {
-                PlayerPrefs.SetString("since", prevSince);
-            }
-            else
-            {
-                PlayerPrefs.DeleteKey("since");
-            }
         }
 
         private void ShowReadMessageErrorDialog()

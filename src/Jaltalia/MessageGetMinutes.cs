@@ -132,7 +132,7 @@ namespace Jaltalia
             }
             else
             {
-                RestoreSince();
+                RestoreSince(prevSince);
             }
 
             // Runs whatever the response code, so a non-1 code still leads on to the welcome
@@ -140,9 +140,10 @@ namespace Jaltalia
             ToWelcomeSceneMove();
         }
 
-        public void LoadMessageFail(string responseText) { RestoreSince(); ToWelcomeSceneMove(); }
+        public void LoadMessageFail(string responseText) { RestoreSince(prevSince); ToWelcomeSceneMove(); }
 
-        private void RestoreSince()
+        // Puts back the since mark held before a request that did not succeed (null: there was none).
+        public static void RestoreSince(string prevSince)
         {
             if (prevSince != null)
             {
