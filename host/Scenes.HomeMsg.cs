@@ -1,6 +1,5 @@
 // WelcomeScene's home-screen part: the dashboard with homework, last learned terms and the reload button, the
-// announcements, the message inbox and the outlook/reflection sheet, with the Inspector's wiring of
-// their rows' prefabs.
+// announcements, the message inbox and the outlook/reflection sheet, with the Inspector's wiring of their rows' prefabs.
 using Jaltalia;
 using Jaltalia.Messages;
 using TMPro;
