@@ -64,6 +64,20 @@ public class HostTests : HostJob
         Assert.Equal("dashboard", PlayerPrefs.GetString("PREV_LIST_DISPLAY"));
     }
 
+    // A stage that failed sends the user back to the login form, and logging in there again loads every stage once more.
+    [Fact]
+    public void J12_AfterAFailedLoadTheLoginFormLoadsAgain()
+    {
+        string good = null;
+        ServeEdited("publish_settings.json", s => { good = s; return "{"; });
+        Boot();
+        Assert.Contains("教材読み込み中にエラーが発生しました", LogIn("taro@example.com", "taro-pass1"));
+        File.WriteAllText(Path.Combine(dir, "data", "publish_settings.json"), good);
+        Run("click Canvas_CommonDialog/Panel_Common/button0");
+        LogIn("taro@example.com", "taro-pass1");
+        Assert.Equal("WelcomeScene", Scene());
+    }
+
     [Fact]
     public void J14_MaintenanceAndForcedUpdateStopTheStartANewerVersionIsOffered()
     {

@@ -161,6 +161,8 @@ namespace Jaltalia
             sendAnswerComplete = 0;
             sendMessageRequest = 0;
             sendMessageComplete = 0;
+            loadingWorkbookImagePackComplete = 0;
+            WorkbookImageNumber = 0;
             loadingFinishDict = new Dictionary<string, Dictionary<string, bool>>
             {
                 { "workbook", new Dictionary<string, bool> { { "success", false }, { "failure", false } } },
