@@ -225,8 +225,7 @@ public class MapMasterCanvas : MonoBehaviour
     private void Update()
     {
         // The waiting canvas stays up until the whole request chain has finished and no image
-        // loads are still pending. If any request fails, the flag is never set and the canvas
-        // stays shown.
+        // loads are still pending. A failed request stops the chain and hides it at once.
         if (isAllApiSuccessfullyCalled && MapMasterImageLoader.Pending == 0)
         {
             HideWaitingCanvas();
@@ -600,7 +599,7 @@ public class MapMasterCanvas : MonoBehaviour
         var token = new AccessToken();
         token.load();
         var api = new Api(false);
-        api.CallGet(code, "GET", requestBody, callback_success, (string resText) => { }, token, null);
+        api.CallGet(code, "GET", requestBody, callback_success, (string resText) => HideWaitingCanvas(), token, null);
     }
 
     /// <summary>

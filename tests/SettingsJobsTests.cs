@@ -205,5 +205,22 @@ public class SettingsJobsTests : HostJob
         Assert.Contains("\"いちらんへ\"", screen);
     }
 
+    // A request of the map master's chain that finds no server takes the waiting overlay away.
+    [Fact]
+    public void J36_AFailedRequestTakesTheWaitingOverlayAway()
+    {
+        Serve();
+        Boot();
+        LogIn("taro@example.com", "taro-pass1");
+        Api.api_server = "http://127.0.0.1:9/";   // nothing listens there
+        try
+        {
+            Run("call WorkbooksManager WorkbooksManager.set_CurrentWorkBookId " + MapMaster,
+                "call WorkbooksManager WorkbooksManager.InitializeAndDisplayMapMaster", "wait 1");
+        }
+        finally { Api.SwitchToApiServer(); }
+        Assert.True(GameObject.Find("MapMasterWaitingCanvas").GetComponent<Canvas>().sortingOrder < 0);
+    }
+
     const string MapMaster = "f4d7bd3c-6826-4872-8393-8fc41b85f855";
 }
