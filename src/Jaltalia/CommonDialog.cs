@@ -163,11 +163,12 @@ public class CommonDialog : MonoBehaviour {
 
         public void pressButton2() {
 
+            // Unlike button 1, this always closes. As there, the panel is hidden before the
+            // callback runs, so a callback that opens this dialog again keeps it shown.
+            this.panel.SetActive(false);
             if(this.callback2 != null){
                 this.callback2.Invoke();
             }
-            // Unlike button 1, this always closes, and it closes after the callback has run.
-            this.panel.SetActive(false);
 
         }
 
