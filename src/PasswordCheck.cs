@@ -69,7 +69,7 @@ public class PasswordCheck : MonoBehaviour
         if (str.Contains(".") == false && str.Contains("-") == false && str.Contains("_") == false && str.Contains("@") == false)
         {
             StandardSymbolResult = false;
-            InputWordDataResult = true;
+            InputWordDataResult = false;
         }
         
         if(StandardSymbolResult == true)
